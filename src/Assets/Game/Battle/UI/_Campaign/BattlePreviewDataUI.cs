@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class BattlePreviewDataUI : CachedRectTransform
+{
+    private void Start()
+    {
+    }
+
+    private void Update()
+    {
+    }
+}

@@ -1,0 +1,7 @@
+public class SpecialTower : BaseTower
+{
+	public override TowerType GetTowerType()
+	{
+		return TowerType.SPECIAL;
+	}
+}

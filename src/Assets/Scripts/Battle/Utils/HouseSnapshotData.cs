@@ -1,0 +1,10 @@
+namespace Battle.Tower
+{
+	public class HouseSnapshotData : TowerSnapshotData
+	{
+		public HouseSnapshotData(byte id, short soldiers)
+			: base(id, soldiers)
+		{
+		}
+	}
+}

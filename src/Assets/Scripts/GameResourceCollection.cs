@@ -1,0 +1,12 @@
+using UnityEngine;
+
+using UI;
+
+public class GameResourceCollection:MonoBehaviour 
+{
+	public	PlayerPortretUI			playerPortretPrefab;
+
+	public	LeagueWingsUI			leagueWingsPrefab;
+
+	public	MultiplayerBattleTypeButtonUI		multiplayerBattleTypeButtonPrefab;
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace MainMenu
+{
+    public class AboutView : SubmenuComponent
+    {
+        public override MainMenuKind GetMenuKind()
+        {
+            return MainMenuKind.ABOUT;
+        }
+    }
+}

@@ -1,0 +1,5 @@
+public enum AltarState
+{
+	PREPARE_SPELL,
+	WAIT_USE_SPELL
+}

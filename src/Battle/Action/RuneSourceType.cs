@@ -1,0 +1,10 @@
+using System;
+
+namespace Battle.Action
+{
+	public enum RuneSourceType
+	{
+		ALTAR,
+		EMERGENCE_RUNE
+	}
+}

@@ -1,0 +1,6 @@
+public enum BattleKind
+{
+    TUTORIAL,
+    COMPANING,
+    MULTIPLAYER
+}

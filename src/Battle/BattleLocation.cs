@@ -1,0 +1,6 @@
+public enum BattleLocation
+{
+    LOCAL,
+    REALTIME,
+    REPLAY
+}

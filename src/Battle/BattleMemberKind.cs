@@ -1,0 +1,9 @@
+namespace Battle
+{
+    public enum BattleMemberKind
+    {
+        REAL_PLAYER,
+        BOT,
+        ABSTRACT_FORCE
+    }
+}

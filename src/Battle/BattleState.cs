@@ -1,0 +1,10 @@
+namespace Battle
+{
+    public enum BattleState
+    {
+        LOADING,
+        PAUSED,
+        PLAY,
+        END
+    }
+}

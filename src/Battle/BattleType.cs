@@ -1,0 +1,7 @@
+public enum BattleType
+{
+    CAPTURE,
+    PROTECT,
+    TDEFENCE,
+    RANDOM = 100
+}

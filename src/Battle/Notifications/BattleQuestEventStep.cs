@@ -1,0 +1,11 @@
+namespace Battle.Notifications
+{
+    public enum BattleQuestEventStep
+    {
+        ADDED = 1,
+        CHANGED,
+        CANCELED,
+        FAILED,
+        COMPLITED
+    }
+}

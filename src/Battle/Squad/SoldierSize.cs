@@ -1,0 +1,9 @@
+namespace Battle.Squad
+{
+	public enum SoldierSize
+	{
+		SMALL,
+		MEDIUM,
+		BIG
+	}
+}

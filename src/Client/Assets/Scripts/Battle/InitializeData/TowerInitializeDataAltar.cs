@@ -1,0 +1,52 @@
+using UnityEngine;
+using MyNetwork.BattleMessage;
+using Utils;
+
+namespace Battle.InitializeData
+{
+    public class AltarInitializeData : TowerInitializeData
+    {
+        public float runeProgressPario;
+
+        public AltarInitializeData(byte[] serializeArray) : base(serializeArray)
+        {
+        }
+
+        public AltarInitializeData(byte id, byte playerID, Vector3 towerPosition, float soldiersCount, int towerLevel) : base(id, playerID, towerPosition, soldiersCount, towerLevel)
+        {
+            towerNextLevelPrice = -1;
+        }
+
+        public void SetAltarValues(float maxCapacity, float runeProgressRatio)
+        {
+            towerMaxCapacity = maxCapacity;
+            runeProgressPario = runeProgressRatio;
+        }
+
+        public override void wrap(byte[] b)
+        {
+            BigEndianByteBuffer reader = new BigEndianByteBuffer(b);
+            reader.ReadByte();
+            towerID = reader.ReadByte();
+            playerID = reader.ReadByte();
+            level = reader.ReadByte();
+
+            position = new Vector3(reader.ReadFloat(), reader.ReadFloat());
+
+            soldiersCount = reader.ReadFloat();
+
+            towerMaxCapacity = reader.ReadFloat();
+            towerNextLevelPrice = reader.ReadFloat();
+
+            runeProgressPario = reader.ReadFloat();
+
+            byte[] effectArray = reader.TryReadSerializeObjectBytesArray();
+            TryDeserializeEffects(effectArray);
+        }
+
+        internal override TowerType GetTowerType()
+        {
+            return TowerType.ALTAR;
+        }
+    }
+}

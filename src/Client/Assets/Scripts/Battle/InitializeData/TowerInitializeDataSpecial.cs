@@ -1,0 +1,37 @@
+using UnityEngine;
+using MyNetwork.BattleMessage;
+using Utils;
+
+namespace Battle.InitializeData
+{
+    public class SpecialInitializeData : TowerInitializeData
+    {
+        public SpecialInitializeData(byte id, byte playerID, Vector3 towerPosition, float soldiersCount, int towerLevel) : base(id, playerID, towerPosition, soldiersCount, towerLevel)
+        {
+        }
+
+        public override void wrap(byte[] b)
+        {
+            BigEndianByteBuffer reader = new BigEndianByteBuffer(b);
+            reader.ReadByte();
+            towerID = reader.ReadByte();
+            playerID = reader.ReadByte();
+            level = reader.ReadByte();
+
+            position = new Vector3(reader.ReadFloat(), reader.ReadFloat());
+
+            soldiersCount = reader.ReadFloat();
+
+            towerMaxCapacity = reader.ReadFloat();
+            towerNextLevelPrice = reader.ReadFloat();
+
+            byte[] effectArray = reader.TryReadSerializeObjectBytesArray();
+            TryDeserializeEffects(effectArray);
+        }
+
+        internal override TowerType GetTowerType()
+        {
+            return TowerType.SPECIAL;
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public enum DefensiveTowerState
+{
+    WAIT_SHOOT,
+    UPDATE_DELAY,
+    RECOVERY
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public enum ElementType
+{
+    EMPTY,
+    FIRE,
+    TOXIC,
+    DARK
+}

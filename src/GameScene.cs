@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public enum GameScene
+{
+    APP,
+    MAIN_MENU,
+    BATTLE
+}

@@ -1,0 +1,4 @@
+public interface IDeserializeFromByteArray
+{
+    void wrap(byte[] packet);
+}

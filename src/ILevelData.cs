@@ -1,0 +1,10 @@
+using Battle.InitializeData;
+
+public interface ILevelData
+{
+    short GetBackgroundMapID();
+
+    TowerInitializeData[] GetTowersInitializeData();
+
+    SquadPathData[] GetSquadPathData();
+}

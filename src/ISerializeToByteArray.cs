@@ -1,0 +1,4 @@
+public interface ISerializeToByteArray
+{
+    byte[] toByteArray();
+}

@@ -1,0 +1,7 @@
+public enum LeagueWingsVisibleType
+{
+    NONE,
+    LEFT,
+    RIGHT,
+    BOTH
+}

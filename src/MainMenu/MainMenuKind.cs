@@ -1,0 +1,10 @@
+namespace MainMenu
+{
+    public enum MainMenuKind
+    {
+        NONE,
+        MULTIPLAYER,
+        CAMPAIGN,
+        ABOUT
+    }
+}

@@ -1,0 +1,8 @@
+public enum MultiplayerLeague
+{
+    NONE,
+    WOOD,
+    SILVER,
+    GOLD,
+    SAPPHIR
+}

@@ -1,0 +1,7 @@
+namespace MyNetwork.BattleMessage
+{
+    public interface IClientBattleMsg : ISerializeToByteArray
+    {
+        byte HeaderCode();
+    }
+}

@@ -1,0 +1,7 @@
+namespace MyNetwork.BattleMessage
+{
+    public interface IServerBattleMsg : IDeserializeFromByteArray
+    {
+        byte HeaderCode();
+    }
+}

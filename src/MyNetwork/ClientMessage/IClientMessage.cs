@@ -1,0 +1,7 @@
+namespace MyNetwork.ClientMessage
+{
+    public interface IClientMessage
+    {
+        byte[] toByteArray();
+    }
+}

@@ -1,0 +1,7 @@
+namespace MyNetwork.ClientMessage
+{
+    public enum LoadingDataType
+    {
+        SECTION_PROGRESS
+    }
+}

@@ -1,0 +1,9 @@
+namespace MyNetwork.ClientMessage
+{
+    public enum MultiplayerActionType
+    {
+        BEGIN,
+        CANCEL,
+        SUCCESS_FOUND
+    }
+}

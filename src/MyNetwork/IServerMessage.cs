@@ -1,0 +1,7 @@
+namespace MyNetwork
+{
+    public interface IServerMessage
+    {
+        void wrap(byte[] b);
+    }
+}

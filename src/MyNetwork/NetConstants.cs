@@ -1,0 +1,13 @@
+using UnityEngine;
+
+namespace MyNetwork
+{
+    class NetConstants
+    {
+        public const string SERVER_IP = "203.0.113.10";
+        public const int TCP_PORT = 21121;
+        public const int UDP_PORT = 21121;
+        public const int WEB_SERVER_PORT = 21122;
+        public const int SERVER_MSG_HEADER = 8;
+    }
+}

@@ -1,0 +1,5 @@
+public enum NetworkEvent
+{
+    CONNECT_SUCCESS,
+    SERVER_DISCONNECT
+}

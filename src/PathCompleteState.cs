@@ -1,0 +1,7 @@
+public enum PathCompleteState
+{
+    NotCalculated,
+    Error,
+    Complete,
+    Partial
+}

@@ -1,0 +1,4 @@
+using UnityEngine;
+using Pathfinding;
+
+public delegate Vector3[] GetNextTargetDelegate(Path p, Vector3 currentPosition);

@@ -1,0 +1,10 @@
+namespace Pathfinding
+{
+	public enum HeuristicOptimizationMode
+	{
+		None,
+		Random,
+		RandomSpreadOut,
+		Custom
+	}
+}

@@ -1,0 +1,36 @@
+using Utils;
+using Pathfinding.Serialization.JsonFx;
+using Battle.Runes;
+
+
+namespace MyNetwork.BattleMessage
+{
+	public class EmergenceRuneMsg: IServerBattleMsg
+	{
+
+		public int squadID;
+		public EmergencyRune emergenceRune;
+
+
+		public EmergenceRuneMsg ()
+		{
+		}
+
+
+		public byte HeaderCode ()
+		{
+			return BattleMessageCode.EMERGENCE_RUNE;
+		}
+
+
+		public void wrap (byte[] packet)
+		{
+			BigEndianByteBuffer buffer = new BigEndianByteBuffer( packet );
+			squadID = buffer.ReadInt();
+			byte[] runeData = buffer.TryReadSerializeObjectBytesArray();
+			emergenceRune = new EmergencyRune();
+			emergenceRune.wrap( runeData );
+		}
+
+	}
+}

@@ -1,0 +1,49 @@
+using MyNetwork;
+using Battle;
+using Utils;
+using Battle.InitializeData;
+
+
+namespace MyNetwork.ClientMessage
+{
+	public class ActiveBattlesListMsg: IServerMessage
+	{
+		public BattleLoadingData[] battlesDataArray;
+
+		public BattleType battleType = BattleType.RANDOM;
+
+
+		public ActiveBattlesListMsg() {}
+
+
+		public ActiveBattlesListMsg(BattleType battleType) {
+			this.battleType = battleType;
+		}
+
+
+		public byte[] toByteArray() {
+			BigEndianByteBuffer buffer = new BigEndianByteBuffer();
+			buffer.WriteShort(7);
+			buffer.WriteInt(NetworkManager.SESSION_KEY);
+			buffer.WriteShort(200);
+
+			buffer.WriteByte((byte)battleType);
+
+			return buffer.ToArray();
+		}
+
+
+		public void wrap( byte[] b ) {
+			BigEndianByteBuffer buffer = new BigEndianByteBuffer(b);
+			buffer.positionIndex = 8;
+			battleType = (BattleType)buffer.ReadByte();
+			int size = buffer.ReadShort();
+			battlesDataArray = new BattleLoadingData[size];
+			for(int i = 0; i < battlesDataArray.Length; i ++){
+				battlesDataArray[i] = new BattleLoadingData();
+				battlesDataArray[i].wrap( buffer.TryReadSerializeObjectBytesArray() );
+			}
+		}
+
+    }
+}

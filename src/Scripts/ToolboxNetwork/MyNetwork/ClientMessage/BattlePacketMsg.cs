@@ -1,0 +1,45 @@
+using System;
+using UnityEngine;
+using MyNetwork;
+using MyNetwork.BattleMessage;
+using Utils;
+
+namespace MyNetwork.ClientMessage
+{
+	public class BattlePacketMsg: IServerMessage
+	{
+
+		public byte headerCode;
+		public byte[] battleMsgBytes;
+
+
+		public BattlePacketMsg(){}
+
+
+		public BattlePacketMsg( IClientBattleMsg battleMessage ){
+			headerCode = battleMessage.HeaderCode();
+			battleMsgBytes = battleMessage.toByteArray();
+		}
+
+
+		public byte[] toByteArray (){
+			BigEndianByteBuffer buffer = new BigEndianByteBuffer ();
+			buffer.WriteShort( 7 + battleMsgBytes.Length );
+			buffer.WriteInt( NetworkManager.SESSION_KEY );
+			buffer.WriteShort( 100 );
+			buffer.WriteByte( headerCode );
+			buffer.WriteBytes( battleMsgBytes );
+			return buffer.ToArray();
+		}
+
+		public void wrap (byte[] b)
+		{
+			int startIndex = 8;
+			if(b.Length <= startIndex) return;
+			headerCode = b[startIndex];
+			battleMsgBytes = new byte[ b.Length - startIndex - 1];
+			Array.Copy(b, startIndex + 1, battleMsgBytes, 0, battleMsgBytes.Length );
+		}
+
+	}
+}

@@ -1,0 +1,22 @@
+using MyNetwork;
+using Utils;
+
+namespace MyNetwork.ClientMessage
+{
+	public class LeaveBattle: IClientMessage
+	{
+		public LeaveBattle ()
+		{
+		}
+
+
+		public byte[] toByteArray ()
+		{
+			BigEndianByteBuffer buffer = new BigEndianByteBuffer();
+			buffer.WriteShort(6);
+			buffer.WriteInt( NetworkManager.SESSION_KEY );
+			buffer.WriteShort( 103 );
+			return buffer.ToArray();
+		}
+	}
+}

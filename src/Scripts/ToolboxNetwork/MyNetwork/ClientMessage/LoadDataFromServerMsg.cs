@@ -1,0 +1,8 @@
+namespace MyNetwork.ClientMessage
+{
+	internal class LoadDataFromServerMsg
+	{
+
+		public LoadDataFromServerMsg(){}
+	}
+}

@@ -1,0 +1,34 @@
+using MyNetwork;
+using Utils;
+
+namespace MyNetwork.ClientMessage
+{
+	public class MultiplayerSceneStaticticMsg : IClientMessage, IServerMessage
+	{
+		public short playersOnline;
+		public short inWaitingMultiplayer;
+		public short multiplayerBattlesOnline;
+
+
+		public MultiplayerSceneStaticticMsg(){}
+
+
+		public byte[] toByteArray(){
+			BigEndianByteBuffer buffer = new BigEndianByteBuffer();
+			buffer.WriteShort(6);
+			buffer.WriteInt(NetworkManager.SESSION_KEY);
+			buffer.WriteShort(202);
+			return buffer.ToArray();
+		}
+
+
+		public void wrap( byte[] b ){
+			BigEndianByteBuffer buffer = new BigEndianByteBuffer(b);
+			buffer.positionIndex = 8;
+			playersOnline = buffer.ReadShort();
+			inWaitingMultiplayer = buffer.ReadShort();
+			multiplayerBattlesOnline = buffer.ReadShort();
+		}
+
+	}
+}

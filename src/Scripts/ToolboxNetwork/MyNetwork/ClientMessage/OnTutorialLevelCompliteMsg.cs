@@ -1,0 +1,30 @@
+using Utils;
+
+namespace MyNetwork.ClientMessage
+{
+	public class OnTutorialLevelCompliteMsg : IClientMessage
+	{
+		public byte levelIndex;
+		public int battleTime;
+
+
+		public OnTutorialLevelCompliteMsg(byte levelIndex, int battleTime) {
+			this.levelIndex = levelIndex;
+			this.battleTime = battleTime;
+		}
+
+
+		public byte[] toByteArray() {
+			BigEndianByteBuffer buffer = new BigEndianByteBuffer();
+			buffer.WriteShort(11);
+			buffer.WriteInt(NetworkManager.SESSION_KEY);
+			buffer.WriteShort(20);	//REQUEST_FROM_CLIENT_TO_SERVER + ON_TUTORIAL_LEVEL_COMPLITE
+
+			buffer.WriteByte(levelIndex);
+			buffer.WriteInt(battleTime);
+
+			return buffer.ToArray();
+		}
+
+	}
+}

@@ -1,0 +1,9 @@
+namespace SkillTree
+{
+    public enum SkillTreeKind
+    {
+        ATTACK,
+        RUNE,
+        DEFENCIVE
+    }
+}

@@ -1,0 +1,4 @@
+public enum SkillTreeBonusKind
+{
+    INCREACE_RANGE_DEFENCE_TOWER,
+}

@@ -1,0 +1,10 @@
+public enum TowerEffectType
+{
+    UNKNOWN,
+    MAGIC_PROTECT,
+    REGENERATION_BUFF,
+    ARMOR_BUFF,
+    ATTACK_SPEED_BUFF,
+    ATTACK_DAMAGE_BUFF,
+    SOULS_SHIELD
+}

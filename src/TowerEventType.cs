@@ -1,0 +1,9 @@
+public enum TowerEventType
+{
+	MOUSE_ENTER,
+	MOUSE_EXIT,
+	MOUSE_LEFT_DOWN,
+	MOUSE_LEFT_UP,
+	MOUSE_RIGHT_DOWN,
+	MOUSE_RIGHT_UP
+}

@@ -1,0 +1,7 @@
+public enum TowerType
+{
+    HOUSE, 
+    DEFENSIVE, 
+    ALTAR,
+    SPECIAL
+}

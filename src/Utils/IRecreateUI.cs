@@ -1,0 +1,7 @@
+namespace Utils
+{
+    public interface IRecreateUI<T> where T : CachedRectTransform
+    {
+        T RecreateUI();
+    }
+}

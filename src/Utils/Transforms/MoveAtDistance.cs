@@ -1,0 +1,43 @@
+using UnityEngine;
+
+namespace Utils.Transforms
+{
+	public class MoveAtDistance : MonoBehaviour
+	{
+		public bool stopWhenArrive = true;
+
+		public Vector3 endPosition;
+
+		public Vector3 offset;
+
+		public float moveTime = 1f;
+
+		public float maxMoveSpeed = float.MaxValue;
+
+		private Vector3 _startPosition;
+
+		private Vector3 _endPosition;
+
+		private bool _isMoveToTarget;
+
+		private void Awake()
+		{
+			_startPosition = transform.position;
+			if (!offset.Equals(Vector3.zero))
+			{
+				_endPosition = _startPosition + offset;
+			}
+			else
+			{
+				_endPosition = endPosition;
+			}
+		}
+
+		private void LateUpdate()
+		{
+			Vector3 p = transform.position;
+			Vector3 p2 = Vector3.MoveTowards(p, _endPosition, 100f * Time.deltaTime);
+			transform.position = p2;
+		}
+	}
+}

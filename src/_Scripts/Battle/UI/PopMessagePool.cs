@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class PopMessagePool : AutoInstantiatePool<PopBattleInformation>
+{
+	public override PopBattleInformation GetFromPool()
+	{
+		PopBattleInformation messageInstance = base.GetFromPool();
+		messageInstance.SetPool(this);
+		return messageInstance;
+	}
+}
