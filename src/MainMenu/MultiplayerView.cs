@@ -417,7 +417,7 @@ namespace MainMenu
 
         private void OnChangePopWindow(PopWindowKind popWindow)
         {
-            if (popWindow == PopWindowKind.PLAYER_PREPARE)
+            if (popWindow == PopWindowKind.SKILL_TREE)
             {
                 UpdatePlayerPrepareUI();
             }

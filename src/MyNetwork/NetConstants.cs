@@ -4,7 +4,7 @@ namespace MyNetwork
 {
     class NetConstants
     {
-        public const string SERVER_IP = "203.0.113.10";
+        public static readonly string SERVER_IP = System.Environment.GetEnvironmentVariable("EMBATTLE_SERVER_IP") ?? "203.0.113.10";
         public const int TCP_PORT = 21121;
         public const int UDP_PORT = 21121;
         public const int WEB_SERVER_PORT = 21122;

@@ -1,4 +1,3 @@
-using LobbyManagers;
 using MyNetwork.BattleMessage;
 using MyNetwork.ClientMessage;
 using MyNetwork.ServerMessage;

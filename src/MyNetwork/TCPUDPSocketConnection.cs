@@ -91,7 +91,7 @@ public class TCPUDPSocketConnection : MyNetwork.INetworkConnection
 
     private void TryConnectThread()
     {
-        TryInitializeTCPClient("203.0.113.10");
+        TryInitializeTCPClient(MyNetwork.NetConstants.SERVER_IP);
 
         if (_isConnected)
         {

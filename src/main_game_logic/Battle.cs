@@ -2,15 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 using Utils;
-using ClientServices;
-using Battle.Visual;
 using Battle.Controller;
-using Battle.Duel;
-using Battle.Queue;
-using Game.Buffs;
-using Game.TeamNumbers;
-using TowerDefence;
-using Battle.TutorialStages;
 
 namespace Battle
 {

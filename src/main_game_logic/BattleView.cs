@@ -4,7 +4,6 @@ using Battle.Runes;
 using Battle.Controller;
 
 using Battle;
-using ClientServices;
 
 public class BattleView : CachedRectTransform
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using Tutorial;
-using RuneMinigame;
 
 public class GameResource 
 {

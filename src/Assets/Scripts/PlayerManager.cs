@@ -3,21 +3,16 @@ using UnityEngine;
 using System.Collections.Generic;
 
 using Utils;
-using Soldiers;
 using PlayerData;
 
 using Battle;
-using Battle.Spell;
 using Battle.Runes;
 using Battle.Tower;
 using Battle.Notifications;
 using Battle.InitializeData;
 
 using SkillTree;
-using StoryScenario;
 using Multiplayer;
-using Historical;
-using PurchaseSystem;
 using Tutorial;
 
 

@@ -200,7 +200,7 @@ namespace Battle.Controller
 				_battleView.HideLoadingUI();
 
             AudioClip music = null;
-			if (battleType == BattleType.ClassicBattle) {
+			if (battleType == BattleType.CAPTURE) {
                 _battleView.SetVisiblePowerBarUI(true);
                 music = GameResource.Instance.musicClipsCollection.battleCaptureMusic;
 			} else {
@@ -598,7 +598,7 @@ namespace Battle.Controller
         }
 
         void LateUpdate() {
-            if (battleType == BattleType.ClassicBattle)
+            if (battleType == BattleType.CAPTURE)
                 _battleView.UpdateElementalsPowerBar(_battlePlayers);
         }
 
@@ -962,7 +962,7 @@ namespace Battle.Controller
         protected virtual void ExecuteCollectRune(CollectRuneAction collectAction)
         {
 			Vector3 position = Vector3.up;
-            if (collectAction.runeSource == RuneSourceType.ALTAR_TOWER)
+            if (collectAction.runeSource == RuneSourceType.ALTAR)
             {
 				AltarTower altar = this.FindTowerByID<AltarTower>(collectAction.altarID);
 				if (altar != null)

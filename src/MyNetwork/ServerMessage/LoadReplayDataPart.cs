@@ -1,4 +1,3 @@
-using LobbyManagers;
 using UnityEngine;
 
 namespace MyNetwork.ServerMessage

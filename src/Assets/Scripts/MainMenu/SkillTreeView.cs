@@ -1,4 +1,3 @@
-using Configs;
 using MyNetwork;
 using MyNetwork.ClientMessage;
 using MyNetwork.ServerMessage;

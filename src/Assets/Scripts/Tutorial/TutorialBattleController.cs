@@ -79,7 +79,7 @@ namespace Tutorial
 			_battleView.CreateBattleResult();
 			if (_battleView.battleResult != null)
 			{
-				_battleView.battleResult.Initialize(controlledBattlePlayer, withoutAds: true);
+				_battleView.battleResult.Initialize(controlledBattlePlayer, isLocalPlayer: true);
 				bool isWin = controlledBattlePlayer.rewards.isWin;
 				if (isWin)
 				{

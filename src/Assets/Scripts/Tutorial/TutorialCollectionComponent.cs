@@ -1,4 +1,3 @@
-using MenuController;
 using UnityEngine;
 
 namespace Tutorial

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using Battle;
 using Battle.Squad;
 using Battle.Tower;
-using Battle.SquadHelpers;
 using Battle.InitializeData;
 using Battle.Notifications;
 using Battle.Tower.MapEditor;

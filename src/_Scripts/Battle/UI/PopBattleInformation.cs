@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Utils.Helpers;
 
 public class PopBattleInformation : CachedTransform
 {

@@ -313,7 +313,7 @@ namespace Battle.Controller
 
         private void OnHandleSnapshot(BattleSnapshot snapshot)
         {
-            if (State == BattleState.WAIT)
+            if (State == BattleState.LOADING)
             {
                 ChangeBattleState(BattleState.PLAY);
                 OnBattleStartPlay();                

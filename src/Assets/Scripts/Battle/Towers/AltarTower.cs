@@ -53,7 +53,7 @@ public sealed class AltarTower : BaseTransformTower
             }
 
             SetRuneProgress(snapShotData.runeProgress);
-            if (altarState == AltarState.EMPTY)
+            if (altarState == AltarState.PREPARE_SPELL)
             {
                 if (runeProgressRatio >= 1f)
                 {
@@ -134,7 +134,7 @@ public sealed class AltarTower : BaseTransformTower
         altarState = newState;
         switch (altarState)
         {
-            case AltarState.EMPTY:
+            default:
                 break;
             case AltarState.PREPARE_SPELL:
                 if (_altarTowerCustomize != null)
@@ -144,8 +144,6 @@ public sealed class AltarTower : BaseTransformTower
                 break;
             case AltarState.WAIT_USE_SPELL:
                 SetIsSuccessRuneProgress(true);
-                break;
-            case AltarState.USED:
                 break;
         }
     }
@@ -186,7 +184,7 @@ public sealed class AltarTower : BaseTransformTower
             return;
         }
 
-        if (altarState == AltarState.EMPTY)
+        if (altarState == AltarState.PREPARE_SPELL)
         {
             if (Element != ElementType.EMPTY)
             {

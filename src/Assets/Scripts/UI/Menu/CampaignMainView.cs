@@ -1,5 +1,6 @@
 #pragma warning disable 0649
 using MyNetwork;
+using ClientMessage = MyNetwork.ClientMessage;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -205,7 +206,7 @@ namespace MainMenu
             }
             
             if(_levelPreviewUI != null)
-                _levelPreviewUI.SetSectionEndLevel((int)sectionID, endLevel);
+                _levelPreviewUI.SetSectionEndLevel((byte)sectionID, endLevel);
 
             _recordsWindowUI.SetActive(_selectedSection != 0);
             

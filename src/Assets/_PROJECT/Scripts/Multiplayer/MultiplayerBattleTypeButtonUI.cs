@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using GameLogic.Photon;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Utils;

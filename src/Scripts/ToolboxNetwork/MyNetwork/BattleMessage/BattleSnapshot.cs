@@ -1,10 +1,8 @@
 using UnityEngine;
-using Pathfinding.Serialization.JsonFx;
 using Battle;
 using Utils;
 using Battle.Squad;
 using Battle.InitializeData;
-using Battle.Bullet;
 using Battle.Tower;
 using Battle.Runes;
 

@@ -1,5 +1,4 @@
 using Utils;
-using Pathfinding.Serialization.JsonFx;
 using Battle.Action;
 using Battle.Runes;
 

@@ -6,7 +6,7 @@ using Battle.InitializeData;
 
 namespace MyNetwork.ClientMessage
 {
-	public class ActiveBattlesListMsg: IServerMessage
+	public class ActiveBattlesListMsg: IServerMessage, IClientMessage
 	{
 		public BattleLoadingData[] battlesDataArray;
 

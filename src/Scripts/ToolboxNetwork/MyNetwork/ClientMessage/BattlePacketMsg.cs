@@ -6,7 +6,7 @@ using Utils;
 
 namespace MyNetwork.ClientMessage
 {
-	public class BattlePacketMsg: IServerMessage
+	public class BattlePacketMsg: IServerMessage, IClientMessage
 	{
 
 		public byte headerCode;

@@ -5,7 +5,7 @@ using Battle.InitializeData;
 
 namespace MyNetwork.ClientMessage
 {
-	public class LoadCampaignTopBattlesMsg: IServerMessage
+	public class LoadCampaignTopBattlesMsg: IServerMessage, IClientMessage
 	{
 		public byte section;
 		public byte level;

@@ -2,7 +2,6 @@
 
 using System;
 using MyNetwork.ServerMessage;
-using Pathfinding.Serialization.JsonFx;
 using UnityEngine;
 using Object = System.Object;
 

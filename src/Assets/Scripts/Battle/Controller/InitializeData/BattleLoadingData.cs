@@ -5,7 +5,7 @@ namespace Battle.InitializeData
     public class BattleLoadingData :IDeserializeFromByteArray
     {
         public long battleID;
-        public Battle.InitializeData.BattleKind battleKind;
+        public BattleKind battleKind;
         public BattleType battleType;
         public BattlePlayer[] battlePlayers;
 
@@ -19,7 +19,7 @@ namespace Battle.InitializeData
             BigEndianByteBuffer buf = new BigEndianByteBuffer(packet);
 
             battleID = buf.ReadLong();
-            battleKind = (Battle.InitializeData.BattleKind)buf.ReadByte();
+            battleKind = (BattleKind)buf.ReadByte();
             battleType = (BattleType)buf.ReadByte();
 
             battlePlayers = new BattlePlayer[buf.ReadShort()];

@@ -3,8 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-using Logic.Online;
-using FullSerializer;
 
 using Battle.Action;
 using Battle.Runes;
@@ -492,7 +490,7 @@ namespace Battle.Controller
 			PlayerManager pManager = PlayerManager.Instance;
 
 			ControlledPlayerID = 1;
-			controlledBattlePlayer = new BattlePlayer(ControlledPlayerID, (byte)ElementType.RABBIT, pManager.SelectedElement, pManager.playerName);
+			controlledBattlePlayer = new BattlePlayer(ControlledPlayerID, (byte)ElementType.EMPTY, pManager.SelectedElement, pManager.playerName);
 			controlledBattlePlayer.level = PlayerManager.Instance.GetLevel(pManager.SelectedElement);
 			controlledBattlePlayer.maxRuneCounts = 3;
 			controlledBattlePlayer.expAtStart = pManager.GetCurrentExpirience(pManager.SelectedElement);
@@ -595,7 +593,7 @@ namespace Battle.Controller
 			if (defTower == null)
 				return;
 
-			if (defTower.Element != ElementType.RABBIT && defTower.State == DefensiveTowerState.READY)
+			if (defTower.Element != ElementType.EMPTY && defTower.State == DefensiveTowerState.WAIT_SHOOT)
 			{
 				float minSoldiersFoShoot = 0.7f * (defTower.Level + 1);
 				bool hasiEnoughForShoot = defTower.SoldierCount >= minSoldiersFoShoot;

@@ -235,7 +235,7 @@ public sealed class AuthenticationComponent : MonoBehaviour
 
             SetPossiblePlayOffline();
         }
-        else if (netEvent == NetworkEvent.SERVER_CONNECTED)
+        else if (netEvent == NetworkEvent.CONNECT_SUCCESS)
         {
             _cantConnectMessage.enabled = false;
             MyNetwork.NetworkManager.Instance.Authentication(_playerHash, _playerUsername);

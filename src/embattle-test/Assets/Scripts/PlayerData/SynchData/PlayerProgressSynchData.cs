@@ -26,7 +26,7 @@ namespace PlayerData
             }
             
             // check what's type of PlayerProgressData
-            var type = (PlayerProgressType)packet[2];
+            var type = (PlayerProgressType)packet[0];
             
             PlayerProgressSynchData data = null;
             

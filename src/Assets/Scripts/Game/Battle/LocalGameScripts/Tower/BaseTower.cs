@@ -218,7 +218,7 @@ public abstract class BaseTower : CachedTransform
 
 	public TowerEffectComponent ChangeOrCreateTowerEffect(TowerEffectType effectType, float effectDifference)
 	{
-		if (effectType == TowerEffectType.NONE) {
+		if (effectType == TowerEffectType.UNKNOWN) {
 			return null;
 		}
 		
@@ -240,7 +240,7 @@ public abstract class BaseTower : CachedTransform
 	
 	public TowerEffectComponent SetOrCreateTowerEffect(TowerEffect effect)
 	{
-		if (effect.effectType == TowerEffectType.NONE) {
+		if (effect.effectType == TowerEffectType.UNKNOWN) {
 			return null;
 		}
 		

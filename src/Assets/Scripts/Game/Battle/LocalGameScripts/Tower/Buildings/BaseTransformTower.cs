@@ -351,7 +351,7 @@ public abstract class BaseTransformTower : BaseTower
 	{
 		if (_towerPowerCloud != null)
 		{
-			if (Element == ElementType.NONE) {
+			if (Element == ElementType.EMPTY) {
 				_towerPowerCloud.SetCountRatio(0f);
 			}
 			else  if(MaxSoldierCapacity == 0) 
@@ -367,7 +367,7 @@ public abstract class BaseTransformTower : BaseTower
 	
 	private void RecoverySoldiers()
 	{
-		if (Element == ElementType.NONE) {
+		if (Element == ElementType.EMPTY) {
 			return;
 		}
 		if (_soldiersRecoverySpeed != 0 && SoldierCount < MaxSoldierCapacity) {

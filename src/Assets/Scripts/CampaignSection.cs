@@ -1,0 +1,6 @@
+public enum CampaignSection
+{
+    TUTORIAL = 0,
+    SCOUTING,
+    COMPLITE
+}

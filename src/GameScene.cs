@@ -1,8 +1,0 @@
-using UnityEngine;
-
-public enum GameScene
-{
-    APP,
-    MAIN_MENU,
-    BATTLE
-}

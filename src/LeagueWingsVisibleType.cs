@@ -1,7 +1,0 @@
-public enum LeagueWingsVisibleType
-{
-    NONE,
-    LEFT,
-    RIGHT,
-    BOTH
-}

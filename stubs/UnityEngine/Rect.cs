@@ -1,0 +1,84 @@
+// Stand-in for the Unity engine (UnityEngine.Rect): an axis-aligned rectangle with Unity's formulas.
+using System.Globalization;
+
+namespace UnityEngine
+{
+    public struct Rect
+    {
+        private float _x;
+        private float _y;
+        private float _width;
+        private float _height;
+
+        public Rect(float x, float y, float width, float height)
+        {
+            _x = x;
+            _y = y;
+            _width = width;
+            _height = height;
+        }
+
+        public Rect(Vector2 position, Vector2 size)
+            : this(position.x, position.y, size.x, size.y)
+        {
+        }
+
+        public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax)
+        {
+            return new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
+        }
+
+        public float x { get { return _x; } set { _x = value; } }
+        public float y { get { return _y; } set { _y = value; } }
+        public float width { get { return _width; } set { _width = value; } }
+        public float height { get { return _height; } set { _height = value; } }
+
+        public Vector2 position { get { return new Vector2(_x, _y); } set { _x = value.x; _y = value.y; } }
+        public Vector2 size { get { return new Vector2(_width, _height); } set { _width = value.x; _height = value.y; } }
+        public Vector2 center { get { return new Vector2(_x + _width / 2f, _y + _height / 2f); } }
+
+        public float xMin
+        {
+            get { return _x; }
+            set { float max = xMax; _x = value; _width = max - _x; }
+        }
+
+        public float yMin
+        {
+            get { return _y; }
+            set { float max = yMax; _y = value; _height = max - _y; }
+        }
+
+        public float xMax
+        {
+            get { return _x + _width; }
+            set { _width = value - _x; }
+        }
+
+        public float yMax
+        {
+            get { return _y + _height; }
+            set { _height = value - _y; }
+        }
+
+        public bool Contains(Vector2 point)
+        {
+            return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
+        }
+
+        public bool Contains(Vector3 point)
+        {
+            return Contains(new Vector2(point.x, point.y));
+        }
+
+        public bool Overlaps(Rect other)
+        {
+            return other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
+        }
+
+        public override string ToString()
+        {
+            return string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", _x, _y, _width, _height);
+        }
+    }
+}
