@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine.LayerMask): layer names and numbers (Unity's built-in layers and the game's own).
+// Stand-in for the Unity engine (UnityEngine.LayerMask): layer numbers by name (Unity's built-in layers and the game's own).
 namespace UnityEngine
 {
     public struct LayerMask
@@ -10,19 +10,6 @@ namespace UnityEngine
             "HiddenForCameraLayer", "BlurBack"
         };
 
-        private int _mask;
-
-        public int value { get { return _mask; } set { _mask = value; } }
-
-        public static implicit operator int(LayerMask mask) { return mask._mask; }
-
-        public static implicit operator LayerMask(int intVal)
-        {
-            LayerMask mask = new LayerMask();
-            mask._mask = intVal;
-            return mask;
-        }
-
         public static int NameToLayer(string layerName)
         {
             for (int i = 0; i < _layerNames.Length; i++)
@@ -33,15 +20,6 @@ namespace UnityEngine
                 }
             }
             return -1;
-        }
-
-        public static string LayerToName(int layer)
-        {
-            if (layer < 0 || layer >= _layerNames.Length || _layerNames[layer] == null)
-            {
-                return "";
-            }
-            return _layerNames[layer];
         }
     }
 }

@@ -18,24 +18,10 @@ namespace UnityEngine
             _height = height;
         }
 
-        public Rect(Vector2 position, Vector2 size)
-            : this(position.x, position.y, size.x, size.y)
-        {
-        }
-
-        public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax)
-        {
-            return new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
-        }
-
         public float x { get { return _x; } set { _x = value; } }
         public float y { get { return _y; } set { _y = value; } }
         public float width { get { return _width; } set { _width = value; } }
         public float height { get { return _height; } set { _height = value; } }
-
-        public Vector2 position { get { return new Vector2(_x, _y); } set { _x = value.x; _y = value.y; } }
-        public Vector2 size { get { return new Vector2(_width, _height); } set { _width = value.x; _height = value.y; } }
-        public Vector2 center { get { return new Vector2(_x + _width / 2f, _y + _height / 2f); } }
 
         public float xMin
         {
@@ -69,11 +55,6 @@ namespace UnityEngine
         public bool Contains(Vector3 point)
         {
             return Contains(new Vector2(point.x, point.y));
-        }
-
-        public bool Overlaps(Rect other)
-        {
-            return other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
         }
 
         public override string ToString()

@@ -8,7 +8,6 @@ namespace UnityEngine.UI
         private static Material _defaultGraphicMaterial;
 
         public Color color = Color.white;
-        public bool raycastTarget = true;
 
         [SerializeField]
         protected Material m_Material;
