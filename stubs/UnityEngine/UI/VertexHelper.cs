@@ -13,12 +13,6 @@ namespace UnityEngine.UI
             get { return _vertices.Count; }
         }
 
-        public void Clear()
-        {
-            _vertices.Clear();
-            _indices.Clear();
-        }
-
         public void PopulateUIVertex(ref UIVertex vertex, int i)
         {
             vertex = _vertices[i];
@@ -36,15 +30,6 @@ namespace UnityEngine.UI
             for (int i = 0; i < _indices.Count; i++)
             {
                 stream.Add(_vertices[_indices[i]]);
-            }
-        }
-
-        public void AddUIVertexTriangleStream(List<UIVertex> verts)
-        {
-            for (int i = 0; i < verts.Count; i++)
-            {
-                _indices.Add(_vertices.Count);
-                _vertices.Add(verts[i]);
             }
         }
     }

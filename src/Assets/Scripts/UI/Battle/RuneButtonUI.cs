@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine.UI;
 using System;
 using Battle.Runes;
@@ -51,6 +52,42 @@ public class RuneButtonUI : CachedRectTransform, UnityEngine.EventSystems.IPoint
     private string _countString;
 
 
+
+    /// <summary> Destroys the old buttons and makes runesCount new ones from the prefab in the container </summary>
+    public static List<RuneButtonUI> RecreateButtons( List<RuneButtonUI> oldButtons, RuneButtonUI prefab, RectTransform container, int runesCount )
+    {
+        if( oldButtons != null )
+        {
+            for( int i = 0; i < oldButtons.Count; i++ )
+            {
+                Destroy( oldButtons[i].gameObject );
+            }
+        }
+        List<RuneButtonUI> buttons = new List<RuneButtonUI>();
+        for( int i = 0; i < runesCount; i++ )
+        {
+            RuneButtonUI button = Instantiate<RuneButtonUI>( prefab );
+            button.cachedRectTransform.SetParent( container, false );
+            button.SetID( (byte)i );
+            buttons.Add( button );
+        }
+        return buttons;
+    }
+
+    /// <param name="bonusValues">Skill tree bonuses of the player, null: no bonuses</param>
+    public static void UpdateButtons( List<RuneButtonUI> buttons, List<Rune> runes, Battle.BattlePlayerBonusValues bonusValues )
+    {
+        if( buttons == null )
+        {
+            return;
+        }
+        for( int i = 0; i < buttons.Count; i++ )
+        {
+            Rune rune = runes != null && i < runes.Count ? runes[i] : null;
+            float bonus = rune != null && bonusValues != null ? bonusValues.GetRuneEffectBonus( rune.runeType ) : 0f;
+            buttons[i].Initialize( rune, bonus );
+        }
+    }
 
     public void SetID( byte id )
     {

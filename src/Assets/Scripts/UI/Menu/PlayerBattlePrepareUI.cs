@@ -44,40 +44,14 @@ public class PlayerBattlePrepareUI : CachedRectTransform
 
 	public void InitializeRunesUI(int runesCount, List<Rune> runes, BattlePlayerBonusValues bonusValues)
 	{
-		if (_runeButtons != null)
-		{
-			for (int i = 0; i < _runeButtons.Count; i++)
-			{
-				Destroy(_runeButtons[i].gameObject);
-			}
-		}
-		_runeButtons = new List<RuneButtonUI>();
-
-		for (int i = 0; i < runesCount; i++)
-		{
-			RuneButtonUI button = Instantiate<RuneButtonUI>(_runeButtonPrefab);
-			button.cachedRectTransform.SetParent(_runesContainer, false);
-			button.SetID((byte)i);
-			_runeButtons.Add(button);
-		}
-
+		_runeButtons = RuneButtonUI.RecreateButtons(_runeButtons, _runeButtonPrefab, _runesContainer, runesCount);
 		UpdateRunesUI(runes, bonusValues);
 	}
 
 	/// <param name="bonusValues">Skill tree bonuses of the player, null: no bonuses</param>
 	public void UpdateRunesUI(List<Rune> runes, BattlePlayerBonusValues bonusValues)
 	{
-		if (_runeButtons == null)
-		{
-			return;
-		}
-
-		for (int i = 0; i < _runeButtons.Count; i++)
-		{
-			Rune rune = runes != null && i < runes.Count ? runes[i] : null;
-			float bonus = rune != null && bonusValues != null ? bonusValues.GetRuneEffectBonus(rune.runeType) : 0f;
-			_runeButtons[i].Initialize(rune, bonus);
-		}
+		RuneButtonUI.UpdateButtons(_runeButtons, runes, bonusValues);
 	}
 
 	public void Show()
