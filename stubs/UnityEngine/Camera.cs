@@ -23,11 +23,6 @@ namespace UnityEngine
             get { return _direction; }
             set { _direction = value.normalized; }
         }
-
-        public Vector3 GetPoint(float distance)
-        {
-            return _origin + _direction * distance;
-        }
     }
 
     public class Camera : Behaviour
@@ -48,7 +43,7 @@ namespace UnityEngine
                 foreach (Object found in FindObjectsOfType(typeof(Camera)))
                 {
                     Camera camera = (Camera)found;
-                    if (camera.enabled && camera.CompareTag("MainCamera"))
+                    if (camera.enabled && camera.tag == "MainCamera")
                     {
                         return camera;
                     }

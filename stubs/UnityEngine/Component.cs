@@ -31,15 +31,8 @@ namespace UnityEngine
             set { _gameObject.tag = value; }
         }
 
-        public bool CompareTag(string tag)
-        {
-            return _gameObject.tag == tag;
-        }
-
         public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
         public Component GetComponent(Type type) { return _gameObject.GetComponent(type); }
-        public T[] GetComponents<T>() { return _gameObject.GetComponents<T>(); }
-        public Component[] GetComponents(Type type) { return _gameObject.GetComponents(type); }
         public T GetComponentInChildren<T>() { return _gameObject.GetComponentInChildren<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive) { return _gameObject.GetComponentInChildren<T>(includeInactive); }
         public Component GetComponentInChildren(Type type) { return _gameObject.GetComponentInChildren(type); }
@@ -50,8 +43,6 @@ namespace UnityEngine
         public Component[] GetComponentsInChildren(Type type, bool includeInactive) { return _gameObject.GetComponentsInChildren(type, includeInactive); }
         public T GetComponentInParent<T>() { return _gameObject.GetComponentInParent<T>(); }
         public Component GetComponentInParent(Type type) { return _gameObject.GetComponentInParent(type); }
-        public T[] GetComponentsInParent<T>() { return _gameObject.GetComponentsInParent<T>(); }
-        public T[] GetComponentsInParent<T>(bool includeInactive) { return _gameObject.GetComponentsInParent<T>(includeInactive); }
     }
 
     public class Behaviour : Component

@@ -26,7 +26,7 @@ namespace UnityEngine
         internal static int _suspendLifecycle;
         internal static string _pendingScene;
 
-        private static readonly List<KeyValuePair<Object, double>> _destroys = new List<KeyValuePair<Object, double>>();
+        private static readonly List<Object> _destroys = new List<Object>();
         private static readonly Queue<InputEvent> _input = new Queue<InputEvent>();
         private static readonly Dictionary<Type, Dictionary<string, MethodInfo>> _messages = new Dictionary<Type, Dictionary<string, MethodInfo>>();
         private static GameObject _mouseDownTarget;
@@ -85,11 +85,6 @@ namespace UnityEngine
             }
         }
 
-        public static void RunSeconds(float seconds)
-        {
-            RunFrames((int)Math.Ceiling(seconds / FixedStep - 1e-4), FixedStep);
-        }
-
         // One frame: input edges (and OnMouse* messages), Start for new behaviours, Update, coroutines, LateUpdate,
         // WaitForEndOfFrame, then the end-of-frame destroys and a pending scene load.
         private static void RunFrame(float step)
@@ -122,13 +117,10 @@ namespace UnityEngine
             Coroutines.RunFrame();
             CallAll("LateUpdate");
             Coroutines.RunEndOfFrame();
-            foreach (KeyValuePair<Object, double> pending in _destroys.ToArray())
+            foreach (Object pending in _destroys.ToArray())
             {
-                if (pending.Value <= Time._time + 1e-6)
-                {
-                    _destroys.Remove(pending);
-                    Object.DestroyNow(pending.Key);
-                }
+                _destroys.Remove(pending);
+                Object.DestroyNow(pending);
             }
             if (_pendingScene != null)
             {
@@ -169,9 +161,9 @@ namespace UnityEngine
             PrefabLoader.LoadScene(file);
         }
 
-        internal static void ScheduleDestroy(Object obj, float delay)
+        internal static void ScheduleDestroy(Object obj)
         {
-            _destroys.Add(new KeyValuePair<Object, double>(obj, Time._time + Math.Max(0f, delay)));
+            _destroys.Add(obj);
         }
 
         // Awake/OnEnable/OnDisable as the hierarchy's active flags now say (nothing while a scene or clone is being built).
@@ -460,7 +452,6 @@ namespace UnityEngine
                     else
                     {
                         Input._keysHeld.Remove(e.key);
-                        Input._keysUp.Add(e.key);
                     }
                 }
             }

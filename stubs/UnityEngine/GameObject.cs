@@ -34,14 +34,6 @@ namespace UnityEngine
             }
         }
 
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (Type type in components)
-            {
-                AddComponent(type);
-            }
-        }
-
         public Transform transform
         {
             get { return _transform; }
@@ -87,11 +79,6 @@ namespace UnityEngine
             }
             _activeSelf = value;
             EngineLoop.RefreshHierarchy(this);
-        }
-
-        public bool CompareTag(string tag)
-        {
-            return this.tag == tag;
         }
 
         public T AddComponent<T>() where T : Component
@@ -258,11 +245,6 @@ namespace UnityEngine
             return null;
         }
 
-        public T[] GetComponents<T>()
-        {
-            return Cast<T>(GetComponents(typeof(T)));
-        }
-
         public Component[] GetComponents(Type type)
         {
             List<Component> found = new List<Component>();
@@ -358,24 +340,6 @@ namespace UnityEngine
                 }
             }
             return null;
-        }
-
-        public T[] GetComponentsInParent<T>()
-        {
-            return GetComponentsInParent<T>(false);
-        }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive)
-        {
-            List<Component> found = new List<Component>();
-            for (Transform t = _transform; !(t is null); t = t._parent)
-            {
-                if (includeInactive || t._gameObject.activeInHierarchy)
-                {
-                    found.AddRange(t._gameObject.GetComponents(typeof(T)));
-                }
-            }
-            return Cast<T>(found.ToArray());
         }
 
         internal static T[] Cast<T>(Component[] components)

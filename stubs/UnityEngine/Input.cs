@@ -48,16 +48,10 @@ namespace UnityEngine
         internal static readonly bool[] _mouseUp = new bool[3];
         internal static readonly HashSet<KeyCode> _keysHeld = new HashSet<KeyCode>();
         internal static readonly HashSet<KeyCode> _keysDown = new HashSet<KeyCode>();
-        internal static readonly HashSet<KeyCode> _keysUp = new HashSet<KeyCode>();
 
         public static Vector3 mousePosition
         {
             get { return _mousePosition; }
-        }
-
-        public static int touchCount
-        {
-            get { return 0; }
         }
 
         public static bool GetMouseButton(int button)
@@ -85,11 +79,6 @@ namespace UnityEngine
             return _keysDown.Contains(key);
         }
 
-        public static bool GetKeyUp(KeyCode key)
-        {
-            return _keysUp.Contains(key);
-        }
-
         // The edges of the previous frame end.
         internal static void ClearEdges()
         {
@@ -99,7 +88,6 @@ namespace UnityEngine
                 _mouseUp[i] = false;
             }
             _keysDown.Clear();
-            _keysUp.Clear();
         }
 
         internal static void Reset()

@@ -35,44 +35,14 @@ namespace UnityEngine
             return copy;
         }
 
-        public Color GetColor(string propertyName)
-        {
-            Color value;
-            if (_colors != null && _colors.TryGetValue(propertyName, out value))
-            {
-                return value;
-            }
-            return Color.white;
-        }
-
         public void SetFloat(string propertyName, float value)
         {
             _floats = With(_floats, propertyName, value);
         }
 
-        public float GetFloat(string propertyName)
-        {
-            float value;
-            if (_floats != null && _floats.TryGetValue(propertyName, out value))
-            {
-                return value;
-            }
-            return 0f;
-        }
-
         public void SetTexture(string propertyName, Texture value)
         {
             _textures = With(_textures, propertyName, value);
-        }
-
-        public Texture GetTexture(string propertyName)
-        {
-            Texture value;
-            if (_textures != null && _textures.TryGetValue(propertyName, out value))
-            {
-                return value;
-            }
-            return null;
         }
     }
 }

@@ -54,11 +54,6 @@ namespace UnityEngine
             return RuntimeHelpers.GetHashCode(this);
         }
 
-        public int GetInstanceID()
-        {
-            return RuntimeHelpers.GetHashCode(this);
-        }
-
         public override string ToString()
         {
             return name + " (" + GetType().FullName + ")";
@@ -66,24 +61,14 @@ namespace UnityEngine
 
         public static void Destroy(Object obj)
         {
-            Destroy(obj, 0f);
-        }
-
-        public static void Destroy(Object obj, float t)
-        {
             if (obj is null || obj._destroyed)
             {
                 return;
             }
-            EngineLoop.ScheduleDestroy(obj, t);
+            EngineLoop.ScheduleDestroy(obj);
         }
 
         public static void DestroyImmediate(Object obj)
-        {
-            DestroyNow(obj);
-        }
-
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
         {
             DestroyNow(obj);
         }
@@ -127,17 +112,6 @@ namespace UnityEngine
             }
         }
 
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            return (T)FindObjectOfType(typeof(T));
-        }
-
-        public static Object FindObjectOfType(Type type)
-        {
-            Object[] found = FindObjectsOfType(type);
-            return found.Length > 0 ? found[0] : null;
-        }
-
         public static T[] FindObjectsOfType<T>() where T : Object
         {
             Object[] found = FindObjectsOfType(typeof(T));
@@ -172,56 +146,26 @@ namespace UnityEngine
 
         public static Object Instantiate(Object original)
         {
-            return Place(original, null, false, false, Vector3.zero, Quaternion.identity);
-        }
-
-        public static Object Instantiate(Object original, Transform parent)
-        {
-            return Place(original, parent, false, false, Vector3.zero, Quaternion.identity);
-        }
-
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
-        {
-            return Place(original, parent, instantiateInWorldSpace, false, Vector3.zero, Quaternion.identity);
+            return Place(original, false, Vector3.zero, Quaternion.identity);
         }
 
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
         {
-            return Place(original, null, false, true, position, rotation);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-        {
-            return Place(original, parent, false, true, position, rotation);
+            return Place(original, true, position, rotation);
         }
 
         public static T Instantiate<T>(T original) where T : Object
         {
-            return (T)Place(original, null, false, false, Vector3.zero, Quaternion.identity);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            return (T)Place(original, parent, false, false, Vector3.zero, Quaternion.identity);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-        {
-            return (T)Place(original, parent, worldPositionStays, false, Vector3.zero, Quaternion.identity);
+            return (T)Place(original, false, Vector3.zero, Quaternion.identity);
         }
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
-            return (T)Place(original, null, false, true, position, rotation);
+            return (T)Place(original, true, position, rotation);
         }
 
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            return (T)Place(original, parent, false, true, position, rotation);
-        }
-
-        // Clones, places the clone (parent, then position), then wakes it like Unity: Awake/OnEnable see the final place.
-        private static Object Place(Object original, Transform parent, bool worldPositionStays, bool setPose, Vector3 position, Quaternion rotation)
+        // Clones, places the clone, then wakes it like Unity: Awake/OnEnable see the final place.
+        private static Object Place(Object original, bool setPose, Vector3 position, Quaternion rotation)
         {
             if (original is null || original._destroyed)
             {
@@ -252,10 +196,6 @@ namespace UnityEngine
                     }
                 }
                 clone.name = srcRoot.name + "(Clone)";
-                if (!(parent is null))
-                {
-                    clone.transform.SetParent(parent, worldPositionStays);
-                }
                 if (setPose)
                 {
                     clone.transform.position = position;

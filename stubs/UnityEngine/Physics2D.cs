@@ -8,7 +8,6 @@ namespace UnityEngine
     public class Collider2D : Behaviour
     {
         public Vector2 offset = Vector2.zero;
-        public bool isTrigger;
 
         internal Vector2 WorldCenter
         {
@@ -89,13 +88,11 @@ namespace UnityEngine
     public struct RaycastHit2D
     {
         private Collider2D _collider;
-        private Vector2 _point;
         private float _distance;
 
-        internal RaycastHit2D(Collider2D collider, Vector2 point, float distance)
+        internal RaycastHit2D(Collider2D collider, float distance)
         {
             _collider = collider;
-            _point = point;
             _distance = distance;
         }
 
@@ -109,11 +106,6 @@ namespace UnityEngine
             get { return _collider != null ? _collider.transform : null; }
         }
 
-        public Vector2 point
-        {
-            get { return _point; }
-        }
-
         public float distance
         {
             get { return _distance; }
@@ -124,32 +116,22 @@ namespace UnityEngine
     {
         public const int DefaultRaycastLayers = -5;
 
-        // Enabled colliders of active scene objects, on the mask's layers, nearest first; a zero direction tests the origin point.
+        // Enabled colliders of active scene objects, on the default raycast layers, nearest first; a zero direction tests the origin point.
         public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction)
-        {
-            return RaycastAll(origin, direction, float.PositiveInfinity, DefaultRaycastLayers);
-        }
-
-        public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance)
-        {
-            return RaycastAll(origin, direction, distance, DefaultRaycastLayers);
-        }
-
-        public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance, int layerMask)
         {
             Vector2 dir = direction.normalized;
             List<RaycastHit2D> hits = new List<RaycastHit2D>();
             foreach (Object found in Object.FindObjectsOfType(typeof(Collider2D)))
             {
                 Collider2D collider = (Collider2D)found;
-                if (!collider.enabled || (layerMask & (1 << collider.gameObject.layer)) == 0)
+                if (!collider.enabled || (DefaultRaycastLayers & (1 << collider.gameObject.layer)) == 0)
                 {
                     continue;
                 }
                 float t = collider.Intersect(origin, dir);
-                if (t >= 0f && t <= distance)
+                if (t >= 0f)
                 {
-                    hits.Add(new RaycastHit2D(collider, origin + dir * t, t));
+                    hits.Add(new RaycastHit2D(collider, t));
                 }
             }
             return hits.OrderBy(hit => hit.distance).ToArray();

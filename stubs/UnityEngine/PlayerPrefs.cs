@@ -10,13 +10,11 @@ namespace UnityEngine
     {
         private static readonly object _lock = new object();
         private static Dictionary<string, int> _ints;
-        private static Dictionary<string, float> _floats;
         private static Dictionary<string, string> _strings;
 
         private class Store
         {
             public Dictionary<string, int> ints { get; set; }
-            public Dictionary<string, float> floats { get; set; }
             public Dictionary<string, string> strings { get; set; }
         }
 
@@ -40,7 +38,6 @@ namespace UnityEngine
                     store = JsonSerializer.Deserialize<Store>(File.ReadAllText(FilePath));
                 }
                 _ints = store != null && store.ints != null ? store.ints : new Dictionary<string, int>();
-                _floats = store != null && store.floats != null ? store.floats : new Dictionary<string, float>();
                 _strings = store != null && store.strings != null ? store.strings : new Dictionary<string, string>();
             }
         }
@@ -60,7 +57,6 @@ namespace UnityEngine
                 EnsureLoaded();
                 Store store = new Store();
                 store.ints = _ints;
-                store.floats = _floats;
                 store.strings = _strings;
                 File.WriteAllText(FilePath, JsonSerializer.Serialize(store, new JsonSerializerOptions { WriteIndented = true }));
             }
@@ -69,7 +65,6 @@ namespace UnityEngine
         private static void Remove(string key)
         {
             _ints.Remove(key);
-            _floats.Remove(key);
             _strings.Remove(key);
         }
 
@@ -80,17 +75,6 @@ namespace UnityEngine
                 EnsureLoaded();
                 Remove(key);
                 _ints[key] = value;
-                Save();
-            }
-        }
-
-        public static void SetFloat(string key, float value)
-        {
-            lock (_lock)
-            {
-                EnsureLoaded();
-                Remove(key);
-                _floats[key] = value;
                 Save();
             }
         }
@@ -108,65 +92,21 @@ namespace UnityEngine
 
         public static int GetInt(string key)
         {
-            return GetInt(key, 0);
-        }
-
-        public static int GetInt(string key, int defaultValue)
-        {
             lock (_lock)
             {
                 EnsureLoaded();
                 int value;
-                return _ints.TryGetValue(key, out value) ? value : defaultValue;
-            }
-        }
-
-        public static float GetFloat(string key)
-        {
-            return GetFloat(key, 0f);
-        }
-
-        public static float GetFloat(string key, float defaultValue)
-        {
-            lock (_lock)
-            {
-                EnsureLoaded();
-                float value;
-                return _floats.TryGetValue(key, out value) ? value : defaultValue;
+                return _ints.TryGetValue(key, out value) ? value : 0;
             }
         }
 
         public static string GetString(string key)
         {
-            return GetString(key, "");
-        }
-
-        public static string GetString(string key, string defaultValue)
-        {
             lock (_lock)
             {
                 EnsureLoaded();
                 string value;
-                return _strings.TryGetValue(key, out value) ? value : defaultValue;
-            }
-        }
-
-        public static bool HasKey(string key)
-        {
-            lock (_lock)
-            {
-                EnsureLoaded();
-                return _ints.ContainsKey(key) || _floats.ContainsKey(key) || _strings.ContainsKey(key);
-            }
-        }
-
-        public static void DeleteKey(string key)
-        {
-            lock (_lock)
-            {
-                EnsureLoaded();
-                Remove(key);
-                Save();
+                return _strings.TryGetValue(key, out value) ? value : "";
             }
         }
 
@@ -176,7 +116,6 @@ namespace UnityEngine
             {
                 EnsureLoaded();
                 _ints.Clear();
-                _floats.Clear();
                 _strings.Clear();
                 Save();
             }

@@ -20,11 +20,6 @@ namespace UnityEngine
             get { return _text; }
         }
 
-        public byte[] bytes
-        {
-            get { return System.Text.Encoding.UTF8.GetBytes(_text); }
-        }
-
         public override string ToString()
         {
             return _text;
@@ -66,7 +61,7 @@ namespace UnityEngine
         {
             if (typeof(TextAsset).IsAssignableFrom(systemTypeInstance))
             {
-                foreach (string extension in new string[] { ".txt", ".json", ".bytes" })
+                foreach (string extension in new string[] { ".txt", ".json" })
                 {
                     string file = Path.Combine(Folder, path + extension);
                     if (File.Exists(file))

@@ -35,18 +35,7 @@ namespace UnityEngine
             }
         }
 
-        public Color GetPixel(int x, int y)
-        {
-            if (_pixels == null || width == 0 || height == 0)
-            {
-                return Color.clear;
-            }
-            x = Mathf.Clamp(x, 0, width - 1);
-            y = Mathf.Clamp(y, 0, height - 1);
-            return _pixels[y * width + x];
-        }
-
-        // The pixels set are already what GetPixel reads; there is no GPU copy to upload.
+        // Nothing is drawn: there is no GPU copy to upload.
         public void Apply()
         {
         }

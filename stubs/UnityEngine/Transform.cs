@@ -68,12 +68,6 @@ namespace UnityEngine
             set { rotation = Quaternion.Euler(value); }
         }
 
-        public Vector3 localEulerAngles
-        {
-            get { return _localRotation.eulerAngles; }
-            set { _localRotation = Quaternion.Euler(value); }
-        }
-
         public Vector3 lossyScale
         {
             get { return _parent is null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale); }
@@ -169,11 +163,6 @@ namespace UnityEngine
             }
         }
 
-        public int GetSiblingIndex()
-        {
-            return _parent is null ? EngineLoop._roots.IndexOf(_gameObject) : _parent._children.IndexOf(this);
-        }
-
         public void SetSiblingIndex(int index)
         {
             if (_parent is null)
@@ -234,18 +223,6 @@ namespace UnityEngine
             return Find(name);
         }
 
-        public bool IsChildOf(Transform parent)
-        {
-            for (Transform t = this; !(t is null); t = t._parent)
-            {
-                if (ReferenceEquals(t, parent))
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-
         // Like Unity: walks the children by index, so children moved away during the walk shift it.
         public IEnumerator GetEnumerator()
         {
@@ -268,8 +245,6 @@ namespace UnityEngine
     {
         public Vector2 sizeDelta = new Vector2(100f, 100f);
         public Vector2 pivot = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
 
         protected internal RectTransform()
         {
@@ -294,8 +269,6 @@ namespace UnityEngine
             {
                 sizeDelta = rectOther.sizeDelta;
                 pivot = rectOther.pivot;
-                anchorMin = rectOther.anchorMin;
-                anchorMax = rectOther.anchorMax;
             }
         }
     }

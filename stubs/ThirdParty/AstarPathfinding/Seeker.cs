@@ -12,11 +12,11 @@ public class Seeker : MonoBehaviour
 
     /// <summary>
     /// Finds the path from start to end and hands it to the callback at once: the nodes on the line between them,
-    /// then the start/end modifier and, if this object has one, the SimpleSmoothModifier.
+    /// then, if this object has one, the SimpleSmoothModifier.
     /// </summary>
     public Path StartPath(Vector3 start, Vector3 end, OnPathDelegate callback, int graphMask)
     {
-        Path path = new Path(start, end, callback);
+        Path path = new Path();
 
         float length = Vector3.Distance(start, end);
         int segments = Mathf.Max(1, Mathf.CeilToInt(length / NODE_SPACING));
@@ -24,8 +24,6 @@ public class Seeker : MonoBehaviour
         {
             path.vectorPath.Add(Vector3.Lerp(start, end, (float)i / segments));
         }
-
-        startEndModifier.Apply(path);
 
         SimpleSmoothModifier smooth = GetComponent<SimpleSmoothModifier>();
         if (smooth != null && smooth.enabled)

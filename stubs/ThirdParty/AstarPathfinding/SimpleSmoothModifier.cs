@@ -8,10 +8,7 @@ namespace Pathfinding
     {
         public enum SmoothType
         {
-            Simple,
-            Bezier,
-            OffsetSimple,
-            CurvedNonuniform
+            Simple
         }
 
         public SmoothType smoothType = SmoothType.Simple;
@@ -22,7 +19,7 @@ namespace Pathfinding
         /// <summary>Cuts the path into segments of maxSegmentLength, then pulls each inner point toward its neighbours' midpoint.</summary>
         public void Apply(Path p)
         {
-            if (smoothType != SmoothType.Simple || p.vectorPath.Count < 2)
+            if (p.vectorPath.Count < 2)
             {
                 return;
             }

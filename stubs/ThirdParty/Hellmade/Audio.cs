@@ -5,20 +5,12 @@ namespace Hellmade.Sound
 {
     public class Audio
     {
-        public int audioID { get; private set; }
         public AudioClip clip { get; private set; }
-        public float volume { get; set; }
-        public bool loop { get; set; }
-        public bool persist { get; set; }
         public bool playing { get; private set; }
 
-        public Audio(int audioID, AudioClip clip, float volume, bool loop, bool persist)
+        public Audio(AudioClip clip)
         {
-            this.audioID = audioID;
             this.clip = clip;
-            this.volume = volume;
-            this.loop = loop;
-            this.persist = persist;
         }
 
         public void Play()

@@ -8,7 +8,7 @@ public static class SoundManager
     public static bool initialized;
 
     private static int _nextAudioID;
-    private static Dictionary<int, Audio> _musicAudio = new Dictionary<int, Audio>();
+    private static List<Audio> _musicAudio = new List<Audio>();
 
     /// <summary>Plays background music; the music already playing is stopped first.</summary>
     public static int PlayMusic(AudioClip clip, float volume, bool loop, bool persist)
@@ -16,27 +16,26 @@ public static class SoundManager
         Init();
         StopAllMusic(-1f);
 
-        Audio audio = new Audio(_nextAudioID++, clip, volume, loop, persist);
-        _musicAudio.Add(audio.audioID, audio);
+        Audio audio = new Audio(clip);
+        _musicAudio.Add(audio);
         Debug.Log("SoundManager: PlayMusic " + ClipName(clip));
         audio.Play();
-        return audio.audioID;
+        return _nextAudioID++;
     }
 
     /// <summary>Plays a sound effect; without an audio device it is over once logged.</summary>
     public static int PlaySound(AudioClip clip, float volume)
     {
         Init();
-        Audio audio = new Audio(_nextAudioID++, clip, volume, false, false);
         Debug.Log("SoundManager: PlaySound " + ClipName(clip) + " volume " + volume);
-        return audio.audioID;
+        return _nextAudioID++;
     }
 
     /// <summary>The tracked music audio playing this clip, or null.</summary>
     public static Audio GetAudio(AudioClip clip)
     {
         Init();
-        foreach (Audio audio in _musicAudio.Values)
+        foreach (Audio audio in _musicAudio)
         {
             if (audio.clip == clip)
             {
@@ -50,7 +49,7 @@ public static class SoundManager
     public static void StopAllMusic(float fadeOutSeconds)
     {
         Init();
-        foreach (Audio audio in _musicAudio.Values)
+        foreach (Audio audio in _musicAudio)
         {
             if (audio.playing)
             {

@@ -19,11 +19,6 @@ namespace UnityEngine.Events
 
         private readonly List<PersistentCall> _persistentCalls = new List<PersistentCall>();
 
-        public int GetPersistentEventCount()
-        {
-            return _persistentCalls.Count;
-        }
-
         // An inspector wiring: on Invoke, calls the target's public method by name, with the argument if one is given.
         public void AddPersistentListener(Object target, string methodName, object argument)
         {
@@ -116,16 +111,6 @@ namespace UnityEngine.Events
             _calls.Add(call);
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            _calls.Remove(call);
-        }
-
-        public void RemoveAllListeners()
-        {
-            _calls.Clear();
-        }
-
         public void Invoke()
         {
             InvokePersistent(new object[0]);
@@ -144,16 +129,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0> call)
         {
             _calls.Add(call);
-        }
-
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            _calls.Remove(call);
-        }
-
-        public void RemoveAllListeners()
-        {
-            _calls.Clear();
         }
 
         public void Invoke(T0 arg0)
