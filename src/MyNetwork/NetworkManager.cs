@@ -260,7 +260,6 @@ namespace MyNetwork
             {
                 DebugManager.Log("connected " + _currentConnection.IsConnected());
             }
-            this.IsConnectedToServer = _currentConnection.IsConnected();
 
             List<NetworkEvent> events = _currentConnection.GetNetworkEvents();
             if (events != null)
@@ -270,6 +269,7 @@ namespace MyNetwork
                     OnNetworkEvent(ev);
                 }
             }
+            this.IsConnectedToServer = _currentConnection.IsConnected();
 
             if (this.IsConnectedToServer)
             {

@@ -1,23 +1,69 @@
-// Stand-in for the game's server: a TCP listener on 127.0.0.1 speaking the client's framing (see ../shared/notes/protocol.md).
+// Stand-in for the game's server: a TCP listener on 127.0.0.1 speaking the client's byte protocol (see ../shared/notes/protocol.md).
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using MyNetwork.ServerMessage;
+using PlayerData;
+using Utils;
 
 namespace EmbattleServer
 {
     /// <summary>
     /// Accepts game clients and reads their packets, [u16 L][i32 sessionKey][i16 opcode][body] with L = bytes after
-    /// the length field; logs each connection and each packet's opcode to the console.
+    /// the length field; answers each as the game's server does and logs connections and log-ins to the console.
     /// </summary>
     public class GameServer
     {
+        private const int HEADER = 8;
+        private const short OP_PING = 1;
+        private const short OP_LOG_IN = 10;
+        private const short OP_LOG_IN_RESPONCE = 11;
+        private const short OP_TUTORIAL_LEVEL_COMPLITE = 20;
+        private const short OP_SAVE_SKILL_TREE = 50;
+        /// <summary>What TutorialBattleController gives every won tutorial level.</summary>
+        private const int TUTORIAL_LEVEL_STARS = 4;
+
         private TcpListener _listener;
         private Thread _acceptThread;
         private readonly List<TcpClient> _clients = new List<TcpClient>();
         private volatile bool _running;
+        private readonly PlayerStore _players;
+        private readonly byte _requiredClientVersion;
+        private readonly Random _random = new Random();
+
+        /// <summary>A log-in from a client whose build version byte is not requiredClientVersion gets WRONG_CLIENT_VERSION.</summary>
+        public GameServer(PlayerStore players, byte requiredClientVersion)
+        {
+            _players = players;
+            _requiredClientVersion = requiredClientVersion;
+        }
+
+        /// <summary>One connected game: where its answers go and who logged in on it.</summary>
+        private class Session
+        {
+            public TcpClient tcp;
+            public string remote;
+            public int sessionKey;
+            public PlayerRecord player;
+
+            /// <summary>One packet per write, as the client needs.</summary>
+            public void Send(int opcode, BigEndianByteBuffer body)
+            {
+                BigEndianByteBuffer packet = new BigEndianByteBuffer();
+                packet.WriteInt(sessionKey);
+                packet.WriteShort(opcode);
+                packet.WriteBytes(body.ToArray());
+                packet.WriteFirstShort(packet.Count());
+                byte[] bytes = packet.ToArray();
+                lock (this)
+                {
+                    tcp.GetStream().Write(bytes, 0, bytes.Length);
+                }
+            }
+        }
 
         /// <summary>The port listened on (the real one when Start was given 0).</summary>
         public int Port { get; private set; }
@@ -85,6 +131,7 @@ namespace EmbattleServer
         private void ReadLoop(TcpClient client)
         {
             string remote = client.Client.RemoteEndPoint.ToString();
+            Session session = new Session { tcp = client, remote = remote };
             List<byte> pending = new List<byte>();
             byte[] chunk = new byte[4096];
             try
@@ -97,7 +144,7 @@ namespace EmbattleServer
                     {
                         pending.Add(chunk[i]);
                     }
-                    TakePackets(pending, remote);
+                    TakePackets(pending, session);
                 }
             }
             catch (IOException)
@@ -115,8 +162,8 @@ namespace EmbattleServer
             Log("disconnected " + remote);
         }
 
-        /// <summary>Cuts every whole packet off the front of the pending bytes and logs it.</summary>
-        private void TakePackets(List<byte> pending, string remote)
+        /// <summary>Cuts every whole packet off the front of the pending bytes and handles it.</summary>
+        private void TakePackets(List<byte> pending, Session session)
         {
             while (pending.Count >= 2)
             {
@@ -130,14 +177,162 @@ namespace EmbattleServer
                 pending.RemoveRange(0, 2 + length);
                 if (packet.Length < 8)
                 {
-                    Log("short packet (" + packet.Length + " bytes) from " + remote);
+                    Log("short packet (" + packet.Length + " bytes) from " + session.remote);
                     continue;
                 }
 
-                int sessionKey = (packet[2] << 24) | (packet[3] << 16) | (packet[4] << 8) | packet[5];
-                short opcode = (short)((packet[6] << 8) | packet[7]);
-                Log("packet op " + opcode + " key " + sessionKey + " (" + packet.Length + " bytes) from " + remote);
+                Handle(session, packet);
             }
+        }
+
+        private void Handle(Session session, byte[] packet)
+        {
+            BigEndianByteBuffer body = new BigEndianByteBuffer(packet);
+            body.positionIndex = 6;
+            short opcode = body.ReadShort();
+            if (opcode != OP_LOG_IN && opcode != OP_PING && session.player == null)
+            {
+                Log("op " + opcode + " before log-in from " + session.remote);
+                return;
+            }
+
+            switch (opcode)
+            {
+                case OP_PING:
+                    break;
+                case OP_LOG_IN:
+                    LogIn(session, body);
+                    break;
+                case OP_TUTORIAL_LEVEL_COMPLITE:
+                    TutorialLevelComplite(session, body);
+                    break;
+                case OP_SAVE_SKILL_TREE:
+                    SaveSkillTree(session, body);
+                    break;
+                default:
+                    Log("packet op " + opcode + " (" + packet.Length + " bytes) from " + session.remote + " not handled");
+                    break;
+            }
+        }
+
+        // [u8 build version][u8 platform][u8 auth kind][utf8 hash][str name] -> op 11
+        private void LogIn(Session session, BigEndianByteBuffer request)
+        {
+            byte clientVersion = request.ReadByte();
+            request.ReadByte();
+            request.ReadByte();
+            request.ReadString();
+            string name = request.ReadString();
+
+            BigEndianByteBuffer answer = new BigEndianByteBuffer();
+            if (clientVersion != _requiredClientVersion)
+            {
+                Log("log-in of " + name + " refused: client version " + clientVersion + ", required " + _requiredClientVersion);
+                answer.WriteByte((byte)AuthenticationResult.WRONG_CLIENT_VERSION);
+                answer.WriteByte(_requiredClientVersion);
+                answer.WriteByte(0);
+                session.Send(OP_LOG_IN_RESPONCE, answer);
+                return;
+            }
+
+            bool isNew;
+            session.player = _players.GetOrCreate(name, out isNew);
+            lock (_random)
+            {
+                session.sessionKey = _random.Next(1, int.MaxValue);
+            }
+            Log("log-in of " + name + (isNew ? " (new player)" : "") + " from " + session.remote + ", session " + session.sessionKey);
+
+            answer.WriteByte((byte)AuthenticationResult.SUCCESS);
+            answer.WriteString(name);
+            WriteSynchData(answer, session.player);
+            answer.WriteBoolean(false);
+            session.Send(OP_LOG_IN_RESPONCE, answer);
+        }
+
+        // [u8 level][i32 battle time]: stars, record and the next tutorial index; no answer.
+        private void TutorialLevelComplite(Session session, BigEndianByteBuffer request)
+        {
+            int level = request.ReadByte();
+            int battleTime = request.ReadInt();
+            PlayerRecord player = session.player;
+            if (level >= PlayerRecord.TUTORIAL_LEVELS)
+            {
+                return;
+            }
+            lock (player)
+            {
+                player.tutorialStars[level] = TUTORIAL_LEVEL_STARS;
+                if (player.tutorialRecords[level] < battleTime)
+                {
+                    player.tutorialRecords[level] = battleTime;
+                }
+                player.tutorialIndex = Math.Max(player.tutorialIndex, level + 1);
+            }
+            _players.Save();
+            Log(player.name + " won tutorial level " + level + " in " + battleTime + " s");
+        }
+
+        // [u8 result][u8 socket][i16 0][i16 n][n bytes tree] -> the same with result 1
+        private void SaveSkillTree(Session session, BigEndianByteBuffer request)
+        {
+            request.ReadByte();
+            byte socket = request.ReadByte();
+            request.ReadShort();
+            byte[] tree = request.TryReadSerializeObjectBytesArray();
+            session.player.skillTree = tree;
+            _players.Save();
+            Log(session.player.name + " saved skill tree " + socket);
+
+            BigEndianByteBuffer answer = new BigEndianByteBuffer();
+            answer.WriteByte(1);
+            answer.WriteByte(socket);
+            answer.WriteShort(0);
+            WriteBlob(answer, tree);
+            session.Send(OP_SAVE_SKILL_TREE, answer);
+        }
+
+        // [i16 k][k x blob SynchData]: the EXP block, the tutorial (section 0) and the server's campaign (section 1).
+        private static void WriteSynchData(BigEndianByteBuffer packet, PlayerRecord player)
+        {
+            BigEndianByteBuffer exp = new BigEndianByteBuffer();
+            exp.WriteByte((byte)PlayerProgressType.EXP_PROGRESS);
+            exp.WriteByte((byte)player.level);
+            exp.WriteInt(player.exp);
+            exp.WriteByte((byte)player.skillPoints);
+
+            packet.WriteShort(3);
+            WriteBlob(packet, exp.ToArray());
+            WriteBlob(packet, CampaignSection(0, true, player.tutorialIndex, player.tutorialStars, player.tutorialRecords, PlayerRecord.TUTORIAL_LEVELS - 1));
+            WriteBlob(packet, CampaignSection(1, player.tutorialIndex >= PlayerRecord.TUTORIAL_LEVELS, player.campaignIndex, player.campaignStars, player.campaignRecords, -1));
+        }
+
+        // [u8 1][u8 section][bool open][u8 progress][i16 n][n x blob ([u8 id][u8 BattleType][bool open][u8 stars][i32 record])]
+        private static byte[] CampaignSection(byte section, bool isOpen, int progress, int[] stars, int[] records, int protectLevel)
+        {
+            BigEndianByteBuffer data = new BigEndianByteBuffer();
+            data.WriteByte((byte)PlayerProgressType.CAMPAIGN_PROGRESS);
+            data.WriteByte(section);
+            data.WriteBoolean(isOpen);
+            data.WriteByte((byte)progress);
+            data.WriteShort(stars.Length);
+            for (int i = 0; i < stars.Length; i++)
+            {
+                BigEndianByteBuffer level = new BigEndianByteBuffer();
+                level.WriteByte((byte)i);
+                level.WriteByte((byte)(i == protectLevel ? BattleType.PROTECT : BattleType.CAPTURE));
+                level.WriteBoolean(i <= progress);
+                level.WriteByte((byte)stars[i]);
+                level.WriteInt(records[i]);
+                WriteBlob(data, level.ToArray());
+            }
+            return data.ToArray();
+        }
+
+        private static void WriteBlob(BigEndianByteBuffer packet, byte[] blob)
+        {
+            packet.WriteShort(blob.Length);
+            packet.WriteBytes(blob);
         }
 
         private static void Log(string message)

@@ -1,4 +1,5 @@
 // Stand-in for the game's server: console entry point; listens on 127.0.0.1 until Ctrl+C.
+// Options: --port <n>, --players <file> (players kept in that JSON file), --client-version <n> (the build version byte required).
 using System;
 using System.Threading;
 
@@ -12,15 +13,25 @@ namespace EmbattleServer
         public static int Main(string[] args)
         {
             int port = DEFAULT_PORT;
+            string playersFile = null;
+            byte clientVersion = 0;
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--port" && i + 1 < args.Length)
                 {
                     port = int.Parse(args[++i]);
                 }
+                else if (args[i] == "--players" && i + 1 < args.Length)
+                {
+                    playersFile = args[++i];
+                }
+                else if (args[i] == "--client-version" && i + 1 < args.Length)
+                {
+                    clientVersion = byte.Parse(args[++i]);
+                }
             }
 
-            GameServer server = new GameServer();
+            GameServer server = new GameServer(new PlayerStore(playersFile), clientVersion);
             server.Start(port);
 
             ManualResetEvent stopped = new ManualResetEvent(false);

@@ -1,6 +1,10 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Reflection;
+using System.Threading;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -18,15 +22,47 @@ namespace Embattle.Tests
             Environment.SetEnvironmentVariable("EMBATTLE_SERVER_IP", "127.0.0.1");
         }
 
-        /// <summary>Clears the engine and PlayerPrefs, saves the given language and nickname, starts the scene and runs a few frames.</summary>
-        public static void Start(string scene, string language = "English", string nickname = "")
+        /// <summary>
+        /// A new start of the program: clears the engine and the game's singletons (PlayerPrefs too unless kept),
+        /// saves the given language and nickname, starts the scene and runs a few frames.
+        /// </summary>
+        public static void Start(string scene, string language = "English", string nickname = "", bool keepPrefs = false)
         {
             EngineLoop.Reset();
-            PlayerPrefs.DeleteAll();
+            foreach (Type singleton in new Type[] { typeof(GameManager), typeof(PlayerManager), typeof(CampaignManager), typeof(Tutorial.TutorialManager), typeof(BattleManager) })
+            {
+                singleton.GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            }
+            MyNetwork.NetworkManager.SESSION_KEY = 0;
+            if (!keepPrefs)
+            {
+                PlayerPrefs.DeleteAll();
+            }
             PlayerPrefs.SetString("lastPlayerNickname", nickname);
             LanguageManager.Instance.TrySetLanguage(language);
             EngineLoop.Start(scene);
             EngineLoop.RunFrames(3, EngineLoop.FixedStep);
+        }
+
+        /// <summary>Runs frames, giving the network real time between them, until the condition holds (false after 10 s).</summary>
+        public static bool RunUntil(Func<bool> condition)
+        {
+            Stopwatch clock = Stopwatch.StartNew();
+            while (!condition())
+            {
+                if (clock.Elapsed.TotalSeconds > 10)
+                {
+                    return false;
+                }
+                EngineLoop.RunFrames(1, EngineLoop.FixedStep);
+                Thread.Sleep(2);
+            }
+            return true;
+        }
+
+        public static string Scene()
+        {
+            return SceneManager.GetActiveScene().name;
         }
 
         public static string Text(string path)

@@ -1,0 +1,109 @@
+using EmbattleServer;
+using MyNetwork;
+using MyNetwork.ClientMessage;
+using Tutorial;
+using UnityEngine;
+using Xunit;
+
+namespace Embattle.Tests
+{
+    /// <summary>The log-in of the loading scene, against the server stand-in started here, or with no server.</summary>
+    public class LogInTests
+    {
+        private const int TCP_PORT = 21121;
+
+        private static GameServer StartServer(byte requiredClientVersion = 0)
+        {
+            GameServer server = new GameServer(new PlayerStore(null), requiredClientVersion);
+            server.Start(TCP_PORT);
+            return server;
+        }
+
+        private static void LogIn(string nickname)
+        {
+            EngineLoop.Type("Canvas/Auth/NameField", nickname);
+            Assert.True(EngineLoop.Click("Canvas/Auth/LogInButton"));
+        }
+
+        [Fact]
+        public void NewPlayerGoesToFirstTutorialBattleAndAfterWinningItToMainMenu()
+        {
+            GameServer server = StartServer();
+            try
+            {
+                Game.Start("LoadingScene");
+                LogIn("ABCDEFGHIJKLMNOPQ");
+                Assert.True(Game.RunUntil(() => Game.Scene() == "BattleScene"));
+                Assert.Equal("ABCDEFGHIJKLMNO", PlayerManager.Instance.playerName);
+                Assert.Equal(1, PlayerManager.Instance.GetLevel(ElementType.FIRE));
+                Assert.Equal(0, BattleManager.Instance.selectedTutorialIndex);
+
+                NetworkManager.Instance.SendClientMessage(new OnTutorialLevelCompliteMsg(0, 42));
+                EngineLoop.RunFrames(2, EngineLoop.FixedStep);
+
+                Game.Start("LoadingScene");
+                LogIn("ABCDEFGHIJKLMNO");
+                Assert.True(Game.RunUntil(() => Game.Scene() == "MainMenuScene"));
+                Assert.Equal(1, TutorialManager.Instance.targetTutorialBattleIndex);
+                CampaignSectionData tutorial = CampaignManager.Instance.GetCampaignSectionData(0);
+                Assert.Equal(4, tutorial.GetLevelStars(0));
+                Assert.Equal(42, tutorial.GetLevelRecord(0));
+                Assert.True(tutorial.IsLevelOpen(1));
+                Assert.False(tutorial.IsLevelOpen(2));
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+
+        [Fact]
+        public void LostConnectionAfterLogInReturnsToLoadingScene()
+        {
+            GameServer server = StartServer();
+            try
+            {
+                Game.Start("LoadingScene");
+                LogIn("Carol");
+                Assert.True(Game.RunUntil(() => Game.Scene() == "BattleScene"));
+            }
+            finally
+            {
+                server.Stop();
+            }
+            Assert.True(Game.RunUntil(() => Game.Scene() == "LoadingScene"));
+        }
+
+        [Fact]
+        public void WithoutServerTheGameOffersToPlayOfflineAsGuest()
+        {
+            Game.Start("LoadingScene");
+            LogIn("");
+            Assert.True(Game.RunUntil(() => Game.Text("Canvas/Auth/LogInButton/Text") == "PLAY OFFLINE"));
+            Assert.Equal("Cannot connect to the server.\nCheck your internet connection.", Game.Text("Canvas/CantConnect"));
+            Assert.False(EngineLoop.Find("Canvas/TryConnection").GetComponent<UnityEngine.UI.Text>().enabled);
+
+            Assert.True(EngineLoop.Click("Canvas/Auth/LogInButton"));
+            Assert.True(Game.RunUntil(() => Game.Scene() == "BattleScene"));
+            Assert.Equal("Guest", PlayerManager.Instance.playerName);
+        }
+
+        [Fact]
+        public void WrongClientVersionShowsRequiredVersionAndOffersToPlayOffline()
+        {
+            GameServer server = StartServer(requiredClientVersion: 3);
+            try
+            {
+                Game.Start("LoadingScene");
+                LogIn("Dave");
+                Assert.True(Game.RunUntil(() => Game.Text("Canvas/Auth/LogInButton/Text") == "PLAY OFFLINE"));
+                Assert.Equal("Your game version is out of date. Please update the game to version v3.0.", Game.Text("Canvas/CantConnect"));
+                Assert.Equal("LoadingScene", Game.Scene());
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+    }
+}
