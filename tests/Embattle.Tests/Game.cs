@@ -29,7 +29,7 @@ namespace Embattle.Tests
         public static void Start(string scene, string language = "English", string nickname = "", bool keepPrefs = false)
         {
             EngineLoop.Reset();
-            foreach (Type singleton in new Type[] { typeof(GameManager), typeof(PlayerManager), typeof(CampaignManager), typeof(Tutorial.TutorialManager), typeof(BattleManager) })
+            foreach (Type singleton in new Type[] { typeof(GameManager), typeof(PlayerManager), typeof(CampaignManager), typeof(Tutorial.TutorialManager), typeof(BattleManager), typeof(MainMenu.MainMenuModel) })
             {
                 singleton.GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             }

@@ -79,7 +79,7 @@ public class CampaignRecordsWindowUI : OnClickedUIBehavion
 	private byte _selectedSection;
 	private byte _selectedLevel;
 
-	private List<CampaignPlayerRecordUI> _battlesInfoComponentUI;
+	private List<CampaignPlayerRecordUI> _battlesInfoComponentUI = new List<CampaignPlayerRecordUI>();
 
 	private BattleRecordStruct[] _selectedRecords;
 	private int _selectedRecordIndex;

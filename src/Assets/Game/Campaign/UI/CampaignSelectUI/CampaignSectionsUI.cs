@@ -51,13 +51,10 @@ public class CampaignSectionsUI : MonoBehaviour
 	{
 		for (int i = 0; i < _sectionButtons.Length; i++)
 		{
-			CampaignSectionData data = CampaignManager.Instance.GetCampaignSectionData((byte)i);
-			string titleKey = data != null ? data.titleTextKey : "campaignTitle" + i;
-
 			Text title = _sectionButtons[i].GetComponentInChildren<Text>();
 			if (title != null)
 			{
-				title.text = LanguageManager.GetText(titleKey);
+				title.text = LanguageManager.GetText("campaignTitle" + i);
 			}
 		}
 	}
