@@ -22,6 +22,12 @@ namespace Embattle.Tests
             Environment.SetEnvironmentVariable("EMBATTLE_SERVER_IP", "127.0.0.1");
         }
 
+        /// <summary>Empties the tests' PlayerPrefs file, for prefs a test sets before Start(keepPrefs: true).</summary>
+        public static void ClearPrefs()
+        {
+            PlayerPrefs.DeleteAll();
+        }
+
         /// <summary>
         /// A new start of the program: clears the engine and the game's singletons (PlayerPrefs too unless kept),
         /// saves the given language and nickname, starts the scene and runs a few frames.
@@ -36,7 +42,7 @@ namespace Embattle.Tests
             MyNetwork.NetworkManager.SESSION_KEY = 0;
             if (!keepPrefs)
             {
-                PlayerPrefs.DeleteAll();
+                ClearPrefs();
             }
             PlayerPrefs.SetString("lastPlayerNickname", nickname);
             LanguageManager.Instance.TrySetLanguage(language);

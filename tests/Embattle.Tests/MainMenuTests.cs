@@ -45,7 +45,7 @@ namespace Embattle.Tests
         [Fact]
         public void TabsPlayerPanelAndQuit()
         {
-            PlayerPrefs.DeleteAll();
+            Game.ClearPrefs();
             GameServer server = LogInToMenu(2);
             try
             {
@@ -86,7 +86,7 @@ namespace Embattle.Tests
         [Fact]
         public void FirstTabIsMultiplayerOnlyWhenConnectedAndAvailable()
         {
-            PlayerPrefs.DeleteAll();
+            Game.ClearPrefs();
             PlayerPrefs.SetInt("tutorialStep", 7);
             GameServer server = LogInToMenu(7);
             try
