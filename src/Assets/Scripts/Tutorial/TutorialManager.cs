@@ -141,7 +141,7 @@ namespace Tutorial
 					LocalLoadSectionProgress ().currentProgress = targetTutorialBattleIndex;
 					nextLevelData.isOpen = true;
 
-					SetTargetTutorialBattle(levelIndex + 1);  //save in prefs
+					SetTargetTutorialBattle(Mathf.Max(levelIndex + 1, targetTutorialBattleIndex));  //save in prefs
 				}
 			}
 
