@@ -70,7 +70,7 @@ namespace Battle.InputCommander
                     towerToRemove = tower;
             }
             if (anyNull)
-                selectedTowers.Remove(null);
+                selectedTowers.RemoveAll(t => t == null);
 
             if (towerToRemove != null)
                 selectedTowers.Remove(towerToRemove);
