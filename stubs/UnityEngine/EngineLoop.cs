@@ -187,8 +187,13 @@ namespace UnityEngine
         }
 
         // A parameterless magic method found by name (private ones and base classes too); exceptions are logged as Unity does.
+        // In edit mode (IsPlaying false) only [ExecuteInEditMode] behaviours get them, as in the Unity editor.
         internal static void CallMessage(MonoBehaviour behaviour, string method)
         {
+            if (!IsPlaying && !behaviour.GetType().IsDefined(typeof(ExecuteInEditMode), false))
+            {
+                return;
+            }
             MethodInfo info = FindMessage(behaviour.GetType(), method);
             if (info == null)
             {

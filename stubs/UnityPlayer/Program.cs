@@ -1,7 +1,10 @@
 // Stand-in for the Unity player of a built game: runs the frame loop from LoadingScene at 1/30 s in real time and takes typed commands.
+// With --edit it plays the Unity editor's part instead: a prefab opened in edit mode and its public methods called as inspector buttons.
 using System;
 using System.Collections.Concurrent;
 using System.Globalization;
+using System.IO;
+using System.Reflection;
 using System.Threading;
 using UnityEngine;
 
@@ -11,12 +14,14 @@ namespace UnityPlayer
     {
         private const string EndOfInput = "\0eof";
 
-        // Options: --mobile, --webgl, --edit. Commands (one a line): click <path>, type <path> <text>, key <KeyCode>,
-        // mouse <move|down|up> <button> <x> <y>, wait <seconds>, dump [<path>], quit.
+        // Options: --mobile, --webgl, --edit [<resource>]. Commands (one a line): click <path>, type <path> <text>, key <KeyCode>,
+        // mouse <move|down|up> <button> <x> <y>, wait <seconds>, dump [<path>], call <path> <Component>.<Method> [args], quit.
         public static int Main(string[] args)
         {
-            foreach (string arg in args)
+            string editedPrefab = null;
+            for (int i = 0; i < args.Length; i++)
             {
+                string arg = args[i];
                 if (arg == "--mobile")
                 {
                     EngineLoop.IsMobile = true;
@@ -28,6 +33,10 @@ namespace UnityPlayer
                 else if (arg == "--edit")
                 {
                     EngineLoop.IsPlaying = false;
+                    if (i + 1 < args.Length && !args[i + 1].StartsWith("--"))
+                    {
+                        editedPrefab = args[++i];
+                    }
                 }
                 else
                 {
@@ -50,7 +59,19 @@ namespace UnityPlayer
             reader.Start();
 
             EngineLoop.Reset();
-            Guard(delegate() { EngineLoop.Start("LoadingScene"); });
+            if (EngineLoop.IsPlaying)
+            {
+                Guard(delegate() { EngineLoop.Start("LoadingScene"); });
+            }
+            else
+            {
+                // The Unity project's folder that LevelDataPrefab.SerializeToXml writes to, relative to the game's assembly.
+                Directory.CreateDirectory(Path.Combine(AppContext.BaseDirectory, "../../Assets/Resources/Data/LevelsXML"));
+                if (editedPrefab != null)
+                {
+                    Guard(delegate() { OpenPrefab(editedPrefab); });
+                }
+            }
 
             System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
             double nextFrame = EngineLoop.FixedStep;
@@ -123,6 +144,9 @@ namespace UnityPlayer
                     case "wait":
                         waitFrames = (int)Math.Ceiling(float.Parse(words[1], CultureInfo.InvariantCulture) / EngineLoop.FixedStep - 1e-4);
                         break;
+                    case "call":
+                        Call(words[1], words[2], words.Length > 3 ? Rest(command, 3).Split(' ') : new string[0]);
+                        break;
                     case "dump":
                         Console.Out.Write(EngineLoop.Dump(words.Length > 1 ? Rest(command, 1) : null));
                         Console.Out.Flush();
@@ -137,6 +161,52 @@ namespace UnityPlayer
                 Console.Error.WriteLine("bad command: " + command + " (" + e.Message + ")");
             }
             return true;
+        }
+
+        // The prefab at Resources/<resource>.json put in the scene under its own name, as the editor opens it.
+        private static void OpenPrefab(string resource)
+        {
+            GameObject asset = Resources.Load(resource) as GameObject;
+            if (asset == null)
+            {
+                Console.Error.WriteLine("no prefab " + resource);
+                return;
+            }
+            GameObject opened = (GameObject)UnityEngine.Object.Instantiate(asset);
+            opened.name = asset.name;
+        }
+
+        // An inspector button: the public method of the component (by class name) on the object at path, with the typed arguments.
+        private static void Call(string path, string componentAndMethod, string[] args)
+        {
+            GameObject go = EngineLoop.Find(path);
+            string[] parts = componentAndMethod.Split('.');
+            Component component = null;
+            if (go != null)
+            {
+                foreach (Component candidate in go.GetComponents(typeof(Component)))
+                {
+                    if (candidate.GetType().Name == parts[0])
+                    {
+                        component = candidate;
+                    }
+                }
+            }
+            MethodInfo method = component == null || parts.Length < 2 ? null : component.GetType().GetMethod(parts[1], BindingFlags.Public | BindingFlags.Instance);
+            if (method == null || method.GetParameters().Length != args.Length)
+            {
+                Console.Error.WriteLine("call: no public method " + componentAndMethod + " with " + args.Length + " arguments on " + path);
+                return;
+            }
+            object[] values = new object[args.Length];
+            for (int i = 0; i < args.Length; i++)
+            {
+                values[i] = Convert.ChangeType(args[i], method.GetParameters()[i].ParameterType, CultureInfo.InvariantCulture);
+            }
+            object result = null;
+            Guard(delegate() { result = method.Invoke(component, BindingFlags.DoNotWrapExceptions, null, values, null); });
+            Console.Out.WriteLine("called " + componentAndMethod + (result != null ? ": " + result : ""));
+            Console.Out.Flush();
         }
 
         // The words from index on, as typed (paths and texts may hold spaces).
