@@ -15,7 +15,7 @@ namespace EmbattleServer
     /// Accepts game clients and reads their packets, [u16 L][i32 sessionKey][i16 opcode][body] with L = bytes after
     /// the length field; answers each as the game's server does and logs connections and log-ins to the console.
     /// </summary>
-    public class GameServer
+    public partial class GameServer
     {
         private const int HEADER = 8;
         private const short OP_PING = 1;
@@ -23,6 +23,12 @@ namespace EmbattleServer
         private const short OP_LOG_IN_RESPONCE = 11;
         private const short OP_TUTORIAL_LEVEL_COMPLITE = 20;
         private const short OP_SAVE_SKILL_TREE = 50;
+        private const short OP_SYNCHRONIZE_PROGRESS = 12;
+        public const short OP_BATTLE_MESSAGE = 100;
+        private const short OP_MULTIPLAYER_SEARCH_ACTION = 101;
+        private const short OP_LEAVE_BATTLE = 103;
+        private const short OP_START_CAMPAIGN_LEVEL = 110;
+        private const short OP_SCENE_STATISTIC = 202;
         /// <summary>What TutorialBattleController gives every won tutorial level.</summary>
         private const int TUTORIAL_LEVEL_STARS = 4;
 
@@ -33,6 +39,9 @@ namespace EmbattleServer
         private readonly PlayerStore _players;
         private readonly byte _requiredClientVersion;
         private readonly Random _random = new Random();
+        /// <summary>Held while a packet is handled and while the battles run: one thing at a time.</summary>
+        private readonly object _sync = new object();
+        private readonly List<Session> _sessions = new List<Session>();
 
         /// <summary>A log-in from a client whose build version byte is not requiredClientVersion gets WRONG_CLIENT_VERSION.</summary>
         public GameServer(PlayerStore players, byte requiredClientVersion)
@@ -42,12 +51,13 @@ namespace EmbattleServer
         }
 
         /// <summary>One connected game: where its answers go and who logged in on it.</summary>
-        private class Session
+        public class Session
         {
-            public TcpClient tcp;
+            public Action<byte[]> write;
             public string remote;
             public int sessionKey;
             public PlayerRecord player;
+            public volatile bool connected = true;
 
             /// <summary>One packet per write, as the client needs.</summary>
             public void Send(int opcode, BigEndianByteBuffer body)
@@ -60,7 +70,18 @@ namespace EmbattleServer
                 byte[] bytes = packet.ToArray();
                 lock (this)
                 {
-                    tcp.GetStream().Write(bytes, 0, bytes.Length);
+                    try
+                    {
+                        write(bytes);
+                    }
+                    catch (IOException)
+                    {
+                        connected = false;
+                    }
+                    catch (ObjectDisposedException)
+                    {
+                        connected = false;
+                    }
                 }
             }
         }
@@ -78,6 +99,7 @@ namespace EmbattleServer
             _acceptThread = new Thread(AcceptLoop);
             _acceptThread.IsBackground = true;
             _acceptThread.Start();
+            StartBattles();
             Log("listening on 127.0.0.1:" + Port);
         }
 
@@ -94,6 +116,7 @@ namespace EmbattleServer
                 _clients.Clear();
             }
             _acceptThread.Join();
+            StopBattles();
             Log("stopped");
         }
 
@@ -131,7 +154,7 @@ namespace EmbattleServer
         private void ReadLoop(TcpClient client)
         {
             string remote = client.Client.RemoteEndPoint.ToString();
-            Session session = new Session { tcp = client, remote = remote };
+            Session session = new Session { remote = remote, write = bytes => client.GetStream().Write(bytes, 0, bytes.Length) };
             List<byte> pending = new List<byte>();
             byte[] chunk = new byte[4096];
             try
@@ -159,7 +182,18 @@ namespace EmbattleServer
                 _clients.Remove(client);
             }
             client.Close();
-            Log("disconnected " + remote);
+            Disconnected(session);
+        }
+
+        private void Disconnected(Session session)
+        {
+            lock (_sync)
+            {
+                session.connected = false;
+                _sessions.Remove(session);
+                CancelSearch(session);
+            }
+            Log("disconnected " + session.remote);
         }
 
         /// <summary>Cuts every whole packet off the front of the pending bytes and handles it.</summary>
@@ -187,6 +221,14 @@ namespace EmbattleServer
 
         private void Handle(Session session, byte[] packet)
         {
+            lock (_sync)
+            {
+                HandlePacket(session, packet);
+            }
+        }
+
+        private void HandlePacket(Session session, byte[] packet)
+        {
             BigEndianByteBuffer body = new BigEndianByteBuffer(packet);
             body.positionIndex = 6;
             short opcode = body.ReadShort();
@@ -208,6 +250,21 @@ namespace EmbattleServer
                     break;
                 case OP_SAVE_SKILL_TREE:
                     SaveSkillTree(session, body);
+                    break;
+                case OP_BATTLE_MESSAGE:
+                    BattleMessage(session, body);
+                    break;
+                case OP_MULTIPLAYER_SEARCH_ACTION:
+                    SearchAction(session, body);
+                    break;
+                case OP_LEAVE_BATTLE:
+                    LeaveBattle(session);
+                    break;
+                case OP_START_CAMPAIGN_LEVEL:
+                    StartCampaignLevel(session, body);
+                    break;
+                case OP_SCENE_STATISTIC:
+                    SceneStatistic(session);
                     break;
                 default:
                     Log("packet op " + opcode + " (" + packet.Length + " bytes) from " + session.remote + " not handled");
@@ -243,10 +300,22 @@ namespace EmbattleServer
             }
             Log("log-in of " + name + (isNew ? " (new player)" : "") + " from " + session.remote + ", session " + session.sessionKey);
 
+            if (!_sessions.Contains(session))
+            {
+                _sessions.Add(session);
+            }
             answer.WriteByte((byte)AuthenticationResult.SUCCESS);
             answer.WriteString(name);
             WriteSynchData(answer, session.player);
-            answer.WriteBoolean(false);
+            ServerBattle battle = FindBattle(session.player);
+            answer.WriteBoolean(battle != null);
+            if (battle != null)
+            {
+                battle.Find(session.player).session = session;
+                answer.WriteByte(battle.kind);
+                answer.WriteByte(battle.battleType);
+                Log(name + " goes back into battle " + battle.battleID);
+            }
             session.Send(OP_LOG_IN_RESPONCE, answer);
         }
 

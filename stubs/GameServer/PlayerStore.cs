@@ -11,7 +11,9 @@ namespace EmbattleServer
         /// <summary>The client's TutorialProgressStep.COMPLITE: the tutorial's level count.</summary>
         public const int TUTORIAL_LEVELS = 7;
         /// <summary>Levels of the server's own campaign section (section 1).</summary>
-        public const int CAMPAIGN_LEVELS = 5;
+        public const int CAMPAIGN_LEVELS = 2;
+        /// <summary>The client's PlayerManager.MAX_LEVEL.</summary>
+        public const int MAX_LEVEL = 5;
 
         public string name;
         public int level = 1;

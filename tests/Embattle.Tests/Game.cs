@@ -39,6 +39,7 @@ namespace Embattle.Tests
             {
                 singleton.GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             }
+            typeof(MainMenu.CampaignMainView).GetField("_useLastLevelValues", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
             MyNetwork.NetworkManager.SESSION_KEY = 0;
             if (!keepPrefs)
             {
@@ -50,13 +51,13 @@ namespace Embattle.Tests
             EngineLoop.RunFrames(3, EngineLoop.FixedStep);
         }
 
-        /// <summary>Runs frames, giving the network real time between them, until the condition holds (false after 10 s).</summary>
-        public static bool RunUntil(Func<bool> condition)
+        /// <summary>Runs frames, giving the network real time between them, until the condition holds (false after that many real seconds).</summary>
+        public static bool RunUntil(Func<bool> condition, double seconds = 10)
         {
             Stopwatch clock = Stopwatch.StartNew();
             while (!condition())
             {
-                if (clock.Elapsed.TotalSeconds > 10)
+                if (clock.Elapsed.TotalSeconds > seconds)
                 {
                     return false;
                 }

@@ -216,7 +216,7 @@ namespace Battle.Controller
                 {
                     _battlePlayers[i].rewards = br;
                     _battlePlayers[i].multiplayerRating = br.currentMultiplayerRating;
-                    if (player == null || br.isWin)
+                    if (player == null && br.isWin)
                     {
                         player = _battlePlayers[i];
                     }

@@ -1,0 +1,254 @@
+// Stand-in for the game's server: multiplayer search, the server's campaign levels and the battles it runs for them.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Threading;
+using PlayerData;
+using Utils;
+
+namespace EmbattleServer
+{
+    public partial class GameServer
+    {
+        private const byte SEARCH_BEGIN = 0, SEARCH_CANCEL = 1, SEARCH_FOUND = 2;
+        private const byte COMPANING = 1, MULTIPLAYER = 2;
+        private const byte CAPTURE = 0;
+        /// <summary>A player searching alone that long plays against the bot.</summary>
+        private const double BOT_AFTER_SECONDS = 5;
+        private const float TICK_SECONDS = 0.05f;
+
+        /// <summary>The level of multiplayer battles, and those of the server's campaign section (section 1).</summary>
+        public const string MULTIPLAYER_MAP = "TutorialLevel3";
+        public static readonly string[] CAMPAIGN_MAPS = { "TutorialLevel1", "TutorialLevel3" };
+
+        private class Search
+        {
+            public Session session;
+            public byte battleType;
+            public DateTime since;
+        }
+
+        private readonly List<Search> _searches = new List<Search>();
+        private readonly List<ServerBattle> _battles = new List<ServerBattle>();
+        private readonly List<ServerBattle> _finishedBattles = new List<ServerBattle>();
+        private long _lastBattleID;
+        private Thread _battleThread;
+
+        private void StartBattles()
+        {
+            _battleThread = new Thread(BattleLoop);
+            _battleThread.IsBackground = true;
+            _battleThread.Start();
+        }
+
+        private void StopBattles()
+        {
+            _battleThread.Join();
+        }
+
+        // Every battle runs in real time; searches alone for too long get the bot.
+        private void BattleLoop()
+        {
+            Stopwatch clock = Stopwatch.StartNew();
+            double last = 0;
+            while (_running)
+            {
+                Thread.Sleep(TimeSpan.FromSeconds(TICK_SECONDS));
+                double now = clock.Elapsed.TotalSeconds;
+                lock (_sync)
+                {
+                    foreach (ServerBattle battle in _battles.ToArray())
+                    {
+                        battle.Update((float)(now - last));
+                    }
+                    foreach (Search search in _searches.ToArray())
+                    {
+                        if ((DateTime.UtcNow - search.since).TotalSeconds >= BOT_AFTER_SECONDS)
+                        {
+                            _searches.Remove(search);
+                            Log(search.session.player.name + " found no opponent: the bot plays");
+                            StartBattle(MULTIPLAYER, MULTIPLAYER_MAP, -1, new Session[] { search.session, null });
+                        }
+                    }
+                }
+                last = now;
+            }
+        }
+
+        private ServerBattle StartBattle(byte kind, string map, int campaignLevel, Session[] sessions)
+        {
+            PlayerRecord[] players = new PlayerRecord[sessions.Length];
+            for (int i = 0; i < sessions.Length; i++)
+            {
+                players[i] = sessions[i] == null ? null : sessions[i].player;
+            }
+            ServerBattle battle = new ServerBattle(++_lastBattleID, kind, CAPTURE, LevelMap.Load(map), campaignLevel, players, BattleEnded);
+            for (int i = 0; i < sessions.Length; i++)
+            {
+                battle.participants[i].session = sessions[i];
+                if (sessions[i] != null && kind == MULTIPLAYER)
+                {
+                    SearchAnswer(sessions[i], SEARCH_FOUND, CAPTURE, 1);
+                }
+            }
+            _battles.Add(battle);
+            Log("battle " + battle.battleID + " on " + map + " for " + string.Join(", ", Array.ConvertAll(players, p => p == null ? "the bot" : p.name)));
+            return battle;
+        }
+
+        /// <summary>The running battle this player is in, if any.</summary>
+        private ServerBattle FindBattle(PlayerRecord player)
+        {
+            foreach (ServerBattle battle in _battles)
+            {
+                if (battle.Find(player) != null)
+                {
+                    return battle;
+                }
+            }
+            return null;
+        }
+
+        // [u8 battle code][inner message]
+        private void BattleMessage(Session session, BigEndianByteBuffer body)
+        {
+            byte code = body.ReadByte();
+            ServerBattle battle = FindBattle(session.player);
+            if (battle != null)
+            {
+                ServerBattle.Participant participant = battle.Find(session.player);
+                participant.session = session;
+                battle.Handle(session, participant, code, body);
+            }
+        }
+
+        // [u8 action][u8 BattleType][u8 0][i16 r][r runes] -> [u8 action][u8 BattleType][u8 result]
+        private void SearchAction(Session session, BigEndianByteBuffer body)
+        {
+            byte action = body.ReadByte();
+            byte battleType = body.ReadByte();
+            if (action == SEARCH_CANCEL)
+            {
+                CancelSearch(session);
+                SearchAnswer(session, SEARCH_CANCEL, battleType, 1);
+                Log(session.player.name + " cancelled the search");
+                return;
+            }
+            if (action != SEARCH_BEGIN || FindBattle(session.player) != null)
+            {
+                SearchAnswer(session, action, battleType, 0);
+                return;
+            }
+            CancelSearch(session);
+            SearchAnswer(session, SEARCH_BEGIN, battleType, 1);
+            foreach (Search waiting in _searches)
+            {
+                if (waiting.battleType == battleType && waiting.session.player != session.player)
+                {
+                    _searches.Remove(waiting);
+                    StartBattle(MULTIPLAYER, MULTIPLAYER_MAP, -1, new Session[] { waiting.session, session });
+                    return;
+                }
+            }
+            _searches.Add(new Search { session = session, battleType = battleType, since = DateTime.UtcNow });
+            Log(session.player.name + " searches a battle of type " + battleType);
+        }
+
+        private void CancelSearch(Session session)
+        {
+            _searches.RemoveAll(s => s.session == session);
+        }
+
+        private static void SearchAnswer(Session session, byte action, byte battleType, byte result)
+        {
+            BigEndianByteBuffer answer = new BigEndianByteBuffer();
+            answer.WriteByte(action);
+            answer.WriteByte(battleType);
+            answer.WriteByte(result);
+            session.Send(OP_MULTIPLAYER_SEARCH_ACTION, answer);
+        }
+
+        private void LeaveBattle(Session session)
+        {
+            ServerBattle battle = FindBattle(session.player);
+            if (battle != null)
+            {
+                Log(session.player.name + " surrenders in battle " + battle.battleID);
+                battle.Surrender(battle.Find(session.player));
+            }
+        }
+
+        // [u8 section][u8 level][u8 tree][i16 r][r runes] -> [u8 section][u8 level][u8 result], 1: the battle against the bot
+        private void StartCampaignLevel(Session session, BigEndianByteBuffer body)
+        {
+            byte section = body.ReadByte();
+            byte level = body.ReadByte();
+            PlayerRecord player = session.player;
+            bool isOpen = section == 1 && level < CAMPAIGN_MAPS.Length && level <= player.campaignIndex
+                && player.tutorialIndex >= PlayerRecord.TUTORIAL_LEVELS && FindBattle(player) == null;
+
+            BigEndianByteBuffer answer = new BigEndianByteBuffer();
+            answer.WriteByte(section);
+            answer.WriteByte(level);
+            answer.WriteByte(isOpen ? (byte)1 : (byte)0);
+            session.Send(OP_START_CAMPAIGN_LEVEL, answer);
+            if (isOpen)
+            {
+                StartBattle(COMPANING, CAMPAIGN_MAPS[level], level, new Session[] { session, null });
+            }
+        }
+
+        // -> [i16 online][i16 waiting][i16 battles]
+        private void SceneStatistic(Session session)
+        {
+            BigEndianByteBuffer answer = new BigEndianByteBuffer();
+            answer.WriteShort(_sessions.Count);
+            answer.WriteShort(_searches.Count);
+            answer.WriteShort(_battles.FindAll(b => b.kind == MULTIPLAYER).Count);
+            session.Send(OP_SCENE_STATISTIC, answer);
+        }
+
+        // Experience (a level at PlayerManager.GetLevelUpExpirienceCount, a skill point a level), the campaign level's
+        // stars and best time for its winner; the new progress goes to the players at once (op 12).
+        private void BattleEnded(ServerBattle battle)
+        {
+            _battles.Remove(battle);
+            _finishedBattles.Add(battle);
+            Log("battle " + battle.battleID + " ended, player " + battle.winner + " won");
+            foreach (ServerBattle.Participant participant in battle.participants)
+            {
+                PlayerRecord player = participant.player;
+                if (player == null)
+                {
+                    continue;
+                }
+                bool isWin = participant.id == battle.winner;
+                player.exp += isWin ? ServerBattle.WIN_EXP : ServerBattle.LOSS_EXP;
+                while (player.level < PlayerRecord.MAX_LEVEL && player.exp >= 100 + 10 * player.level)
+                {
+                    player.exp -= 100 + 10 * player.level;
+                    player.level++;
+                    player.skillPoints++;
+                }
+                if (isWin && battle.kind == COMPANING)
+                {
+                    int level = battle.campaignLevel;
+                    int seconds = Math.Max(1, (int)battle.time);
+                    player.campaignStars[level] = 4;
+                    if (player.campaignRecords[level] == 0 || seconds < player.campaignRecords[level])
+                    {
+                        player.campaignRecords[level] = seconds;
+                    }
+                    player.campaignIndex = Math.Max(player.campaignIndex, Math.Min(level + 1, CAMPAIGN_MAPS.Length));
+                }
+                if (participant.session != null && participant.session.connected)
+                {
+                    BigEndianByteBuffer sync = new BigEndianByteBuffer();
+                    WriteSynchData(sync, player);
+                    participant.session.Send(OP_SYNCHRONIZE_PROGRESS, sync);
+                }
+            }
+            _players.Save();
+        }
+    }
+}

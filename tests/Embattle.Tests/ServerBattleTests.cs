@@ -1,0 +1,200 @@
+using System.Net.Sockets;
+using Battle;
+using Battle.Controller;
+using EmbattleServer;
+using UnityEngine;
+using Utils;
+using Xunit;
+
+namespace Embattle.Tests
+{
+    /// <summary>Battles the server stand-in runs: a multiplayer search paired, a campaign level won, a search cancelled.</summary>
+    public class ServerBattleTests
+    {
+        private const string CaptureButton = "Canvas/MultiplayerView/BattleTypes/MultiplayerBattleTypeButton(Clone)/_backgroundTriggImage";
+
+        /// <summary>
+        /// A second game on the wire (framed as the server frames its packets): logs in, searches CAPTURE and, once found,
+        /// loads the battle; it sends nothing else.
+        /// </summary>
+        private sealed class SecondPlayer
+        {
+            private readonly TcpClient _tcp = new TcpClient("127.0.0.1", 21121);
+            private readonly GameServer.Session _out = new GameServer.Session();
+
+            private void Send(short opcode, BigEndianByteBuffer body)
+            {
+                _out.write = bytes => _tcp.GetStream().Write(bytes, 0, bytes.Length);
+                _out.Send(opcode, body);
+            }
+
+            private byte[] Receive(short opcode)
+            {
+                NetworkStream stream = _tcp.GetStream();
+                while (true)
+                {
+                    byte[] head = new byte[2];
+                    stream.ReadExactly(head, 0, 2);
+                    byte[] rest = new byte[(head[0] << 8) | head[1]];
+                    stream.ReadExactly(rest, 0, rest.Length);
+                    if (((rest[4] << 8) | rest[5]) == opcode)
+                    {
+                        _out.sessionKey = (rest[0] << 24) | (rest[1] << 16) | (rest[2] << 8) | rest[3];
+                        return rest;
+                    }
+                }
+            }
+
+            public SecondPlayer(string name)
+            {
+                BigEndianByteBuffer logIn = new BigEndianByteBuffer();
+                logIn.WriteByte(0);
+                logIn.WriteByte(2);
+                logIn.WriteByte(0);
+                logIn.WriteUTF8("");
+                logIn.WriteString(name);
+                Send(10, logIn);
+                Receive(11);
+
+                BigEndianByteBuffer search = new BigEndianByteBuffer();
+                search.WriteByte(0);
+                search.WriteByte((byte)BattleType.CAPTURE);
+                search.WriteByte(0);
+                search.WriteShort(0);
+                Send(101, search);
+            }
+
+            public void LoadTheBattleWhenFound()
+            {
+                while (Receive(101)[6] != (byte)MyNetwork.ClientMessage.MultiplayerActionType.SUCCESS_FOUND)
+                {
+                }
+                for (byte step = 0; step < 4; step++)
+                {
+                    BigEndianByteBuffer loading = new BigEndianByteBuffer();
+                    loading.WriteByte(2);
+                    loading.WriteByte(step);
+                    Send(100, loading);
+                }
+            }
+        }
+
+        // A server whose players have finished the tutorial; the game logged in as Ann, in the main menu.
+        private static GameServer LogIn(PlayerStore players)
+        {
+            bool isNew;
+            foreach (string name in new[] { "Ann", "Bob" })
+            {
+                players.GetOrCreate(name, out isNew).tutorialIndex = 7;
+            }
+            GameServer server = new GameServer(players, 0);
+            server.Start(21121);
+            Game.ClearPrefs();
+            PlayerPrefs.SetInt("tutorialStep", 7);
+            Game.Start("LoadingScene", nickname: "Ann", keepPrefs: true);
+            EngineLoop.Click("Canvas/Auth/LogInButton");
+            Assert.True(Game.RunUntil(() => Game.IsActive("Canvas/Menu")));
+            EngineLoop.RunFrames(2, EngineLoop.FixedStep);
+            return server;
+        }
+
+        // The server's battles run in real time: a countdown of 3 s, squads at 0.19 a second.
+        private static BattleController WaitForPlay()
+        {
+            Assert.True(Game.RunUntil(() => BattleManager.Instance.ActiveBattle != null && BattleManager.Instance.ActiveBattle.State == BattleState.PLAY, 20));
+            return BattleManager.Instance.ActiveBattle;
+        }
+
+        [Fact]
+        public void SearchIsPairedWithAnotherPlayerTheServerAnswersCommandsAndSurrenderLoses()
+        {
+            GameServer server = LogIn(new PlayerStore(null));
+            try
+            {
+                SecondPlayer bob = new SecondPlayer("Bob");
+                EngineLoop.Click(CaptureButton);
+                EngineLoop.Click("Canvas/TopSearching/StartButton");
+                EngineLoop.RunFrames(100, EngineLoop.FixedStep); // the search request leaves after 3 s
+                bob.LoadTheBattleWhenFound();
+                BattleController battle = WaitForPlay();
+                // Bob searched first: he is player 1, Ann player 2
+                Assert.Equal(2, battle.ControlledPlayerID);
+                Assert.Equal("Bob", battle.GetBattlePlayer(1).playerName);
+
+                // tower 6 (1.3, 0) is Ann's, tower 4 (0.6, 0.55) neutral with 5
+                EngineLoop.Key(KeyCode.Alpha4);
+                EngineLoop.Mouse("down", 0, 1.3f, 0f);
+                EngineLoop.Mouse("up", 0, 1.3f, 0f);
+                EngineLoop.Mouse("down", 1, 0.6f, 0.55f);
+                EngineLoop.Mouse("up", 1, 0.6f, 0.55f);
+                Assert.True(Game.RunUntil(() => Object.FindObjectsOfType<Battle.Squad.SoldierSquad>().Length == 1));
+                Assert.True(Game.RunUntil(() => battle.FindTowerByID(4).PlayerID == 2, 20));
+
+                // surrender: the battle ends, as a loss
+                EngineLoop.Click("BattleViewCanvas(Clone)/Surrender");
+                Assert.True(Game.RunUntil(() => Game.IsActive("Canvas/BattleResult(Clone)/Main/Lose/Text")));
+                Assert.Equal("DEFEAT", Game.Text("Canvas/BattleResult(Clone)/Main/Lose/Text"));
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+
+        [Fact]
+        public void CampaignLevelWonAgainstTheBotShowsTheResultAndItsStars()
+        {
+            PlayerStore players = new PlayerStore(null);
+            GameServer server = LogIn(players);
+            try
+            {
+                EngineLoop.Click("Canvas/Menu/Campaign");
+                EngineLoop.RunFrames(2, EngineLoop.FixedStep);
+                EngineLoop.Click("Canvas/TopSearching/StartButton");
+                BattleController battle = WaitForPlay();
+                Assert.Equal(BattleMemberKind.BOT, battle.GetBattlePlayer(2).memberKind);
+
+                // level 1's map: Ann's tower 0 (-1, 0) against the bot's tower 3 (1, 0)
+                EngineLoop.Key(KeyCode.Alpha4);
+                EngineLoop.Mouse("down", 0, -1f, 0f);
+                EngineLoop.Mouse("up", 0, -1f, 0f);
+                EngineLoop.Mouse("down", 1, 1f, 0f);
+                EngineLoop.Mouse("up", 1, 1f, 0f);
+                Assert.True(Game.RunUntil(() => Game.IsActive("Canvas/BattleResult(Clone)/Main/Win/Text"), 20));
+                Assert.Equal("VICTORY", Game.Text("Canvas/BattleResult(Clone)/Main/Win/Text"));
+                Assert.Equal(4, CampaignManager.Instance.GetCampaignSectionData(1).GetLevelStars(0));
+                Assert.True(CampaignManager.Instance.IsLevelOpen(1, 1));
+                bool isNew;
+                Assert.Equal(ServerBattle.WIN_EXP, players.GetOrCreate("Ann", out isNew).exp);
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+
+        [Fact]
+        public void CancelledSearchStopsAndNoBattleComes()
+        {
+            GameServer server = LogIn(new PlayerStore(null));
+            try
+            {
+                EngineLoop.Click(CaptureButton);
+                EngineLoop.Click("Canvas/TopSearching/StartButton");
+                Assert.True(MainMenu.MainMenuModel.Instance.isSearchingMultiplayerBattle);
+                EngineLoop.RunFrames(100, EngineLoop.FixedStep); // the search request leaves after 3 s
+                EngineLoop.Click("Canvas/TopSearching/Search/Cancel");
+                Assert.False(MainMenu.MainMenuModel.Instance.isSearchingMultiplayerBattle);
+                EngineLoop.RunFrames(2, EngineLoop.FixedStep);
+
+                System.Threading.Thread.Sleep(6000); // longer than a lone search waits for the bot
+                EngineLoop.RunFrames(30, EngineLoop.FixedStep);
+                Assert.Equal("MainMenuScene", Game.Scene());
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+    }
+}
