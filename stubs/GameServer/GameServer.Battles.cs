@@ -12,7 +12,7 @@ namespace EmbattleServer
     {
         private const byte SEARCH_BEGIN = 0, SEARCH_CANCEL = 1, SEARCH_FOUND = 2;
         private const byte COMPANING = 1, MULTIPLAYER = 2;
-        private const byte CAPTURE = 0;
+        private const byte CAPTURE = 0, RANDOM = 100;
         /// <summary>A player searching alone that long plays against the bot.</summary>
         private const double BOT_AFTER_SECONDS = 5;
         private const float TICK_SECONDS = 0.05f;
@@ -119,7 +119,43 @@ namespace EmbattleServer
                 ServerBattle.Participant participant = battle.Find(session.player);
                 participant.session = session;
                 battle.Handle(session, participant, code, body);
+                return;
             }
+            battle = _battles.Find(b => b.viewers.Contains(session));
+            if (battle != null)
+            {
+                battle.Handle(session, null, code, body);
+            }
+        }
+
+        // [i64 battle id, 0: any multiplayer battle] -> [u8 result]; 1: the game watches it (player id 100)
+        private void ViewBattle(Session session, BigEndianByteBuffer body)
+        {
+            long battleID = body.ReadLong();
+            ServerBattle battle = _battles.Find(b => battleID == 0 ? b.kind == MULTIPLAYER : b.battleID == battleID);
+            BigEndianByteBuffer answer = new BigEndianByteBuffer();
+            answer.WriteByte(battle == null ? (byte)0 : (byte)1);
+            session.Send(OP_VIEW_ACTIVE_BATTLE, answer);
+            if (battle != null)
+            {
+                battle.viewers.Add(session);
+                Log(session.player.name + " watches battle " + battle.battleID);
+            }
+        }
+
+        // [u8 BattleType, RANDOM: all] -> [u8 BattleType][i16 n][n × blob BattleLoadingData]
+        private void ActiveBattles(Session session, BigEndianByteBuffer body)
+        {
+            byte battleType = body.ReadByte();
+            List<ServerBattle> running = _battles.FindAll(b => b.kind == MULTIPLAYER && (battleType == RANDOM || b.battleType == battleType));
+            BigEndianByteBuffer answer = new BigEndianByteBuffer();
+            answer.WriteByte(battleType);
+            answer.WriteShort(running.Count);
+            foreach (ServerBattle battle in running)
+            {
+                ServerBattle.WriteBlob(answer, battle.LoadingData());
+            }
+            session.Send(OP_ACTIVE_BATTLES_LIST, answer);
         }
 
         // [u8 action][u8 BattleType][u8 0][i16 r][r runes] -> [u8 action][u8 BattleType][u8 result]

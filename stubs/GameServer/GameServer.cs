@@ -28,6 +28,8 @@ namespace EmbattleServer
         private const short OP_MULTIPLAYER_SEARCH_ACTION = 101;
         private const short OP_LEAVE_BATTLE = 103;
         private const short OP_START_CAMPAIGN_LEVEL = 110;
+        private const short OP_VIEW_ACTIVE_BATTLE = 120;
+        private const short OP_ACTIVE_BATTLES_LIST = 200;
         private const short OP_SCENE_STATISTIC = 202;
         /// <summary>What TutorialBattleController gives every won tutorial level.</summary>
         private const int TUTORIAL_LEVEL_STARS = 4;
@@ -192,6 +194,7 @@ namespace EmbattleServer
                 session.connected = false;
                 _sessions.Remove(session);
                 CancelSearch(session);
+                _battles.ForEach(b => b.viewers.Remove(session));
             }
             Log("disconnected " + session.remote);
         }
@@ -262,6 +265,12 @@ namespace EmbattleServer
                     break;
                 case OP_START_CAMPAIGN_LEVEL:
                     StartCampaignLevel(session, body);
+                    break;
+                case OP_VIEW_ACTIVE_BATTLE:
+                    ViewBattle(session, body);
+                    break;
+                case OP_ACTIVE_BATTLES_LIST:
+                    ActiveBattles(session, body);
                     break;
                 case OP_SCENE_STATISTIC:
                     SceneStatistic(session);

@@ -144,6 +144,8 @@ namespace EmbattleServer
         public readonly LevelMap map;
         public readonly int campaignLevel;
         public readonly List<Participant> participants = new List<Participant>();
+        /// <summary>Games watching the battle (player id 100): they load it and then get every message.</summary>
+        public readonly List<GameServer.Session> viewers = new List<GameServer.Session>();
         public readonly List<Record> records = new List<Record>();
         public float time { get; private set; }
         public bool isPlaying { get; private set; }
@@ -250,11 +252,7 @@ namespace EmbattleServer
                 body.WriteByte(battleType);
                 body.WriteBoolean(isPlaying);
                 body.WriteByte(you == null ? VIEWER_ID : you.id);
-                body.WriteShort(participants.Count);
-                foreach (Participant participant in participants)
-                {
-                    WriteBlob(body, BattlePlayer(participant));
-                }
+                WritePlayers(body);
                 Send(session, MEMBERS_DATA, body);
             }
             else if (step == 1)
@@ -527,6 +525,26 @@ namespace EmbattleServer
 
         // ---- the messages' bodies
 
+        /// <summary>BattleLoadingData: [i64 id][u8 kind][u8 type][i16 p][p × blob BattlePlayer].</summary>
+        public byte[] LoadingData()
+        {
+            BigEndianByteBuffer data = new BigEndianByteBuffer();
+            data.WriteLong(battleID);
+            data.WriteByte(kind);
+            data.WriteByte(battleType);
+            WritePlayers(data);
+            return data.ToArray();
+        }
+
+        private void WritePlayers(BigEndianByteBuffer body)
+        {
+            body.WriteShort(participants.Count);
+            foreach (Participant participant in participants)
+            {
+                WriteBlob(body, BattlePlayer(participant));
+            }
+        }
+
         private byte[] BattlePlayer(Participant participant)
         {
             BigEndianByteBuffer main = new BigEndianByteBuffer();
@@ -673,6 +691,10 @@ namespace EmbattleServer
             foreach (Participant participant in participants)
             {
                 Send(participant.session, code, bytes);
+            }
+            foreach (GameServer.Session viewer in viewers)
+            {
+                Send(viewer, code, bytes);
             }
         }
 

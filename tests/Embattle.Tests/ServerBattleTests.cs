@@ -1,4 +1,3 @@
-using System.Net.Sockets;
 using Battle;
 using Battle.Controller;
 using EmbattleServer;
@@ -8,76 +7,13 @@ using Xunit;
 
 namespace Embattle.Tests
 {
-    /// <summary>Battles the server stand-in runs: a multiplayer search paired, a campaign level won, a search cancelled.</summary>
+    /// <summary>
+    /// Battles the server stand-in runs: a multiplayer search paired, a campaign level won, a search cancelled, a battle
+    /// watched.
+    /// </summary>
     public class ServerBattleTests
     {
         private const string CaptureButton = "Canvas/MultiplayerView/BattleTypes/MultiplayerBattleTypeButton(Clone)/_backgroundTriggImage";
-
-        /// <summary>
-        /// A second game on the wire (framed as the server frames its packets): logs in, searches CAPTURE and, once found,
-        /// loads the battle; it sends nothing else.
-        /// </summary>
-        private sealed class SecondPlayer
-        {
-            private readonly TcpClient _tcp = new TcpClient("127.0.0.1", 21121);
-            private readonly GameServer.Session _out = new GameServer.Session();
-
-            private void Send(short opcode, BigEndianByteBuffer body)
-            {
-                _out.write = bytes => _tcp.GetStream().Write(bytes, 0, bytes.Length);
-                _out.Send(opcode, body);
-            }
-
-            private byte[] Receive(short opcode)
-            {
-                NetworkStream stream = _tcp.GetStream();
-                while (true)
-                {
-                    byte[] head = new byte[2];
-                    stream.ReadExactly(head, 0, 2);
-                    byte[] rest = new byte[(head[0] << 8) | head[1]];
-                    stream.ReadExactly(rest, 0, rest.Length);
-                    if (((rest[4] << 8) | rest[5]) == opcode)
-                    {
-                        _out.sessionKey = (rest[0] << 24) | (rest[1] << 16) | (rest[2] << 8) | rest[3];
-                        return rest;
-                    }
-                }
-            }
-
-            public SecondPlayer(string name)
-            {
-                BigEndianByteBuffer logIn = new BigEndianByteBuffer();
-                logIn.WriteByte(0);
-                logIn.WriteByte(2);
-                logIn.WriteByte(0);
-                logIn.WriteUTF8("");
-                logIn.WriteString(name);
-                Send(10, logIn);
-                Receive(11);
-
-                BigEndianByteBuffer search = new BigEndianByteBuffer();
-                search.WriteByte(0);
-                search.WriteByte((byte)BattleType.CAPTURE);
-                search.WriteByte(0);
-                search.WriteShort(0);
-                Send(101, search);
-            }
-
-            public void LoadTheBattleWhenFound()
-            {
-                while (Receive(101)[6] != (byte)MyNetwork.ClientMessage.MultiplayerActionType.SUCCESS_FOUND)
-                {
-                }
-                for (byte step = 0; step < 4; step++)
-                {
-                    BigEndianByteBuffer loading = new BigEndianByteBuffer();
-                    loading.WriteByte(2);
-                    loading.WriteByte(step);
-                    Send(100, loading);
-                }
-            }
-        }
 
         // A server whose players have finished the tutorial; the game logged in as Ann, in the main menu.
         private static GameServer LogIn(PlayerStore players)
@@ -111,7 +47,8 @@ namespace Embattle.Tests
             GameServer server = LogIn(new PlayerStore(null));
             try
             {
-                SecondPlayer bob = new SecondPlayer("Bob");
+                SecondGame bob = new SecondGame("Bob");
+                bob.SearchCapture();
                 EngineLoop.Click(CaptureButton);
                 EngineLoop.Click("Canvas/TopSearching/StartButton");
                 EngineLoop.RunFrames(100, EngineLoop.FixedStep); // the search request leaves after 3 s
@@ -190,6 +127,52 @@ namespace Embattle.Tests
                 System.Threading.Thread.Sleep(6000); // longer than a lone search waits for the bot
                 EngineLoop.RunFrames(30, EngineLoop.FixedStep);
                 Assert.Equal("MainMenuScene", Game.Scene());
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+    
+        [Fact]
+        public void RunningBattleIsWatchedWithItsSquadsAndItsEnd()
+        {
+            GameServer server = LogIn(new PlayerStore(null));
+            try
+            {
+                SecondGame bob = new SecondGame("Bob");
+                bob.SearchCapture(); // alone, Bob plays the bot after 5 s
+                Assert.True(Game.RunUntil(() => Game.IsActive("Canvas/MultiplayerView/Statistic/Watch"), 15));
+                bob.LoadTheBattleWhenFound();
+                EngineLoop.Click("Canvas/MultiplayerView/Statistic/Watch");
+                BattleController battle = WaitForPlay();
+                Assert.Equal(100, battle.ControlledPlayerID);
+                Assert.Equal("Bob", battle.GetBattlePlayer(1).playerName);
+                Assert.Equal(1, battle.FindTowerByID(0).PlayerID);
+
+                bob.Attack(1, 0, 1);
+                Assert.True(Game.RunUntil(() => Object.FindObjectsOfType<Battle.Squad.SoldierSquad>().Length == 1));
+                bob.Surrender();
+                Assert.True(Game.RunUntil(() => Game.IsActive("Canvas/BattleResult(Clone)/Main/Win/Text")));
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+
+        [Fact]
+        public void WatchWithNoBattleRunningKeepsTheMenu()
+        {
+            GameServer server = LogIn(new PlayerStore(null));
+            try
+            {
+                Assert.True(Game.RunUntil(() => Game.IsActive("Canvas/MultiplayerView/Statistic")));
+                Assert.False(Game.IsActive("Canvas/MultiplayerView/Statistic/Watch"));
+                EngineLoop.Click("Canvas/MultiplayerView/OnlineBattles/Watch");
+                Game.RunUntil(() => false, 1);
+                Assert.Equal("MainMenuScene", Game.Scene());
+                Assert.Null(BattleManager.Instance.ActiveBattle);
             }
             finally
             {
