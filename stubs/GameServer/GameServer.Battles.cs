@@ -16,6 +16,10 @@ namespace EmbattleServer
         /// <summary>A player searching alone that long plays against the bot.</summary>
         private const double BOT_AFTER_SECONDS = 5;
         private const float TICK_SECONDS = 0.05f;
+        /// <summary>The client's CampaignRecordsWindowUI.RECORDS_COUNT.</summary>
+        private const int RECORDS_COUNT = 12;
+        /// <summary>Records of a replay part at most (a packet's length is 16 bits).</summary>
+        private const int REPLAY_PART_BYTES = 16000;
 
         /// <summary>The level of multiplayer battles, and those of the server's campaign section (section 1).</summary>
         public const string MULTIPLAYER_MAP = "TutorialLevel3";
@@ -232,6 +236,78 @@ namespace EmbattleServer
             {
                 StartBattle(COMPANING, CAMPAIGN_MAPS[level], level, new Session[] { session, null });
             }
+        }
+
+        // [u8 section][u8 level] -> [u8 section][u8 level][i16 n] and, if n > 0, [i16 n][n × ([i32 seconds][blob BattleLoadingData])]:
+        // the level's battles won by a player, best time first.
+        private void CampaignTopBattles(Session session, BigEndianByteBuffer body)
+        {
+            byte section = body.ReadByte();
+            byte level = body.ReadByte();
+            List<ServerBattle> won = _finishedBattles.FindAll(b => section == 1 && b.kind == COMPANING && b.campaignLevel == level
+                && b.participants.Exists(p => p.id == b.winner && !p.IsBot));
+            won.Sort((a, b) => a.time.CompareTo(b.time));
+            if (won.Count > RECORDS_COUNT)
+            {
+                won.RemoveRange(RECORDS_COUNT, won.Count - RECORDS_COUNT);
+            }
+
+            BigEndianByteBuffer answer = new BigEndianByteBuffer();
+            answer.WriteByte(section);
+            answer.WriteByte(level);
+            answer.WriteShort(won.Count);
+            if (won.Count > 0)
+            {
+                answer.WriteShort(won.Count);
+                foreach (ServerBattle battle in won)
+                {
+                    answer.WriteInt(Math.Max(1, (int)battle.time));
+                    ServerBattle.WriteBlob(answer, battle.LoadingData());
+                }
+            }
+            session.Send(OP_CAMPAIGN_TOP_BATTLES, answer);
+        }
+
+        // [i64 battle id] -> op 130 [i64 id][bool known], then op 131 parts [i64 id][i16 part][i16 total][bool last][records],
+        // a record [f32 time][u8 battle code][i16 size][size bytes].
+        private void LoadReplay(Session session, BigEndianByteBuffer body)
+        {
+            long battleID = body.ReadLong();
+            ServerBattle battle = _finishedBattles.Find(b => b.battleID == battleID);
+            BigEndianByteBuffer answer = new BigEndianByteBuffer();
+            answer.WriteLong(battleID);
+            answer.WriteBoolean(battle != null);
+            session.Send(OP_LOAD_REPLAY, answer);
+            if (battle == null)
+            {
+                return;
+            }
+
+            List<byte[]> parts = new List<byte[]>();
+            BigEndianByteBuffer part = new BigEndianByteBuffer();
+            foreach (ServerBattle.Record record in battle.records)
+            {
+                if (part.Count() + record.body.Length > REPLAY_PART_BYTES && part.Count() > 0)
+                {
+                    parts.Add(part.ToArray());
+                    part = new BigEndianByteBuffer();
+                }
+                part.WriteFloat(record.time);
+                part.WriteByte(record.code);
+                ServerBattle.WriteBlob(part, record.body);
+            }
+            parts.Add(part.ToArray());
+            for (int i = 0; i < parts.Count; i++)
+            {
+                BigEndianByteBuffer packet = new BigEndianByteBuffer();
+                packet.WriteLong(battleID);
+                packet.WriteShort(i);
+                packet.WriteShort(parts.Count);
+                packet.WriteBoolean(i == parts.Count - 1);
+                packet.WriteBytes(parts[i]);
+                session.Send(OP_REPLAY_PART, packet);
+            }
+            Log(session.player.name + " watches the replay of battle " + battleID + " (" + parts.Count + " parts)");
         }
 
         // -> [i16 online][i16 waiting][i16 battles]

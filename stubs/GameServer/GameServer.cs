@@ -29,7 +29,10 @@ namespace EmbattleServer
         private const short OP_LEAVE_BATTLE = 103;
         private const short OP_START_CAMPAIGN_LEVEL = 110;
         private const short OP_VIEW_ACTIVE_BATTLE = 120;
+        private const short OP_LOAD_REPLAY = 130;
+        private const short OP_REPLAY_PART = 131;
         private const short OP_ACTIVE_BATTLES_LIST = 200;
+        private const short OP_CAMPAIGN_TOP_BATTLES = 201;
         private const short OP_SCENE_STATISTIC = 202;
         /// <summary>What TutorialBattleController gives every won tutorial level.</summary>
         private const int TUTORIAL_LEVEL_STARS = 4;
@@ -271,6 +274,12 @@ namespace EmbattleServer
                     break;
                 case OP_ACTIVE_BATTLES_LIST:
                     ActiveBattles(session, body);
+                    break;
+                case OP_LOAD_REPLAY:
+                    LoadReplay(session, body);
+                    break;
+                case OP_CAMPAIGN_TOP_BATTLES:
+                    CampaignTopBattles(session, body);
                     break;
                 case OP_SCENE_STATISTIC:
                     SceneStatistic(session);

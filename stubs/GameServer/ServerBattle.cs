@@ -146,6 +146,7 @@ namespace EmbattleServer
         public readonly List<Participant> participants = new List<Participant>();
         /// <summary>Games watching the battle (player id 100): they load it and then get every message.</summary>
         public readonly List<GameServer.Session> viewers = new List<GameServer.Session>();
+        /// <summary>Every message sent to the players, from the replay's start: members (as viewer 100), level and towers at time 0.</summary>
         public readonly List<Record> records = new List<Record>();
         public float time { get; private set; }
         public bool isPlaying { get; private set; }
@@ -186,6 +187,10 @@ namespace EmbattleServer
                 {
                     _pathLengths[PathKey(path.target, path.source)] = path.length;
                 }
+            }
+            for (byte step = 0; step < 3; step++)
+            {
+                LoadingStep(null, null, step);
             }
         }
 
@@ -698,8 +703,13 @@ namespace EmbattleServer
             }
         }
 
-        private static void Send(GameServer.Session session, byte code, BigEndianByteBuffer body)
+        // To one game; with no session, to the replay's start.
+        private void Send(GameServer.Session session, byte code, BigEndianByteBuffer body)
         {
+            if (session == null)
+            {
+                records.Add(new Record { time = 0f, code = code, body = body.ToArray() });
+            }
             Send(session, code, body.ToArray());
         }
 

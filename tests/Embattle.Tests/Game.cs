@@ -40,6 +40,7 @@ namespace Embattle.Tests
                 singleton.GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             }
             typeof(MainMenu.CampaignMainView).GetField("_useLastLevelValues", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+            typeof(CampaignRecordsWindowUI).GetField("_recordsDictionary", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             MyNetwork.NetworkManager.SESSION_KEY = 0;
             if (!keepPrefs)
             {

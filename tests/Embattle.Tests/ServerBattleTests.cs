@@ -79,14 +79,15 @@ namespace Embattle.Tests
         }
 
         [Fact]
-        public void CampaignLevelWonAgainstTheBotShowsTheResultAndItsStars()
+        public void CampaignLevelWonAgainstTheBotGivesItsStarsAndARecordWhoseReplayPlaysToTheEnd()
         {
             PlayerStore players = new PlayerStore(null);
             GameServer server = LogIn(players);
             try
             {
                 EngineLoop.Click("Canvas/Menu/Campaign");
-                EngineLoop.RunFrames(2, EngineLoop.FixedStep);
+                Assert.True(Game.RunUntil(() => Game.Text("Canvas/CampaignView/Records/Message") == "NO RECORDS YET"));
+                Assert.False(Game.IsActive("Canvas/CampaignView/Records/Watch"));
                 EngineLoop.Click("Canvas/TopSearching/StartButton");
                 BattleController battle = WaitForPlay();
                 Assert.Equal(BattleMemberKind.BOT, battle.GetBattlePlayer(2).memberKind);
@@ -103,6 +104,23 @@ namespace Embattle.Tests
                 Assert.True(CampaignManager.Instance.IsLevelOpen(1, 1));
                 bool isNew;
                 Assert.Equal(ServerBattle.WIN_EXP, players.GetOrCreate("Ann", out isNew).exp);
+
+                // back in the menu, the level's records list the win; its replay plays the battle again to its end
+                EngineLoop.Click("Canvas/BattleResult(Clone)/Main/Next/Button");
+                Assert.True(Game.RunUntil(() => Game.IsActive("Canvas/Menu")));
+                EngineLoop.Click("Canvas/Menu/Campaign");
+                Assert.True(Game.RunUntil(() => Game.IsActive("Canvas/CampaignView/Records/List/CampaignRecordRow(Clone)")));
+                Assert.Equal("Ann", Game.Text("Canvas/CampaignView/Records/List/CampaignRecordRow(Clone)/Name"));
+                Assert.Equal(MyMathfUtils.TimeSecToString(CampaignManager.Instance.GetCampaignSectionData(1).GetLevelRecord(0)),
+                    Game.Text("Canvas/CampaignView/Records/List/CampaignRecordRow(Clone)/Record"));
+                EngineLoop.Click("Canvas/CampaignView/Records/List/CampaignRecordRow(Clone)");
+                EngineLoop.Click("Canvas/CampaignView/Records/Watch");
+                Assert.True(Game.RunUntil(() => BattleManager.Instance.ActiveBattle is ReplayBattleController));
+                BattleController replay = BattleManager.Instance.ActiveBattle;
+                Assert.True(Game.RunUntil(() => replay.State == BattleState.PLAY));
+                Assert.Equal(2, replay.FindTowerByID(3).PlayerID); // the bot's tower, as the battle began
+                Assert.True(Game.RunUntil(() => replay.FindTowerByID(3).PlayerID == 1));
+                Assert.True(Game.RunUntil(() => Game.IsActive("Canvas/BattleResult(Clone)/Main/Win/Text")));
             }
             finally
             {
