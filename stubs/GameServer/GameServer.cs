@@ -360,23 +360,43 @@ namespace EmbattleServer
             Log(player.name + " won tutorial level " + level + " in " + battleTime + " s");
         }
 
-        // [u8 result][u8 socket][i16 0][i16 n][n bytes tree] -> the same with result 1
+        // [u8 result][u8 socket][i16 0][i16 n][n bytes tree] -> the same with result 1 (kept), or 0 when the tree's points
+        // are more than the player's
         private void SaveSkillTree(Session session, BigEndianByteBuffer request)
         {
             request.ReadByte();
             byte socket = request.ReadByte();
             request.ReadShort();
             byte[] tree = request.TryReadSerializeObjectBytesArray();
-            session.player.skillTree = tree;
-            _players.Save();
-            Log(session.player.name + " saved skill tree " + socket);
+            bool isKept = SkillTreePoints(tree) <= session.player.skillPoints;
+            if (isKept)
+            {
+                session.player.skillTree = tree;
+                _players.Save();
+            }
+            Log(session.player.name + (isKept ? " saved skill tree " : " may not save skill tree ") + socket);
 
             BigEndianByteBuffer answer = new BigEndianByteBuffer();
-            answer.WriteByte(1);
+            answer.WriteByte(isKept ? (byte)1 : (byte)0);
             answer.WriteByte(socket);
             answer.WriteShort(0);
             WriteBlob(answer, tree);
             session.Send(OP_SAVE_SKILL_TREE, answer);
+        }
+
+        // SkillTreeData: three branches, each a blob of its skill levels.
+        private static int SkillTreePoints(byte[] tree)
+        {
+            BigEndianByteBuffer reader = new BigEndianByteBuffer(tree);
+            int points = 0;
+            for (int branch = 0; branch < 3; branch++)
+            {
+                foreach (byte level in reader.TryReadSerializeObjectBytesArray() ?? new byte[0])
+                {
+                    points += level;
+                }
+            }
+            return points;
         }
 
         // [i16 k][k x blob SynchData]: the EXP block, the tutorial (section 0) and the server's campaign (section 1).

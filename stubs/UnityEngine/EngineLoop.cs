@@ -31,6 +31,7 @@ namespace UnityEngine
         private static readonly Dictionary<Type, Dictionary<string, MethodInfo>> _messages = new Dictionary<Type, Dictionary<string, MethodInfo>>();
         private static GameObject _mouseDownTarget;
         private static GameObject _hovered;
+        private static GameObject _pointerOver;
         private static bool _mouseUsed;
 
         private class InputEvent
@@ -60,6 +61,7 @@ namespace UnityEngine
             _suspendLifecycle = 0;
             _mouseDownTarget = null;
             _hovered = null;
+            _pointerOver = null;
             _mouseUsed = false;
             QuitRequested = false;
             SceneManager._activeSceneName = null;
@@ -299,9 +301,10 @@ namespace UnityEngine
             return null;
         }
 
-        // A pointer click: pointer down, OnMouseDown, pointer up, OnMouseUp/OnMouseUpAsButton, pointer click.
+        // A pointer click: the pointer enters the object (and leaves the one it was over), then pointer down, OnMouseDown,
+        // pointer up, OnMouseUp/OnMouseUpAsButton, pointer click; the pointer stays over the object.
         // Each pointer event goes, as in Unity's event system, to the nearest object up the hierarchy that handles it.
-        public static bool Click(string path)
+        public static bool Click(string path, PointerEventData.InputButton button = PointerEventData.InputButton.Left)
         {
             GameObject go = Find(path);
             if (go is null)
@@ -310,8 +313,17 @@ namespace UnityEngine
                 return false;
             }
             PointerEventData data = new PointerEventData(EventSystem.current);
-            data.button = PointerEventData.InputButton.Left;
+            data.button = button;
             data.position = Camera.main.WorldToScreenPoint(go.transform.position);
+            if (!ReferenceEquals(go, _pointerOver))
+            {
+                if (!(_pointerOver is null) && !_pointerOver._destroyed)
+                {
+                    Execute<IPointerExitHandler>(_pointerOver, delegate(IPointerExitHandler handler) { handler.OnPointerExit(data); });
+                }
+                _pointerOver = go;
+                Execute<IPointerEnterHandler>(go, delegate(IPointerEnterHandler handler) { handler.OnPointerEnter(data); });
+            }
             Execute<IPointerDownHandler>(go, delegate(IPointerDownHandler handler) { handler.OnPointerDown(data); });
             SendMouse(go, "OnMouseDown");
             Execute<IPointerUpHandler>(go, delegate(IPointerUpHandler handler) { handler.OnPointerUp(data); });

@@ -14,7 +14,7 @@ namespace UnityPlayer
     {
         private const string EndOfInput = "\0eof";
 
-        // Options: --mobile, --webgl, --edit [<resource>]. Commands (one a line): click <path>, type <path> <text>, key <KeyCode>,
+        // Options: --mobile, --webgl, --edit [<resource>]. Commands (one a line): click <path> [right], type <path> <text>, key <KeyCode>,
         // mouse <move|down|up> <button> <x> <y>, wait <seconds>, dump [<path>], call <path> <Component>.<Method> [args], quit.
         public static int Main(string[] args)
         {
@@ -129,7 +129,15 @@ namespace UnityPlayer
                     case "quit":
                         return false;
                     case "click":
-                        EngineLoop.Click(Rest(command, 1));
+                        string target = Rest(command, 1);
+                        if (target.EndsWith(" right"))
+                        {
+                            EngineLoop.Click(target.Substring(0, target.Length - 6), UnityEngine.EventSystems.PointerEventData.InputButton.Right);
+                        }
+                        else
+                        {
+                            EngineLoop.Click(target);
+                        }
                         break;
                     case "type":
                         EngineLoop.Type(words[1], words.Length > 2 ? Rest(command, 2) : "");
