@@ -204,7 +204,7 @@ namespace MyNetwork
 
             _battleMessagesClasses.Add(BattleMessageCode.END_RESULT, typeof(BattleEndResult));
 
-            _currentConnection = new TCPUDPSocketConnection();
+            _currentConnection = Application.platform == RuntimePlatform.WebGLPlayer ? (INetworkConnection)new WebSocketConnection(NetConstants.SERVER_IP, NetConstants.WEB_SERVER_PORT) : new TCPUDPSocketConnection();
 
             if (testAutoconnect && GameConstants.DEBUG_METHODS_ON)
             {

@@ -8,6 +8,8 @@ using System.Threading;
 using MyNetwork.ServerMessage;
 using PlayerData;
 using Utils;
+using WebSocketSharp;
+using WebSocketSharp.Server;
 
 namespace EmbattleServer
 {
@@ -91,11 +93,48 @@ namespace EmbattleServer
             }
         }
 
+        /// <summary>A game connected over WebSocket: each binary message is one framed packet, handled as over TCP.</summary>
+        private class WebSocketClient : WebSocketBehavior
+        {
+            private readonly GameServer _server;
+            private Session _session;
+
+            public WebSocketClient(GameServer server)
+            {
+                _server = server;
+            }
+
+            protected override void OnOpen()
+            {
+                _session = new Session { remote = "WebSocket " + Context.UserEndPoint, write = Send };
+                Log("connection from " + _session.remote);
+            }
+
+            protected override void OnMessage(MessageEventArgs e)
+            {
+                if (e.IsBinary)
+                {
+                    _server.TakePackets(new List<byte>(e.RawData), _session);
+                }
+            }
+
+            protected override void OnClose(CloseEventArgs e)
+            {
+                _server.Disconnected(_session);
+            }
+        }
+
+        private WebSocketServer _webSocketServer;
+
         /// <summary>The port listened on (the real one when Start was given 0).</summary>
         public int Port { get; private set; }
 
-        public void Start(int port)
+        /// <summary>TCP on port, WebSocket (ws://127.0.0.1:webPort/) on webPort.</summary>
+        public void Start(int port, int webPort = Program.DEFAULT_WEB_PORT)
         {
+            _webSocketServer = new WebSocketServer(IPAddress.Loopback, webPort);
+            _webSocketServer.AddWebSocketService<WebSocketClient>("/", () => new WebSocketClient(this));
+            _webSocketServer.Start();
             _listener = new TcpListener(IPAddress.Loopback, port);
             _listener.Start();
             Port = ((IPEndPoint)_listener.LocalEndpoint).Port;
@@ -105,13 +144,14 @@ namespace EmbattleServer
             _acceptThread.IsBackground = true;
             _acceptThread.Start();
             StartBattles();
-            Log("listening on 127.0.0.1:" + Port);
+            Log("listening on 127.0.0.1:" + Port + ", WebSocket ws://127.0.0.1:" + webPort + "/");
         }
 
         public void Stop()
         {
             _running = false;
             _listener.Stop();
+            _webSocketServer.Stop();
             lock (_clients)
             {
                 foreach (TcpClient client in _clients)

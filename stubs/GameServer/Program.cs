@@ -7,8 +7,9 @@ namespace EmbattleServer
 {
     public static class Program
     {
-        /// <summary>The game's NetConstants.TCP_PORT.</summary>
+        /// <summary>The game's NetConstants.TCP_PORT and WEB_SERVER_PORT.</summary>
         public const int DEFAULT_PORT = 21121;
+        public const int DEFAULT_WEB_PORT = 21122;
 
         public static int Main(string[] args)
         {

@@ -105,5 +105,29 @@ namespace Embattle.Tests
                 server.Stop();
             }
         }
+    
+        [Fact]
+        public void WebBuildLogsInOverWebSocket()
+        {
+            PlayerStore players = new PlayerStore(null);
+            bool isNew;
+            players.GetOrCreate("Eve", out isNew).tutorialIndex = 3;
+            GameServer server = new GameServer(players, 0);
+            server.Start(0, 21122); // no TCP on the game's port: only the WebSocket endpoint answers
+            EngineLoop.IsWebGL = true;
+            try
+            {
+                Game.Start("LoadingScene");
+                LogIn("Eve");
+                Assert.True(Game.RunUntil(() => Game.Scene() == "MainMenuScene"));
+                Assert.Equal("Eve", PlayerManager.Instance.playerName);
+                Assert.Equal(3, TutorialManager.Instance.targetTutorialBattleIndex);
+            }
+            finally
+            {
+                EngineLoop.IsWebGL = false;
+                server.Stop();
+            }
+        }
     }
 }

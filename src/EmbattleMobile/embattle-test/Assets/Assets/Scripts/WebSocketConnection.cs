@@ -94,7 +94,7 @@ namespace MyNetwork
                 m_Error = e.Message;
             };
         
-            m_Socket.ConnectAsync();
+            System.Threading.Tasks.Task.Run(() => m_Socket.Connect()); // ConnectAsync: the library's BeginInvoke does not run on .NET
             
             while (!IsConnected() && m_Error == null)
             {
