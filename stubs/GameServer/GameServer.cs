@@ -89,6 +89,10 @@ namespace EmbattleServer
                     {
                         connected = false;
                     }
+                    catch (InvalidOperationException)
+                    {
+                        connected = false; // the game went away while this was sent
+                    }
                 }
             }
         }
