@@ -19,7 +19,6 @@ namespace EmbattleServer
     /// </summary>
     public partial class GameServer
     {
-        private const int HEADER = 8;
         private const short OP_PING = 1;
         private const short OP_LOG_IN = 10;
         private const short OP_LOG_IN_RESPONCE = 11;
@@ -356,10 +355,7 @@ namespace EmbattleServer
 
             bool isNew;
             session.player = _players.GetOrCreate(name, out isNew);
-            lock (_random)
-            {
-                session.sessionKey = _random.Next(1, int.MaxValue);
-            }
+            session.sessionKey = _random.Next(1, int.MaxValue);
             Log("log-in of " + name + (isNew ? " (new player)" : "") + " from " + session.remote + ", session " + session.sessionKey);
 
             if (!_sessions.Contains(session))
@@ -391,15 +387,12 @@ namespace EmbattleServer
             {
                 return;
             }
-            lock (player)
+            player.tutorialStars[level] = TUTORIAL_LEVEL_STARS;
+            if (player.tutorialRecords[level] < battleTime)
             {
-                player.tutorialStars[level] = TUTORIAL_LEVEL_STARS;
-                if (player.tutorialRecords[level] < battleTime)
-                {
-                    player.tutorialRecords[level] = battleTime;
-                }
-                player.tutorialIndex = Math.Max(player.tutorialIndex, level + 1);
+                player.tutorialRecords[level] = battleTime;
             }
+            player.tutorialIndex = Math.Max(player.tutorialIndex, level + 1);
             _players.Save();
             Log(player.name + " won tutorial level " + level + " in " + battleTime + " s");
         }
@@ -424,7 +417,7 @@ namespace EmbattleServer
             answer.WriteByte(isKept ? (byte)1 : (byte)0);
             answer.WriteByte(socket);
             answer.WriteShort(0);
-            WriteBlob(answer, tree);
+            ServerBattle.WriteBlob(answer, tree);
             session.Send(OP_SAVE_SKILL_TREE, answer);
         }
 
@@ -453,9 +446,9 @@ namespace EmbattleServer
             exp.WriteByte((byte)player.skillPoints);
 
             packet.WriteShort(3);
-            WriteBlob(packet, exp.ToArray());
-            WriteBlob(packet, CampaignSection(0, true, player.tutorialIndex, player.tutorialStars, player.tutorialRecords, PlayerRecord.TUTORIAL_LEVELS - 1));
-            WriteBlob(packet, CampaignSection(1, player.tutorialIndex >= PlayerRecord.TUTORIAL_LEVELS, player.campaignIndex, player.campaignStars, player.campaignRecords, -1));
+            ServerBattle.WriteBlob(packet, exp.ToArray());
+            ServerBattle.WriteBlob(packet, CampaignSection(0, true, player.tutorialIndex, player.tutorialStars, player.tutorialRecords, PlayerRecord.TUTORIAL_LEVELS - 1));
+            ServerBattle.WriteBlob(packet, CampaignSection(1, player.tutorialIndex >= PlayerRecord.TUTORIAL_LEVELS, player.campaignIndex, player.campaignStars, player.campaignRecords, -1));
         }
 
         // [u8 1][u8 section][bool open][u8 progress][i16 n][n x blob ([u8 id][u8 BattleType][bool open][u8 stars][i32 record])]
@@ -475,15 +468,9 @@ namespace EmbattleServer
                 level.WriteBoolean(i <= progress);
                 level.WriteByte((byte)stars[i]);
                 level.WriteInt(records[i]);
-                WriteBlob(data, level.ToArray());
+                ServerBattle.WriteBlob(data, level.ToArray());
             }
             return data.ToArray();
-        }
-
-        private static void WriteBlob(BigEndianByteBuffer packet, byte[] blob)
-        {
-            packet.WriteShort(blob.Length);
-            packet.WriteBytes(blob);
         }
 
         private static void Log(string message)

@@ -395,14 +395,7 @@ namespace EmbattleServer
             BigEndianByteBuffer body = new BigEndianByteBuffer();
             body.WriteByte(participant.id);
             Broadcast(PLAYER_SURRENDER, body);
-            foreach (Participant other in participants)
-            {
-                if (other != participant)
-                {
-                    winner = other.id;
-                }
-            }
-            End();
+            End(participant);
         }
 
         // ---- the battle's time
@@ -469,14 +462,7 @@ namespace EmbattleServer
                 bool hasSquad = _squads.Exists(s => s.owner == participant.id);
                 if (!hasTower && !hasSquad)
                 {
-                    foreach (Participant other in participants)
-                    {
-                        if (other != participant)
-                        {
-                            winner = other.id;
-                        }
-                    }
-                    End();
+                    End(participant);
                     return;
                 }
             }
@@ -509,8 +495,10 @@ namespace EmbattleServer
             }
         }
 
-        private void End()
+        // The other participant wins.
+        private void End(Participant loser)
         {
+            winner = participants.Find(p => p != loser).id;
             isOver = true;
             BigEndianByteBuffer body = new BigEndianByteBuffer();
             body.WriteShort(participants.Count);
