@@ -45,6 +45,34 @@ namespace Embattle.Tests
             Frames(0.2f);
         }
 
+        // A frame dragged from one corner to the other selects the player's towers in it.
+        private static void SelectInFrame(float left, float top, float right, float bottom)
+        {
+            EngineLoop.Mouse("down", 0, left, top);
+            EngineLoop.Mouse("move", 0, left + 0.05f, top - 0.05f);
+            EngineLoop.Mouse("move", 0, right, bottom);
+            Frames(0.5f);
+            EngineLoop.Mouse("up", 0, right, bottom);
+            Frames(0.1f);
+        }
+
+        // Level 6 up to its protect phase: the guide's transform of tower 3 (0.15, 0) into a defensive tower.
+        private static BattleController StartProtectBattle()
+        {
+            BattleController battle = StartLevel(6);
+            Frames(4f);
+            Continue(6);
+            // no enemy tower and no enemy squad: the plain rule would call it a win already
+            Frames(2f);
+            Assert.Equal(BattleState.PLAY, battle.State);
+
+            Click(0.15f, -0.2f); // the transform buttons of tower 3, then the defensive one
+            Click(0.15f, 0.3f);
+            Assert.StartsWith("The transformation takes", DialogText(6));
+            Assert.True(Game.RunUntil(() => battle.FindTowerByID(3) is DefensiveTower));
+            return battle;
+        }
+
         // Drags a rune from the first rune button onto the tower at x, y.
         private static void UseFirstRune(float x, float y)
         {
@@ -74,13 +102,7 @@ namespace Embattle.Tests
             Frames(3f);
             Continue(2);
             EngineLoop.Key(KeyCode.Alpha4);
-            // a frame around the player's towers 0, 1 and 2 selects them all
-            EngineLoop.Mouse("down", 0, -1.5f, 0.7f);
-            EngineLoop.Mouse("move", 0, -1.45f, 0.65f);
-            EngineLoop.Mouse("move", 0, -0.8f, -0.7f);
-            Frames(0.5f);
-            EngineLoop.Mouse("up", 0, -0.8f, -0.7f);
-            Frames(0.1f);
+            SelectInFrame(-1.5f, 0.7f, -0.8f, -0.7f); // the player's towers 0, 1 and 2
             Assert.StartsWith("Now attack the defensive tower", DialogText(2));
 
             Click(0.3f, 0f, 1);
@@ -120,24 +142,58 @@ namespace Embattle.Tests
         }
 
         [Fact]
-        public void ProtectBattleDoesNotEndBeforeItsTimerAndWavesComeFromTheSpawnPoints()
+        public void ProtectBattleIsLostWhenNobodyFeedsTheDefensiveTowers()
         {
-            BattleController battle = StartLevel(6);
-            Frames(4f);
-            Continue(6);
-            // no enemy tower and no enemy squad: the plain rule would call it a win already
-            Frames(2f);
-            Assert.Equal(BattleState.PLAY, battle.State);
-
-            Click(-0.2f, 0.1f); // the transform buttons of tower 3, then the defensive one
-            Click(-0.2f, 0.6f);
-            Assert.StartsWith("The transformation takes", DialogText(6));
-            Assert.True(Game.RunUntil(() => battle.FindTowerByID(3) is DefensiveTower));
+            BattleController battle = StartProtectBattle();
             Frames(5f);
-
             Assert.Equal(BattleState.PLAY, battle.State);
             Assert.InRange(int.Parse(Game.Text("BattleViewCanvas(Clone)/Top/LevelTimer")), 170, 179);
             Assert.Contains(Object.FindObjectsOfType<SoldierSquad>(), s => s.PlayerID == 3 && s.SourceTowerID >= 9);
+
+            Assert.True(Game.RunUntil(() => battle.State == BattleState.END, 60));
+            Assert.True(int.Parse(Game.Text("BattleViewCanvas(Clone)/Top/LevelTimer")) > 0);
+            Frames(3f);
+            Assert.Equal("DEFEAT", Game.Text("Canvas/BattleResult(Clone)/Main/Lose/Text"));
+            Assert.Equal(6, PlayerPrefs.GetInt("tutorialStep"));
+        }
+
+        [Fact]
+        public void ProtectBattleIsWonByFeedingTheTowersTheWavesHitAndGivingThemStrengthRunes()
+        {
+            BattleController battle = StartProtectBattle();
+            EngineLoop.Key(KeyCode.Alpha4);
+            AltarTower altar = battle.FindTowerByID<AltarTower>(0);
+            int runes = 0;
+            for (int i = 0; i < 60 && battle.State != BattleState.END; i++)
+            {
+                if (altar.altarState == AltarState.WAIT_USE_SPELL)
+                {
+                    Click(-1.35f, 0f);
+                    Frames(0.2f);
+                    if (battle.State == BattleState.PAUSED)
+                    {
+                        Continue(6); // the guide's word on the strength rune
+                    }
+                    Frames(1f); // the rune flies to its button
+                }
+                if (battle.controlledBattlePlayer.runes.Count > 0)
+                {
+                    BaseTower target = battle.FindTowerByID(new byte[] { 3, 5, 6 }[runes++ % 3]);
+                    UseFirstRune(target.transform.position.x, target.transform.position.y);
+                }
+                // all five houses send to the defensive tower the waves have worn most, or to the altar when it runs low
+                SelectInFrame(-0.95f, 0.65f, -0.3f, -0.65f);
+                BaseTower weakest = altar.SoldierCount < 12 ? altar : battle.GetTowers().OfType<DefensiveTower>().OrderBy(t => t.SoldierCount).First();
+                Click(weakest.transform.position.x, weakest.transform.position.y, 1);
+                Frames(5f);
+            }
+            Assert.All(battle.GetTowers().OfType<DefensiveTower>(), t => Assert.True(t.GetEffectValue(TowerEffectType.ATTACK_DAMAGE_BUFF) >= 3));
+            Frames(3f);
+
+            Assert.Equal("VICTORY", Game.Text("Canvas/BattleResult(Clone)/Main/Win/Text"));
+            Assert.Equal(7, PlayerPrefs.GetInt("tutorialStep"));
+            Assert.True(PlayerPrefs.GetInt("tutorialLevelStars6") > 0);
+            Assert.True(Tutorial.TutorialManager.Instance.isBattlesStepComplite);
         }
     }
 }

@@ -140,9 +140,8 @@ namespace Tutorial
 					LevelProgressData nextLevelData = LocalLoadSectionProgress ().GetLevelData (levelIndex + 1);
 					LocalLoadSectionProgress ().currentProgress = targetTutorialBattleIndex;
 					nextLevelData.isOpen = true;
-
-					SetTargetTutorialBattle(Mathf.Max(levelIndex + 1, targetTutorialBattleIndex));  //save in prefs
 				}
+				SetTargetTutorialBattle(Mathf.Max(levelIndex + 1, targetTutorialBattleIndex));  //save in prefs
 			}
 
 			//send to server
