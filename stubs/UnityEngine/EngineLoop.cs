@@ -245,7 +245,8 @@ namespace UnityEngine
         }
 
         // An active object by slash path from a root, else the first active object (in hierarchy order) whose name,
-        // followed by the rest of the path, matches.
+        // followed by the rest of the path, matches. A part "<name>#<n>" is the n-th active object of that name among
+        // its siblings (from 1).
         public static GameObject Find(string path)
         {
             if (string.IsNullOrEmpty(path))
@@ -255,7 +256,7 @@ namespace UnityEngine
             string[] parts = path.Trim('/').Split('/');
             foreach (GameObject root in _roots.ToArray())
             {
-                if (root.activeInHierarchy && root.name == parts[0])
+                if (root.activeInHierarchy && Matches(root, parts[0]))
                 {
                     GameObject found = Descend(root, parts, 1);
                     if (!(found is null))
@@ -268,7 +269,7 @@ namespace UnityEngine
             {
                 foreach (GameObject go in root.HierarchyList(false))
                 {
-                    if (go.name == parts[0])
+                    if (Matches(go, parts[0]))
                     {
                         GameObject found = Descend(go, parts, 1);
                         if (!(found is null))
@@ -289,7 +290,7 @@ namespace UnityEngine
             }
             foreach (Transform child in go.transform._children.ToArray())
             {
-                if (child._gameObject._activeSelf && child.name == parts[index])
+                if (child._gameObject._activeSelf && Matches(child._gameObject, parts[index]))
                 {
                     GameObject found = Descend(child._gameObject, parts, index + 1);
                     if (!(found is null))
@@ -299,6 +300,36 @@ namespace UnityEngine
                 }
             }
             return null;
+        }
+
+        private static bool Matches(GameObject go, string part)
+        {
+            int hash = part.LastIndexOf('#');
+            int number;
+            if (hash > 0 && int.TryParse(part.Substring(hash + 1), NumberStyles.None, CultureInfo.InvariantCulture, out number))
+            {
+                return go.name == part.Substring(0, hash) && SiblingNumber(go) == number;
+            }
+            return go.name == part;
+        }
+
+        // The number (from 1) of an object among its active siblings of the same name.
+        private static int SiblingNumber(GameObject go)
+        {
+            int number = 1;
+            List<GameObject> siblings = go.transform._parent is null ? _roots : go.transform._parent._children.ConvertAll(t => t._gameObject);
+            foreach (GameObject sibling in siblings)
+            {
+                if (ReferenceEquals(sibling, go))
+                {
+                    break;
+                }
+                if (sibling._activeSelf && sibling.name == go.name)
+                {
+                    number++;
+                }
+            }
+            return number;
         }
 
         // A pointer click: the pointer enters the object (and leaves the one it was over), then pointer down, OnMouseDown,
@@ -556,7 +587,8 @@ namespace UnityEngine
         private static void DumpObject(GameObject go, int depth, StringBuilder text)
         {
             Vector3 p = go.transform.position;
-            text.Append(' ', depth * 2).Append(go.name).Append(" (").Append(Number(p.x)).Append(", ").Append(Number(p.y)).Append(", ").Append(Number(p.z)).Append(')');
+            int number = SiblingNumber(go);
+            text.Append(' ', depth * 2).Append(go.name).Append(number > 1 ? "#" + number : "").Append(" (").Append(Number(p.x)).Append(", ").Append(Number(p.y)).Append(", ").Append(Number(p.z)).Append(')');
             string separator = ": ";
             foreach (Component component in go._components)
             {

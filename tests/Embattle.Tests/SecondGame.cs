@@ -26,11 +26,11 @@ namespace Embattle.Tests
             Receive(11);
         }
 
-        public void SearchCapture()
+        public void Search(BattleType type)
         {
             BigEndianByteBuffer search = new BigEndianByteBuffer();
             search.WriteByte(0);
-            search.WriteByte((byte)BattleType.CAPTURE);
+            search.WriteByte((byte)type);
             search.WriteByte(0);
             search.WriteShort(0);
             _out.Send(101, search);

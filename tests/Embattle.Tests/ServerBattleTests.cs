@@ -14,6 +14,7 @@ namespace Embattle.Tests
     public class ServerBattleTests
     {
         private const string CaptureButton = "Canvas/MultiplayerView/BattleTypes/MultiplayerBattleTypeButton(Clone)/_backgroundTriggImage";
+        private const string ProtectButton = "Canvas/MultiplayerView/BattleTypes/MultiplayerBattleTypeButton(Clone)#2/_backgroundTriggImage";
 
         // A server whose players have finished the tutorial; the game logged in as Ann, in the main menu.
         private static GameServer LogIn(PlayerStore players)
@@ -42,14 +43,14 @@ namespace Embattle.Tests
         }
 
         [Fact]
-        public void SearchIsPairedWithAnotherPlayerTheServerAnswersCommandsAndSurrenderLoses()
+        public void SearchIsPairedWithAnotherPlayerOfItsTypeTheServerAnswersCommandsAndSurrenderLoses()
         {
             GameServer server = LogIn(new PlayerStore(null));
             try
             {
                 SecondGame bob = new SecondGame("Bob");
-                bob.SearchCapture();
-                EngineLoop.Click(CaptureButton);
+                bob.Search(BattleType.PROTECT);
+                EngineLoop.Click(ProtectButton); // the second battle type
                 EngineLoop.Click("Canvas/TopSearching/StartButton");
                 EngineLoop.RunFrames(100, EngineLoop.FixedStep); // the search request leaves after 3 s
                 bob.LoadTheBattleWhenFound();
@@ -159,7 +160,7 @@ namespace Embattle.Tests
             try
             {
                 SecondGame bob = new SecondGame("Bob");
-                bob.SearchCapture(); // alone, Bob plays the bot after 5 s
+                bob.Search(BattleType.CAPTURE); // alone, Bob plays the bot after 5 s
                 Assert.True(Game.RunUntil(() => Game.IsActive("Canvas/MultiplayerView/Statistic/Watch"), 15));
                 bob.LoadTheBattleWhenFound();
                 EngineLoop.Click("Canvas/MultiplayerView/Statistic/Watch");
