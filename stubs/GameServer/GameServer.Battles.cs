@@ -320,8 +320,7 @@ namespace EmbattleServer
             session.Send(OP_SCENE_STATISTIC, answer);
         }
 
-        // Experience (a level at PlayerManager.GetLevelUpExpirienceCount, a skill point a level), the campaign level's
-        // stars and best time for its winner; the new progress goes to the players at once (op 12).
+        // Experience, the campaign level's stars and best time for its winner; the new progress goes to the players at once (op 12).
         private void BattleEnded(ServerBattle battle)
         {
             _battles.Remove(battle);
@@ -335,13 +334,7 @@ namespace EmbattleServer
                     continue;
                 }
                 bool isWin = participant.id == battle.winner;
-                player.exp += isWin ? ServerBattle.WIN_EXP : ServerBattle.LOSS_EXP;
-                while (player.level < PlayerRecord.MAX_LEVEL && player.exp >= 100 + 10 * player.level)
-                {
-                    player.exp -= 100 + 10 * player.level;
-                    player.level++;
-                    player.skillPoints++;
-                }
+                AddExperience(player, isWin ? ServerBattle.WIN_EXP : ServerBattle.LOSS_EXP);
                 if (isWin && battle.kind == COMPANING)
                 {
                     int level = battle.campaignLevel;
@@ -355,12 +348,29 @@ namespace EmbattleServer
                 }
                 if (participant.session != null && participant.session.connected)
                 {
-                    BigEndianByteBuffer sync = new BigEndianByteBuffer();
-                    WriteSynchData(sync, player);
-                    participant.session.Send(OP_SYNCHRONIZE_PROGRESS, sync);
+                    SendProgress(participant.session, player);
                 }
             }
             _players.Save();
+        }
+
+        // A level at PlayerManager.GetLevelUpExpirienceCount (100 + 10 x level), a skill point a level.
+        private static void AddExperience(PlayerRecord player, int exp)
+        {
+            player.exp += exp;
+            while (player.level < PlayerRecord.MAX_LEVEL && player.exp >= 100 + 10 * player.level)
+            {
+                player.exp -= 100 + 10 * player.level;
+                player.level++;
+                player.skillPoints++;
+            }
+        }
+
+        private static void SendProgress(Session session, PlayerRecord player)
+        {
+            BigEndianByteBuffer sync = new BigEndianByteBuffer();
+            WriteSynchData(sync, player);
+            session.Send(OP_SYNCHRONIZE_PROGRESS, sync);
         }
     }
 }

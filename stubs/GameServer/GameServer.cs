@@ -37,6 +37,8 @@ namespace EmbattleServer
         private const short OP_SCENE_STATISTIC = 202;
         /// <summary>What TutorialBattleController gives every won tutorial level.</summary>
         private const int TUTORIAL_LEVEL_STARS = 4;
+        /// <summary>TutorialBattleController._expRewards: the experience of a tutorial level won for the first time.</summary>
+        private static readonly int[] TUTORIAL_EXP = { 10, 10, 15, 15, 15, 20, 25 };
 
         private TcpListener _listener;
         private Thread _acceptThread;
@@ -377,7 +379,8 @@ namespace EmbattleServer
             session.Send(OP_LOG_IN_RESPONCE, answer);
         }
 
-        // [u8 level][i32 battle time]: stars, record and the next tutorial index; no answer.
+        // [u8 level][i32 battle time]: stars, record and the next tutorial index; a level not passed before also gives its
+        // experience, and the new progress goes to the player (op 12).
         private void TutorialLevelComplite(Session session, BigEndianByteBuffer request)
         {
             int level = request.ReadByte();
@@ -387,6 +390,11 @@ namespace EmbattleServer
             {
                 return;
             }
+            bool isFirstWin = player.tutorialIndex < level + 1;
+            if (isFirstWin)
+            {
+                AddExperience(player, TUTORIAL_EXP[level]);
+            }
             player.tutorialStars[level] = TUTORIAL_LEVEL_STARS;
             if (player.tutorialRecords[level] < battleTime)
             {
@@ -395,6 +403,10 @@ namespace EmbattleServer
             player.tutorialIndex = Math.Max(player.tutorialIndex, level + 1);
             _players.Save();
             Log(player.name + " won tutorial level " + level + " in " + battleTime + " s");
+            if (isFirstWin)
+            {
+                SendProgress(session, player);
+            }
         }
 
         // [u8 result][u8 socket][i16 0][i16 n][n bytes tree] -> the same with result 1 (kept), or 0 when the tree's points

@@ -26,7 +26,7 @@ namespace Embattle.Tests
         }
 
         [Fact]
-        public void NewPlayerGoesToFirstTutorialBattleAndAfterWinningItToMainMenu()
+        public void NewPlayerGoesToFirstTutorialBattleAndAfterWinningItToMainMenuWithItsExperience()
         {
             GameServer server = StartServer();
             try
@@ -38,13 +38,17 @@ namespace Embattle.Tests
                 Assert.Equal(1, PlayerManager.Instance.GetLevel(ElementType.FIRE));
                 Assert.Equal(0, BattleManager.Instance.selectedTutorialIndex);
 
+                // the first win of level 0 gives its 10 experience at once; a second win gives nothing
                 NetworkManager.Instance.SendClientMessage(new OnTutorialLevelCompliteMsg(0, 42));
-                EngineLoop.RunFrames(2, EngineLoop.FixedStep);
+                Assert.True(Game.RunUntil(() => PlayerManager.Instance.GetCurrentExpirience(ElementType.FIRE) == 10));
+                NetworkManager.Instance.SendClientMessage(new OnTutorialLevelCompliteMsg(0, 30));
+                Game.RunUntil(() => false, 0.5);
 
                 Game.Start("LoadingScene");
                 LogIn("ABCDEFGHIJKLMNO");
                 Assert.True(Game.RunUntil(() => Game.Scene() == "MainMenuScene"));
                 Assert.Equal(1, TutorialManager.Instance.targetTutorialBattleIndex);
+                Assert.Equal(10, PlayerManager.Instance.GetCurrentExpirience(ElementType.FIRE));
                 CampaignSectionData tutorial = CampaignManager.Instance.GetCampaignSectionData(0);
                 Assert.Equal(4, tutorial.GetLevelStars(0));
                 Assert.Equal(42, tutorial.GetLevelRecord(0));
