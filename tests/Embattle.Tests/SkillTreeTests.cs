@@ -92,6 +92,9 @@ namespace Embattle.Tests
                 Assert.StartsWith("0,12,1,", PlayerPrefs.GetString("skillTree0"));
                 bool isNew;
                 Assert.Equal(1, players.GetOrCreate("Cid", out isNew).skillTree[2]);
+                EngineLoop.Click(Tree + "/Preview/Close");
+                EngineLoop.Click("Canvas/PlayerMenu/SkillTreeButton"); // the campaign tab's panel follows the saved tree
+                Assert.Equal("1 / 1 / 0", Game.Text("Canvas/CampaignView/PlayerPrepare/_skillsDistributionText"));
             }
             finally
             {

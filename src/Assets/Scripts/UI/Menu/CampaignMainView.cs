@@ -69,6 +69,7 @@ namespace MainMenu
                 _recordsWindowUI.OnClickUI += OnClickWatchReplay;
             }
             _playerPrepareUI = GetComponentInChildren<PlayerBattlePrepareUI>();
+            MainMenuModel.Instance.OnChangePopWindow += OnChangePopMenu;
 
             if(!CampaignManager.Instance.IsSectionOpen(1))
             {
@@ -123,6 +124,7 @@ namespace MainMenu
 
         protected void OnDestroy()
         {
+            MainMenuModel.Instance.OnChangePopWindow -= OnChangePopMenu;
             if(_campaignSectionsSelectUI != null)
             {
                 _campaignSectionsSelectUI.OnClickSection -= OnChangeCampaign;
