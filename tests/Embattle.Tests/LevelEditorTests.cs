@@ -74,6 +74,11 @@ namespace Embattle.Tests
                     length += Vector3.Distance(nodes[i - 1], nodes[i]);
                 }
                 Assert.Equal(length, float.Parse(path.Attributes["length"].Value), 2);
+
+                // a spawn whose path is drawn by hand has no target tower: its path goes to no tower (100)
+                AddChild<SpawnInitializeComponent>(level.transform, "Manual", new Vector3(0f, -2f, 0f)).createPathManually = true;
+                level.UpdateTowersDataPaths();
+                Assert.Contains(level.GetSquadPathData(), p => p.pathDirection.sourceTowerID == 4 && p.pathDirection.targetTowerID == 100);
             }
             finally
             {

@@ -73,6 +73,38 @@ namespace Embattle.Tests
             Battle.Squad.SoldierSquad squad = Object.FindObjectsOfType<Battle.Squad.SoldierSquad>()[0];
             Assert.Equal(before * 0.25f, squad.Power, 1);
             Assert.Equal(before * 0.75f, battle.FindTowerByID(0).SoldierCount, 0);
+
+            // two more sends within 0.7 s wait their turn; the second finds the soldiers the first took gone
+            EngineLoop.Key(KeyCode.Alpha4);
+            SendSquad(-1f, 0f, 0f, 0.5f);
+            SendSquad(-1f, 0f, 0f, 0.5f);
+            Frames(1.5f);
+            Assert.True(battle.FindTowerByID(0).SoldierCount >= 0f);
+            float sent = 0f;
+            foreach (Battle.Squad.SoldierSquad s in Object.FindObjectsOfType<Battle.Squad.SoldierSquad>())
+            {
+                sent += s.Power;
+            }
+            Assert.True(sent < before + 3f);
+        }
+
+        [Fact]
+        public void MobileTapSelectsTheTowerAndShowsNoTransformButtonsTheLevelForbids()
+        {
+            EngineLoop.IsMobile = true;
+            try
+            {
+                BattleController battle = StartLevel1();
+                EngineLoop.Mouse("down", 0, -1f, 0f);
+                EngineLoop.Mouse("up", 0, -1f, 0f);
+                Frames(0.2f);
+                Assert.True(battle.FindTowerByID(0).isSelected);
+                Assert.False(battle.FindTowerByID(0).GetComponentInChildren<TransformButtons>(true).gameObject.activeSelf);
+            }
+            finally
+            {
+                EngineLoop.IsMobile = false;
+            }
         }
 
         [Fact]

@@ -522,6 +522,7 @@ namespace Battle.Controller
                 for (int i = 0; i < towerList.Count; i++)
                 {
                     towerList[i].cachedTransform.SetParent(this._towerContainerTransform);
+                    towerList[i].TowerEvent += SendTowerEvent;
                 }
             }
             

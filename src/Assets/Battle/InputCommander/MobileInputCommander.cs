@@ -126,10 +126,11 @@ namespace Battle.InputCommander
                     if (targetTower.PlayerID == ControlledPlayerID)
                     {
                         SelectActiveTower(targetTower);
-                        if (targetTower is BaseTransformTower)
+                        if (targetTower is BaseTransformTower && !isLockTowersSelecting && _battleController.IsAllowedTowerTransform)
                         {
                             BaseTransformTower t = targetTower as BaseTransformTower;
-                            t.SetVisibleTransformButtons(true);
+                            if (!t.isTransformInProgress)
+                                t.SetVisibleTransformButtons(true);
                         }
                     }
                     else

@@ -27,6 +27,12 @@ namespace Battle.InputCommander
             _whiteTexture.Apply();
         }
 
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            Destroy(_whiteTexture);
+        }
+
         protected override void Update()
         {
             base.Update();

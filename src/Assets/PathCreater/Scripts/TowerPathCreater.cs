@@ -22,7 +22,7 @@ public class TowerPathCreater : CachedTransform
     {
         if (sourceTower != null || targetTower != null)
         {
-            Debug.Log("path already initialized " + sourceTower.towerID + " - " + targetTower.towerID);
+            Debug.Log("path already initialized " + (sourceTower != null ? sourceTower.towerID.ToString() : "null") + " - " + (targetTower != null ? targetTower.towerID.ToString() : "null"));
             return;
         }
         this.sourceTower = source;
@@ -33,7 +33,7 @@ public class TowerPathCreater : CachedTransform
     public void UpdatePathLength()
     {
         pathLength = 0;
-        if (nodes == null)
+        if (nodes == null || nodes.Count == 0)
             return;
         Vector3 lastV = nodes[0];
         for (int i = 1; i < nodes.Count; i++)
@@ -96,7 +96,10 @@ public class TowerPathCreater : CachedTransform
         {
             nodes = p.vectorPath;
             if (!_useSecondPathFind)
+            {
+                UpdatePathLength();
                 return;
+            }
             if (nodes.Count > 5)
             {
                 nodes[1] = Vector3.Lerp(nodes[0], nodes[1], 0.6f);

@@ -37,7 +37,7 @@ public class SelectActionAI : ElementController
         BaseTower sTarget = null;
         for (int i = 0; i < _allTowers.Length; i++)
         {
-            bool isEnemy = (attackOnlyFire) ? (_allTowers[i].Element == ElementType.FIRE) : (_allTowers[i].PlayerID != ControlledPlayerID);
+            bool isEnemy = (attackOnlyFire) ? (_allTowers[i].Element == ElementType.FIRE && _allTowers[i].PlayerID != ControlledPlayerID) : (_allTowers[i].PlayerID != ControlledPlayerID);
             if (isEnemy)
             {
                 var path = _battleController.FindPath(source.UniqueID, _allTowers[i].UniqueID);

@@ -271,7 +271,7 @@ public class LevelDataPrefab : CachedTransform, ILevelData
         string strPath = System.Uri.UnescapeDataString(uri.Path);
 
 
-        string assetsPath = Path.GetFullPath(new System.Uri(Path.Combine(Path.GetDirectoryName(strPath), "../../Assets/Resources/Data/LevelsXML/")).AbsolutePath);
+        string assetsPath = Path.GetFullPath(new System.Uri(Path.Combine(Path.GetDirectoryName(strPath), "../../Assets/Resources/Data/LevelsXML/")).LocalPath);
         xmlDoc.Save(assetsPath + name + ".xml");
         Debug.Log(assetsPath + " save xml");
     }
@@ -393,7 +393,7 @@ public class LevelDataPrefab : CachedTransform, ILevelData
             TowerPathCreater path = paths[i];
 
             byte source = path.sourceTower.towerID;
-            byte target = path.targetTower.towerID;
+            byte target = path.targetTower != null ? path.targetTower.towerID : path.targetTowerID;
             bool unique = path.uniquePath;
             float length = path.pathLength;
             Vector3[] nodesArray = path.nodes.ToArray();

@@ -117,7 +117,7 @@ public class TransformButtons : MonoBehaviour
 		HideGiftButton();
 	}
 
-	void Destroy()
+	void OnDestroy()
 	{
 		_houseButton.OnMouseDownEvent -= new ClickedElement.OnMouseDownDelegate(OnClickHouseButton);
 		_defenceButton.OnMouseDownEvent -= new ClickedElement.OnMouseDownDelegate(OnClickDefenciveButton);

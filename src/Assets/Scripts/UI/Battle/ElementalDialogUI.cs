@@ -23,7 +23,7 @@ public class ElementalDialogUI : CachedRectTransform
     public void SetText(string text)
     {
 		_targetText = text;
-		if( _targetTextAlpha == 0f )
+		if( _targetTextAlpha == 0f || _textCanvasGroup == null )
 		{
 			ShowTargetText();
 		}

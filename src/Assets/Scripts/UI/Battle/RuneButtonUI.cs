@@ -328,7 +328,7 @@ public class RuneButtonUI : CachedRectTransform, UnityEngine.EventSystems.IPoint
 
     public void SetTargetSizeDelta( Vector2 sizeDelta )
     {
-        cachedRectTransform.sizeDelta = sizeDelta;
+        _targetIconDeltaSize = sizeDelta;
     }
 
     #region Interface methods

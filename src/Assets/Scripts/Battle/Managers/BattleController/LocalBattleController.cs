@@ -209,7 +209,10 @@ namespace Battle.Controller
 			BaseTower sourceTower = FindTowerByID(attack.squadData.pathDirection.sourceTowerID);
 			if (sourceTower != null && attack.squadData.playerID == sourceTower.PlayerID) 
 			{
-												
+				if (attack.squadData.soldiersPower > sourceTower.SoldierCount)
+					attack.squadData.soldiersPower = sourceTower.SoldierCount;
+				if (attack.squadData.soldiersPower < 1)
+					yield break;
 				sourceTower.SetSoldierCount(sourceTower.SoldierCount - attack.squadData.soldiersPower);
 				attack.squadData.squadID = _lastSquadID;
 				_lastSquadID++;

@@ -118,7 +118,7 @@ namespace Tutorial
         public override bool TryLevelUpTower(byte towerID, int level)
         {
             bool sucsessfull = base.TryLevelUpTower(towerID, level);
-            if (_step == Tutorial0Step.LEVEL_UP)
+            if (sucsessfull && _step == Tutorial0Step.LEVEL_UP)
             {
                 if (towerID == 4)
                 {

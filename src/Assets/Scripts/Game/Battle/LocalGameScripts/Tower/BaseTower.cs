@@ -145,7 +145,7 @@ public abstract class BaseTower : CachedTransform
 			}
 			_protectRuneEffect.SetEmissionState(value);
 		}
-		else
+		else if (value)
 		{
 			ParticleTemporaryEffect effectPrefab = null;
 			if (GetTowerType() == TowerType.DEFENSIVE) {
@@ -319,12 +319,13 @@ public abstract class BaseTower : CachedTransform
 	
 	private void AddTowerEffect(TowerEffectComponent effectComponent)
 	{
-		if (_towerPowerCloud == null) {
-			return;
-		}
-		
 		_towerEffects.Add(effectComponent);
-		effectComponent.cachedTransform.SetParent(_towerPowerCloud.GetEffectsContainer());
+		if (_towerPowerCloud != null) {
+			effectComponent.cachedTransform.SetParent(_towerPowerCloud.GetEffectsContainer());
+		}
+		else {
+			effectComponent.cachedTransform.SetParent(cachedTransform);
+		}
 
 		UpdateEffectComponentPositions();
 		effectComponent.SetVisibleText(GameSettings.ALWAYS_SHOW_TOWER_EFFECTS || (isSelected && isSingleSelected));

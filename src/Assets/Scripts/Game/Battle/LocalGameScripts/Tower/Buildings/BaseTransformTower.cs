@@ -50,7 +50,7 @@ public abstract class BaseTransformTower : BaseTower
 	private float _updateArrowVisibleTimer;
 	public override void InitializeTower(TowerInitializeData initializeData)
 	{
-		Level = Mathf.Clamp(initializeData.level, 0, MaxUpgradeLevel);
+		Level = initializeData.level = Mathf.Clamp(initializeData.level, 0, MaxUpgradeLevel);
 		
 		base.InitializeTower(initializeData);
 		
