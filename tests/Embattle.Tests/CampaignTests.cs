@@ -53,5 +53,13 @@ namespace Embattle.Tests
             Assert.True(Game.RunUntil(() => Game.Scene() == "BattleScene"));
             Assert.Equal(1, BattleManager.Instance.selectedTutorialIndex);
         }
+
+        [Fact]
+        public void LastOpenSectionIsTheFinalOneWhenEveryOneIsOpen()
+        {
+            Game.Start("LoadingScene");
+            CampaignManager.Instance.SetCampaignSection(new CampaignSectionData(1, true, new LevelProgressData[0], 0));
+            Assert.Equal(1, CampaignManager.Instance.GetLastOpenSection());
+        }
     }
 }

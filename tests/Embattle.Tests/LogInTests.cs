@@ -76,6 +76,13 @@ namespace Embattle.Tests
                 server.Stop();
             }
             Assert.True(Game.RunUntil(() => Game.Scene() == "LoadingScene"));
+
+            // the reloaded scene's second fog screen goes whole, its image with it; the kept one fades out
+            EngineLoop.RunFrames(30, EngineLoop.FixedStep);
+            foreach (UnityEngine.UI.Image image in Object.FindObjectsOfType<UnityEngine.UI.Image>())
+            {
+                Assert.False(image.enabled && image.gameObject.name == "_foggingImage");
+            }
         }
 
         [Fact]

@@ -55,7 +55,7 @@ public class CampaignManager
 			}
 		}
 
-		return 0;
+		return (byte)(_sections.Length - 1);
 	}
 
 	public bool IsSectionOpen(byte section)

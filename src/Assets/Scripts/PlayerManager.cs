@@ -186,6 +186,8 @@ public class PlayerManager
 		{
 			PlayerPrefs.SetInt("level_" + (int)element, 1); //level
 			PlayerPrefs.SetInt("exp_" + (int)element, 0);
+			_level = 1;
+			_currentExp = 0;
 			Debug.Log ("REset" + GetLevel (element));
 		}
 	}

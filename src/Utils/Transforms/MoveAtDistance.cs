@@ -36,8 +36,13 @@ namespace Utils.Transforms
 		private void LateUpdate()
 		{
 			Vector3 p = transform.position;
-			Vector3 p2 = Vector3.MoveTowards(p, _endPosition, 100f * Time.deltaTime);
+			float speed = Mathf.Min(Vector3.Distance(_startPosition, _endPosition) / moveTime, maxMoveSpeed);
+			Vector3 p2 = Vector3.MoveTowards(p, _endPosition, speed * Time.deltaTime);
 			transform.position = p2;
+			if (stopWhenArrive && p2 == _endPosition)
+			{
+				enabled = false;
+			}
 		}
 	}
 }

@@ -24,7 +24,14 @@ namespace Utils.Transforms
             currPosition = Vector3.Lerp(firstPosition, secondPosition, currentRatioValue);
             if (_selectedTransform != null)
             {
-                _selectedTransform.localPosition = currPosition;
+                if (localPosition)
+                {
+                    _selectedTransform.localPosition = currPosition;
+                }
+                else
+                {
+                    _selectedTransform.position = currPosition;
+                }
             }
         }
     }

@@ -77,6 +77,9 @@ namespace Tutorial
 			{
 				PlayerPrefs.SetInt(TUTORIAL_STEP_KEY, 0);
 				PlayerPrefsX.SetBool (SKILL_TREE_STEP_KEY, false);
+				targetTutorialBattleIndex = 0;
+				isBattlesStepComplite = false;
+				isSkillTreeStepComplite = false;
 
 				for (int i = 0; i < (int)TutorialProgressStep.COMPLITE; i++)
 				{

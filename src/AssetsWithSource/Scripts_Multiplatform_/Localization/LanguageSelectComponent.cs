@@ -37,6 +37,7 @@ public class LanguageSelectComponent : MonoBehaviour
 				_icons[i].OnClickUI -= OnClickIcon;
 			}
 		}
+		LanguageManager.Instance.OnChangeLanguage -= OnChangeLanguage;
 	}
 	#endregion
 

@@ -70,7 +70,9 @@ public class SkillBranchComponent : MonoBehaviour {
 
 		for (int i = 0; i < _skills.Length; i++) {
 			SkillTreeIconUI skillUI = _skills[i];
-			skillUI.SetBranch(skillTree);
+			if (skillUI != null) {
+				skillUI.SetBranch(skillTree);
+			}
 			if (i < 12 && _skills[i] != null) {
 				int lvl = skillTree.GetMaxLevel (skillUI.stairIndex, skillUI.skillIndex);
 				if (lvl < 1) {
@@ -110,7 +112,7 @@ public class SkillBranchComponent : MonoBehaviour {
 
 		// Проверка статуса ульты
 		SkillState ultState = _skillBranch.GetUltState ();
-		if (_skills.Length > 12) {
+		if (_skills.Length > 12 && _skills[12] != null) {
 			_skills [12].SetState (ultState);
 		}
 		if (_ultimateWings.Length > 0 && _ultimateWings[0] != null) {

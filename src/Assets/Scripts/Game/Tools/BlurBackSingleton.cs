@@ -28,6 +28,8 @@ public class BlurBackSingleton : MonoBehaviour {
 
 	private Texture _lastRendererBackMapTexture;
 
+	private Texture _oldRendererBackMapTexture;
+
 	private static int HIDDEN_FOR_CAMERA_LAYER = 0;
 	private static int BLUR_BACK_LAYER;
 
@@ -109,6 +111,10 @@ public class BlurBackSingleton : MonoBehaviour {
 		}
 		if (_lastRendererBackMapTexture != null) {
 			_backgroundMapMaterial.SetTexture("_OldTex", _lastRendererBackMapTexture);
+			if (_oldRendererBackMapTexture != null) {
+				Destroy(_oldRendererBackMapTexture);
+			}
+			_oldRendererBackMapTexture = _lastRendererBackMapTexture;
 			StartCoroutine(ChangeSwapRatioMapBackgrounds());
 		}
 

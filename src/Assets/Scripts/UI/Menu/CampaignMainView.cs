@@ -322,7 +322,7 @@ namespace MainMenu
         private void SetWaitLoadingBattleMsg(bool value)
         {
             _waitingBeginBattle = value;
-            if(_searchingUI != null) { _searchingUI.SetStartButtonState(false,true); }
+            if(_searchingUI != null) { _searchingUI.SetStartButtonState(!value,true); }
             if(value)
             {
                 StartCoroutine("CancelWaitLoadingBattle");

@@ -49,7 +49,7 @@ public class MainMenuPlayButtonUI : OnClickedUIBehavion
         EventTrigger trigger = _backgroundImage.gameObject.AddComponent<EventTrigger>();
         trigger.triggers.Add(new EventTrigger.Entry() 
             { eventID = EventTriggerType.PointerDown, callback = new EventTrigger.TriggerEvent() });
-        trigger.triggers[0].callback.AddListener((data) => OnClick());
+        trigger.triggers[0].callback.AddListener((data) => { if(interactable) { OnClick(); } });
 
         trigger.triggers.Add(new EventTrigger.Entry() 
             { eventID = EventTriggerType.PointerEnter, callback = new EventTrigger.TriggerEvent() });

@@ -208,6 +208,7 @@ public sealed class AuthenticationComponent : MonoBehaviour
     {
         MyNetwork.NetworkManager.Instance.OnNetEvent -= OnNetEvent;
         MyNetwork.NetworkManager.Instance.OnHandleServerMessage -= OnAuthenticationHandle;
+        LanguageManager.Instance.OnChangeLanguage -= UpdateLanguageText;
     }
 
     private void OnNetEvent(NetworkEvent netEvent)
