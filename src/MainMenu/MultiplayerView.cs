@@ -355,6 +355,7 @@ namespace MainMenu
                     Debug.Log("Error deleting player from multiplayer search " + searchMsg.resultCode);
                     _waitingSendStartSearchToServer = true;
                     OnClickCancelSearch();
+                    _waitingSendStartSearchToServer = false;
                     break;
                 case MultiplayerActionType.SUCCESS_FOUND:
                     MainMenuModel.Instance.isSearchingMultiplayerBattle = false;

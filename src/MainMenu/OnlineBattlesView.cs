@@ -37,7 +37,7 @@ public class OnlineBattlesView : MonoBehaviour
     private void Awake()
     {
         _watchNowBtn.onClick.AddListener(() => {
-            ViewActiveBattleMsg activeBattleMsg = new ViewActiveBattleMsg(12345);
+            ViewActiveBattleMsg activeBattleMsg = new ViewActiveBattleMsg(0);
             NetworkManager.Instance.SendClientMessage(activeBattleMsg);
         });
         NetworkManager.Instance.OnHandleServerMessage += OnHandleNetworkMsg;

@@ -314,6 +314,7 @@ namespace MyNetwork
 
             if(p.Length < 6)
             {
+                _lastPacketRemainingBytes = p;
                 DebugManager.Log("Packet not full!!" + p.Length);
                 return;
             }

@@ -273,11 +273,24 @@ public class TCPUDPSocketConnection : MyNetwork.INetworkConnection
 
     void OnUdpReceived(IAsyncResult async)
     {
-        if (_udpState != null)
+        UdpState udpState = (UdpState)async.AsyncState;
+        if (udpState != null)
         {
-            IPEndPoint ep = _udpState.ep;
-            byte[] recvBuf = _udpState.client.EndReceive(async, ref ep);
-            _udpState.client.BeginReceive(new AsyncCallback(OnUdpReceived), _udpState);
+            IPEndPoint ep = udpState.ep;
+            byte[] recvBuf;
+            try
+            {
+                recvBuf = udpState.client.EndReceive(async, ref ep);
+                udpState.client.BeginReceive(new AsyncCallback(OnUdpReceived), udpState);
+            }
+            catch (ObjectDisposedException)
+            {
+                return; // the client was closed for a new one
+            }
+            catch (SocketException)
+            {
+                return;
+            }
 
             if (!IsFromActiveServer(ep))
             {

@@ -67,7 +67,7 @@ namespace EmbattleServer
             public PlayerRecord player;
             public volatile bool connected = true;
 
-            /// <summary>One packet per write, as the client needs.</summary>
+            /// <summary>One packet per write.</summary>
             public void Send(int opcode, BigEndianByteBuffer body)
             {
                 BigEndianByteBuffer packet = new BigEndianByteBuffer();

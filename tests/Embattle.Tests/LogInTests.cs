@@ -1,8 +1,11 @@
+using System.Net;
+using System.Net.Sockets;
 using EmbattleServer;
 using MyNetwork;
 using MyNetwork.ClientMessage;
 using Tutorial;
 using UnityEngine;
+using Utils;
 using Xunit;
 
 namespace Embattle.Tests
@@ -82,6 +85,42 @@ namespace Embattle.Tests
             foreach (UnityEngine.UI.Image image in Object.FindObjectsOfType<UnityEngine.UI.Image>())
             {
                 Assert.False(image.enabled && image.gameObject.name == "_foggingImage");
+            }
+        }
+
+        [Fact]
+        public void AnswerThatArrivesInPiecesIsPutTogether()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, TCP_PORT);
+            listener.Start();
+            try
+            {
+                Game.Start("LoadingScene");
+                LogIn("Ann");
+                Assert.True(Game.RunUntil(() => listener.Pending()));
+                using (TcpClient client = listener.AcceptTcpClient())
+                {
+                    client.NoDelay = true;
+                    NetworkStream stream = client.GetStream();
+                    Assert.True(Game.RunUntil(() => client.Available > 0)); // the log-in request
+                    BigEndianByteBuffer body = new BigEndianByteBuffer();
+                    body.WriteByte((byte)MyNetwork.ServerMessage.AuthenticationResult.SUCCESS);
+                    body.WriteString("Ann");
+                    body.WriteShort(0);
+                    body.WriteBoolean(false);
+                    // the answer's first 3 bytes come a few frames before the rest
+                    new GameServer.Session { sessionKey = 7, write = bytes =>
+                    {
+                        stream.Write(bytes, 0, 3);
+                        Game.RunUntil(() => false, 0.3);
+                        stream.Write(bytes, 3, bytes.Length - 3);
+                    } }.Send(11, body);
+                    Assert.True(Game.RunUntil(() => NetworkManager.SESSION_KEY == 7));
+                }
+            }
+            finally
+            {
+                listener.Stop();
             }
         }
 

@@ -181,7 +181,7 @@ namespace Embattle.Tests
         }
 
         [Fact]
-        public void WatchWithNoBattleRunningKeepsTheMenu()
+        public void WatchWithNoBattleRunningKeepsTheMenuThenTheListsWatchShowsARunningBattleToItsEnd()
         {
             GameServer server = LogIn(new PlayerStore(null));
             try
@@ -192,6 +192,21 @@ namespace Embattle.Tests
                 Game.RunUntil(() => false, 1);
                 Assert.Equal("MainMenuScene", Game.Scene());
                 Assert.Null(BattleManager.Instance.ActiveBattle);
+
+                SecondGame bob = new SecondGame("Bob");
+                bob.Search(BattleType.CAPTURE);
+                Assert.True(Game.RunUntil(() => Game.IsActive("Canvas/MultiplayerView/Statistic/Watch"), 15));
+                bob.LoadTheBattleWhenFound();
+                EngineLoop.Click("Canvas/MultiplayerView/OnlineBattles/Watch");
+                BattleController battle = WaitForPlay();
+                Assert.Equal(100, battle.ControlledPlayerID);
+
+                // a draw: nobody wins, so the watcher's result has no player
+                MyNetwork.BattleMessage.BattleEndResult draw = new MyNetwork.BattleMessage.BattleEndResult();
+                draw.wrap(new byte[] { 0, 2, 1, 0, 5, 0, 0, 0, 0, 10, 0, 0, 0, 2, 0, 5, 0, 0, 0, 0, 10, 0, 0, 0 });
+                ((NetMsgExecutorBattleControler)battle).OnHandleBattleMessage(draw);
+                Assert.True(Game.RunUntil(() => Game.IsActive("Canvas/BattleResult(Clone)/Main/Next/Button")));
+                Assert.Equal("DEFEAT", Game.Text("Canvas/BattleResult(Clone)/Main/Lose/Text"));
             }
             finally
             {

@@ -232,7 +232,7 @@ namespace Battle.Controller
             _battleView.CreateBattleResult();
             if (_battleView.battleResult != null)
             {
-                if (player.rewards != null && player.rewards.compliteQuality > 1)
+                if (player != null && player.rewards != null && player.rewards.compliteQuality > 1)
                 { 
                     _battleView.battleResult.ShowStars(player.rewards.compliteQuality - 1);
                 }
