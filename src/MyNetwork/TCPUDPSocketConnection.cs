@@ -278,6 +278,7 @@ public class TCPUDPSocketConnection : MyNetwork.INetworkConnection
         {
             IPEndPoint ep = udpState.ep;
             byte[] recvBuf;
+            // a client closed for a new one ends its pending receive with one of these
             try
             {
                 recvBuf = udpState.client.EndReceive(async, ref ep);
@@ -285,7 +286,7 @@ public class TCPUDPSocketConnection : MyNetwork.INetworkConnection
             }
             catch (ObjectDisposedException)
             {
-                return; // the client was closed for a new one
+                return;
             }
             catch (SocketException)
             {
