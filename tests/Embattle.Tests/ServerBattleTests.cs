@@ -42,6 +42,18 @@ namespace Embattle.Tests
             return BattleManager.Instance.ActiveBattle;
         }
 
+        // Bob plays the bot alone after 5 s; the watch button then shows his battle, as player 100.
+        private static BattleController WatchBobsBattle(SecondGame bob, string watchButton)
+        {
+            bob.Search(BattleType.CAPTURE);
+            Assert.True(Game.RunUntil(() => Game.IsActive("Canvas/MultiplayerView/Statistic/Watch"), 15));
+            bob.LoadTheBattleWhenFound();
+            EngineLoop.Click(watchButton);
+            BattleController battle = WaitForPlay();
+            Assert.Equal(100, battle.ControlledPlayerID);
+            return battle;
+        }
+
         [Fact]
         public void SearchIsPairedWithAnotherPlayerOfItsTypeTheServerAnswersCommandsAndSurrenderLoses()
         {
@@ -160,12 +172,7 @@ namespace Embattle.Tests
             try
             {
                 SecondGame bob = new SecondGame("Bob");
-                bob.Search(BattleType.CAPTURE); // alone, Bob plays the bot after 5 s
-                Assert.True(Game.RunUntil(() => Game.IsActive("Canvas/MultiplayerView/Statistic/Watch"), 15));
-                bob.LoadTheBattleWhenFound();
-                EngineLoop.Click("Canvas/MultiplayerView/Statistic/Watch");
-                BattleController battle = WaitForPlay();
-                Assert.Equal(100, battle.ControlledPlayerID);
+                BattleController battle = WatchBobsBattle(bob, "Canvas/MultiplayerView/Statistic/Watch");
                 Assert.Equal("Bob", battle.GetBattlePlayer(1).playerName);
                 Assert.Equal(1, battle.FindTowerByID(0).PlayerID);
 
@@ -193,13 +200,7 @@ namespace Embattle.Tests
                 Assert.Equal("MainMenuScene", Game.Scene());
                 Assert.Null(BattleManager.Instance.ActiveBattle);
 
-                SecondGame bob = new SecondGame("Bob");
-                bob.Search(BattleType.CAPTURE);
-                Assert.True(Game.RunUntil(() => Game.IsActive("Canvas/MultiplayerView/Statistic/Watch"), 15));
-                bob.LoadTheBattleWhenFound();
-                EngineLoop.Click("Canvas/MultiplayerView/OnlineBattles/Watch");
-                BattleController battle = WaitForPlay();
-                Assert.Equal(100, battle.ControlledPlayerID);
+                BattleController battle = WatchBobsBattle(new SecondGame("Bob"), "Canvas/MultiplayerView/OnlineBattles/Watch");
 
                 // a draw: nobody wins, so the watcher's result has no player
                 MyNetwork.BattleMessage.BattleEndResult draw = new MyNetwork.BattleMessage.BattleEndResult();
