@@ -47,8 +47,8 @@ public class SkillBranchComponent : MonoBehaviour {
 		// Inicializacion de stairs
 		for (int i = 0; i < _skills.Length; i++) {
 			if (_skills[i] != null) {
-				int stair = i / 3;
-				int skill = i % 3;
+				int stair = i / AbstractSkillBranch.SKILL_KINDS_IN_STAIR;
+				int skill = i % AbstractSkillBranch.SKILL_KINDS_IN_STAIR;
 				_skills[i].Initialize (stair, skill);
 				_skills[i].OnClick += OnClickSkill;
 			}
@@ -73,7 +73,7 @@ public class SkillBranchComponent : MonoBehaviour {
 			if (skillUI != null) {
 				skillUI.SetBranch(skillTree);
 			}
-			if (i < 12 && _skills[i] != null) {
+			if (i < AbstractSkillBranch.SKILLS_KIND_COUNT && _skills[i] != null) {
 				int lvl = skillTree.GetMaxLevel (skillUI.stairIndex, skillUI.skillIndex);
 				if (lvl < 1) {
 					skillUI.gameObject.SetActive(false);
@@ -88,12 +88,12 @@ public class SkillBranchComponent : MonoBehaviour {
 		
 		bool isBranchMaxUpgraded = _skillBranch.IsMaxUpgraded ();
 		// Проход по уровням древа
-		for (int i = 0; i < 4; i++) {
+		for (int i = 0; i < AbstractSkillBranch.STAIRS_COUNT; i++) {
 			if (i < _stairs.Length) {
 				_stairs [i].SetActive (_skillBranch.StairMaxUpgraded (i) && !isBranchMaxUpgraded);
 			}
 
-			for (int k = 0; k < 3; k++) {
+			for (int k = 0; k < AbstractSkillBranch.SKILL_KINDS_IN_STAIR; k++) {
 				int max = _skillBranch.GetMaxLevel (i, k);
 				if (max > 0) {
 					int curr = _skillBranch.GetCurrLevel (i, k);
@@ -137,7 +137,7 @@ public class SkillBranchComponent : MonoBehaviour {
 	/// <param name="index">Index.</param>
 	private SkillTreeIconUI GetSkillTreeIcon (int stair, int index) {
 		// Вычисление индекса скила
-		int skillIndex = stair * 3 + index;
+		int skillIndex = stair * AbstractSkillBranch.SKILL_KINDS_IN_STAIR + index;
 		if (skillIndex < 0 || skillIndex >= _skills.Length) {
 			return null;
 		}

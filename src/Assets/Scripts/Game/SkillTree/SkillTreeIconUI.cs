@@ -141,7 +141,7 @@ public class SkillTreeIconUI : CachedRectTransform, IPointerClickHandler, IPoint
 //////////////////////////////// PRIVATE FUNCTIONS /////////////////////////////////////
 	
 	private void InitializeTooltip () {
-		if (stairIndex == 4) {
+		if (stairIndex == SkillTree.AbstractSkillBranch.STAIRS_COUNT) {
 			string text = _branch.GetSkillDescription(stairIndex, skillIndex);
 			
 			TooltipUI.Instance.ShowTooltip (text);

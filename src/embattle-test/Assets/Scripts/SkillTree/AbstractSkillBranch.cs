@@ -492,7 +492,7 @@ public class AttackSkillBranch : AbstractSkillBranch
 
     public override string GetSkillLevelDescription(int stair, int skillIndex, int level)
     {
-        int realIndex = stair * 3 + skillIndex;
+        int realIndex = stair * SKILL_KINDS_IN_STAIR + skillIndex;
         string retText = GetDefaultDescription(realIndex);
 
         if (retText == null)
@@ -600,7 +600,7 @@ public class DefenciveSkillBranch : AbstractSkillBranch
 
     public override string GetSkillLevelDescription(int stair, int skillIndex, int level)
     {
-        int realIndex = stair * 3 + skillIndex;
+        int realIndex = stair * SKILL_KINDS_IN_STAIR + skillIndex;
         string retText = GetDefaultDescription(realIndex);
 
         if (retText == null)
@@ -708,7 +708,7 @@ public class RuneSkillBranch : AbstractSkillBranch
 
     public override string GetSkillLevelDescription(int stair, int skillIndex, int level)
     {
-        int realIndex = stair * 3 + skillIndex;
+        int realIndex = stair * SKILL_KINDS_IN_STAIR + skillIndex;
         string retText = GetDefaultDescription(realIndex);
         if (retText == null)
             return "level " + level;
