@@ -110,7 +110,7 @@ namespace MainMenu
             {
                 _playerPrepareUI.UpdateSkillTreeUI(PlayerManager.Instance.GetSelectedSkillTree());
                 _playerPrepareUI.InitializeRunesUI(
-                    6,
+                    GameConstants.MAX_INBATTLE_RUNES_COUNT,
                     PlayerManager.Instance.runesToBattleList,
                     PlayerManager.Instance.currentSkillTreeBonuses
                 );
