@@ -84,7 +84,7 @@ public class CampaignManager
 			_sections [(int)CampaignSection.TUTORIAL] = TutorialManager.Instance.LocalLoadSectionProgress ();
 		}
 
-		return _sections [(int)sectioIndex];
+		return _sections [sectioIndex];
 	}
 
 	public void SetCampaignSection(CampaignSectionData sectionData)

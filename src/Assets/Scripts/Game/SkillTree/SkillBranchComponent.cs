@@ -26,7 +26,7 @@ public class SkillBranchComponent : MonoBehaviour {
 
 	private Color _defaultBranchTextColor;
 
-	private Color _greyTitleColor = (Color)MyMathfUtils.HexToColor (0x2c313c);
+	private Color _greyTitleColor = MyMathfUtils.HexToColor (0x2c313c);
 
 	public bool showCountNearCanUpgradeSkills;
 

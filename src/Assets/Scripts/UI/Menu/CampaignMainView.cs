@@ -169,7 +169,7 @@ namespace MainMenu
         public override void Hide()
         {
             base.Hide();
-            _searchingUI.SetVisible((false));
+            _searchingUI.SetVisible(false);
         }
 
         private void OnChangePopMenu(PopWindowKind windowKind)
@@ -199,7 +199,7 @@ namespace MainMenu
             int endLevel = 0;
             if(_useLastLevelValues)
             {
-                endLevel = (int)_lastPlayerLevelIndex;
+                endLevel = _lastPlayerLevelIndex;
                 _useLastLevelValues = false;
             }
             else
@@ -208,7 +208,7 @@ namespace MainMenu
             }
             
             if(_levelPreviewUI != null)
-                _levelPreviewUI.SetSectionEndLevel((byte)sectionID, endLevel);
+                _levelPreviewUI.SetSectionEndLevel(sectionID, endLevel);
 
             _recordsWindowUI.SetActive(_selectedSection != 0);
             

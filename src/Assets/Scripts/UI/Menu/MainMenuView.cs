@@ -19,7 +19,7 @@ namespace MainMenu
         [SerializeField]
         private SkillTreeView _skillTreeView;
 
-        private Color _menuBtsSelectColor = (Color)MyMathfUtils.HexToColor(0xFFF33B);
+        private Color _menuBtsSelectColor = MyMathfUtils.HexToColor(0xFFF33B);
 
 
         //****PUBLIC

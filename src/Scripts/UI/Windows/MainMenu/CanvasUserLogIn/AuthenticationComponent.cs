@@ -160,7 +160,7 @@ public sealed class AuthenticationComponent : MonoBehaviour
                 {
                     PlayerManager player = PlayerManager.Instance;
 
-                    var msg = new MyNetwork.ClientMessage.SaveSkillTreeMsg((byte)0, player.GetSelectedSkillTree().toByteArray());
+                    var msg = new MyNetwork.ClientMessage.SaveSkillTreeMsg(0, player.GetSelectedSkillTree().toByteArray());
                     if (MyNetwork.NetworkManager.Instance != null)
                     {
                         MyNetwork.NetworkManager.Instance.SendClientMessage(msg);
