@@ -26,9 +26,9 @@ public class SkillTreeTabUI : OnClickedUIBehavion
     public byte index { get; private set; }
     public bool isLock { get; private set; }
 
-    private int _skills1;
-    private int _skills2;
-    private int _skills3;
+    private int _attackSkills;
+    private int _runeSkills;
+    private int _defenciveSkills;
 
     public void Initialize(byte index)
     {
@@ -40,15 +40,15 @@ public class SkillTreeTabUI : OnClickedUIBehavion
         SetValues(data.attackTree.GetTotalSkills(), data.runeTree.GetTotalSkills(), data.defenciveTree.GetTotalSkills(), PlayerManager.Instance.GetAvailableSkillPoints() - data.GetTotalSkills());
     }
 
-    public void SetValues(int skills1, int skills2, int skills3, int freeSkills)
+    public void SetValues(int attackSkills, int runeSkills, int defenciveSkills, int freeSkills)
     {
-        _skills1 = skills1;
-        _skills2 = skills2;
-        _skills3 = skills3;
+        _attackSkills = attackSkills;
+        _runeSkills = runeSkills;
+        _defenciveSkills = defenciveSkills;
 
         if (_skillsDistributionText != null)
         {
-            _skillsDistributionText.text = skills1 + " / " + skills2 + " / " + skills3;
+            _skillsDistributionText.text = attackSkills + " / " + runeSkills + " / " + defenciveSkills;
         }
 
         if(_warningFreeSkills != null)
@@ -76,7 +76,7 @@ public class SkillTreeTabUI : OnClickedUIBehavion
             _isLockImage.gameObject.SetActive(isLock);
         }
 
-        int total = _skills1 + _skills2 + _skills3;
+        int total = _attackSkills + _runeSkills + _defenciveSkills;
         if (_centralCircleMaterial == null)
         {
             return;
@@ -94,9 +94,9 @@ public class SkillTreeTabUI : OnClickedUIBehavion
         }
         else
         {
-            float ratio1 = (float)_skills1 / total;
-            float ratio2 = (float)_skills2 / total;
-            float ratio3 = (float)_skills3 / total;
+            float ratio1 = (float)_attackSkills / total;
+            float ratio2 = (float)_runeSkills / total;
+            float ratio3 = (float)_defenciveSkills / total;
 
             _centralCircleMaterial.SetFloat("_Ratio1", ratio1);
             _centralCircleMaterial.SetFloat("_Ratio2", ratio1 + ratio2);
