@@ -106,37 +106,37 @@ public class ElementsPowerBarUI : CachedRectTransform
         //Кладем сформированную шкалу в шейдер
         float ratioSum = RESERVED_BORDERS;
         float prevRatioSum = 0f;
-        for (int enemyIndex = 0; enemyIndex < ratioList.Count; enemyIndex++)
+        for (int playerIndex = 0; playerIndex < ratioList.Count; playerIndex++)
         {
-            if (enemyIndex > 2)
+            if (playerIndex > 2)
             {
                 break;
             }
 
             prevRatioSum = ratioSum;
-            if (enemyIndex == ratioList.Count - 1)
+            if (playerIndex == ratioList.Count - 1)
             {
                 ratioSum = 1;
             }
             else
             {
-                ratioSum += ratioList[enemyIndex]*0.74f;
+                ratioSum += ratioList[playerIndex]*0.74f;
             }
                 
 
-            _powerBarMat.SetFloat("_Ratio" + (enemyIndex +1), ratioSum);
+            _powerBarMat.SetFloat("_Ratio" + (playerIndex +1), ratioSum);
 
             if (_powerCountTexts != null && 
-                enemyIndex < _powerCountTexts.Length &&
-                _powerCountTexts[enemyIndex] != null)
+                playerIndex < _powerCountTexts.Length &&
+                _powerCountTexts[playerIndex] != null)
             {
-                if (!_powerCountTexts[enemyIndex].enabled)
+                if (!_powerCountTexts[playerIndex].enabled)
                 {
-                    _powerCountTexts[enemyIndex].enabled = true;
+                    _powerCountTexts[playerIndex].enabled = true;
                 }
 
-                _powerCountTexts[enemyIndex].text = activePlayers[enemyIndex].totalPower.ToString("f0");
-                Vector2 currAnchPos = _textsRectTransform[enemyIndex].anchoredPosition;
+                _powerCountTexts[playerIndex].text = activePlayers[playerIndex].totalPower.ToString("f0");
+                Vector2 currAnchPos = _textsRectTransform[playerIndex].anchoredPosition;
 
                 if (ratioSum >= 1)
                 {
@@ -144,7 +144,7 @@ public class ElementsPowerBarUI : CachedRectTransform
                 }
 
                 currAnchPos.x = _width * ((ratioSum + prevRatioSum)/2 - 0.5f); 
-                _textsRectTransform[enemyIndex].anchoredPosition = currAnchPos;
+                _textsRectTransform[playerIndex].anchoredPosition = currAnchPos;
             }
         }
 
