@@ -175,8 +175,7 @@ public class PlayerManager
 		
 	public bool IsMaxLevel(ElementType element)
 	{
-		bool isMaximum = GetLevel (element) >= MAX_LEVEL;
-		return isMaximum;
+		return GetLevel (element) >= MAX_LEVEL;
 	}
 
 	public void ResetProgress (ElementType element)

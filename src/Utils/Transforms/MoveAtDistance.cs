@@ -35,11 +35,10 @@ namespace Utils.Transforms
 
 		private void LateUpdate()
 		{
-			Vector3 p = transform.position;
 			float speed = Mathf.Min(Vector3.Distance(_startPosition, _endPosition) / moveTime, maxMoveSpeed);
-			Vector3 p2 = Vector3.MoveTowards(p, _endPosition, speed * Time.deltaTime);
-			transform.position = p2;
-			if (stopWhenArrive && p2 == _endPosition)
+			Vector3 newPosition = Vector3.MoveTowards(transform.position, _endPosition, speed * Time.deltaTime);
+			transform.position = newPosition;
+			if (stopWhenArrive && newPosition == _endPosition)
 			{
 				enabled = false;
 			}

@@ -47,9 +47,9 @@ namespace Utils.Transforms
 				{
 					if (_graphics[i] != null)
 					{
-						Color color2 = _graphics[i].color;
-						color2.a = currAlphaRatio;
-						_graphics[i].color = color2;
+						Color color = _graphics[i].color;
+						color.a = currAlphaRatio;
+						_graphics[i].color = color;
 					}
 				}
 			}

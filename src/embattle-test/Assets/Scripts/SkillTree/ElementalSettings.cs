@@ -65,8 +65,6 @@ public class ElementalSettings
 
     public float GetSkillTreeBonusValue(SkillTreeBonusKind kind)
     {
-        float ret = 1f;
-        
-        return ret;
+        return 1f;
     }
 }
