@@ -767,7 +767,7 @@ namespace Battle.Controller
             BattlePlayer player = this.GetBattlePlayer(attack.squadData.playerID);
 
             bool notBot = player != null && player.memberKind != BattleMemberKind.ABSTRACT_FORCE;
-            bool showFootprints = GameSettings.SHOW_FOOTPRINTS_FOR_VIEWERS && ControlledPlayerID == 100 && notBot; // only to watchers
+            bool showFootprints = GameSettings.SHOW_FOOTPRINTS_FOR_VIEWERS && ControlledPlayerID == BattleConstants.BATTLE_VIEWER_ID && notBot; // only to watchers
 
             if (squad != null && !Application.isMobilePlatform)
             {

@@ -49,7 +49,7 @@ public class TowerPathCreater : CachedTransform
             nodes = new List<Vector3>() { sourceTower.cachedTransform.position, targetTower.cachedTransform.position };
         else if (sourceTower != null)
         {
-            targetTowerID = 100;
+            targetTowerID = Battle.BattleConstants.TD_END_POINT_ID;
             nodes = new List<Vector3>() { sourceTower.cachedTransform.position, sourceTower.cachedTransform.position + Vector3.left };
         }
     }

@@ -34,7 +34,7 @@ namespace Battle.Controller
             base.Initialize(levelData);
 
             BattleManager.Instance.InstanceBackMapByID(levelData.GetBackgroundMapID());
-            if (ControlledPlayerID != 100) 
+            if (ControlledPlayerID != BattleConstants.BATTLE_VIEWER_ID) 
                 InitializeInputControllers ();
             _isBattleInitialized = true;
         }
@@ -42,7 +42,7 @@ namespace Battle.Controller
         public override void Surrender()
         {
             base.Surrender();
-            if (ControlledPlayerID == 100)
+            if (ControlledPlayerID == BattleConstants.BATTLE_VIEWER_ID)
             {
                 GameManager.Instance.ChangeScene(GameScene.MAIN_MENU);
             }

@@ -144,7 +144,7 @@ namespace Battle.Controller
         protected override void Initialize(ILevelData levelData)
         {
             base.Initialize(levelData);
-            isViewerMode = (ControlledPlayerID == 0 || ControlledPlayerID == 100);
+            isViewerMode = (ControlledPlayerID == 0 || ControlledPlayerID == BattleConstants.BATTLE_VIEWER_ID);
             _battleView.isViewerMode = isViewerMode;
             if (isViewerMode)
             {

@@ -39,7 +39,7 @@ namespace Battle.Controller
         protected override void Initialize(ILevelData levelData)
         {
             base.Initialize(levelData);
-            ControlledPlayerID = 100;
+            ControlledPlayerID = BattleConstants.BATTLE_VIEWER_ID;
             IsAllowedTowerTransform = false;
             _battleView.InitializeTimeScaleButtons();
             _battleView.SetVisibleAttackRatioButtons(false);

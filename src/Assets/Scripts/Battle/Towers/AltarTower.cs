@@ -188,7 +188,7 @@ public sealed class AltarTower : BaseTransformTower
         {
             if (Element != ElementType.EMPTY)
             {
-                float minimalRuneProgressDamage = 0.75f * Time.deltaTime;
+                float minimalRuneProgressDamage = Battle.BattleConstants.RUNE_PROGRESS_PRICE_SEC * Time.deltaTime;
 
                 bool isSuccessRuneProgress = false;
                 if (SoldierCount >= minimalRuneProgressDamage)
@@ -196,7 +196,7 @@ public sealed class AltarTower : BaseTransformTower
                     isSuccessRuneProgress = true;
                     SetSoldierCount(SoldierCount - minimalRuneProgressDamage, false);
 
-                    SetRuneProgress(runeProgressRatio + (Time.deltaTime / 15f));
+                    SetRuneProgress(runeProgressRatio + (Time.deltaTime / Battle.BattleConstants.RUNE_PROGRESS_TIME));
                     if (runeProgressRatio >= 1)
                     {
                         SetAltarState(AltarState.WAIT_USE_SPELL);

@@ -167,7 +167,7 @@ namespace Battle.Controller
 					squadData.pathDirection = direction;
 					squadData.soldiersPower = soldiersCount;
 					squadData.squadKind = SquadKind.DEFAULT_SOLDIER_SQUAD;
-					squadData.moveSpeed = 0.19f;
+					squadData.moveSpeed = AbstractSquad.DEFAULT_MOVE_SPEED;
 					
 					AttackAction attack = new AttackAction(actionTime, squadData);
 
@@ -598,7 +598,7 @@ namespace Battle.Controller
 
 			if (defTower.Element != ElementType.EMPTY && defTower.State == DefensiveTowerState.WAIT_SHOOT)
 			{
-				float minSoldiersFoShoot = 0.7f * (defTower.Level + 1);
+				float minSoldiersFoShoot = BattleConstants.SHOOT_COST_RATIO * (defTower.Level + 1);
 				bool hasiEnoughForShoot = defTower.SoldierCount >= minSoldiersFoShoot;
 				if (!hasiEnoughForShoot)
 				{
@@ -610,7 +610,7 @@ namespace Battle.Controller
 
 				if (squadInRadius == null)
 				{
-					AbstractSquad[] squads = GetSquadsInRadius(defTower.cachedTransform.position, defTower.ShootDistance, 0.7f);
+					AbstractSquad[] squads = GetSquadsInRadius(defTower.cachedTransform.position, defTower.ShootDistance, BattleConstants.DEFENCIVE_CIRCLE_ELLIPTICITY);
 					for (int i = 0; i < squads.Length; i++)
 					{
 						if (squads[i].Element != defTower.Element)

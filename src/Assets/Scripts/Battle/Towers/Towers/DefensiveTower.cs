@@ -140,7 +140,7 @@ public sealed class DefensiveTower : BaseTransformTower
 			{
 				_defenciveCustomize.OnShoot();
 			}
-			_stateTimer = 0.7f;
+			_stateTimer = Battle.BattleConstants.RECOVERY_SHOOT_TIME;
 		}
 		else if (State == DefensiveTowerState.UPDATE_DELAY)
 		{
@@ -206,7 +206,7 @@ public sealed class DefensiveTower : BaseTransformTower
 		while (_defenciveCircleScale < _targetRangeCircleValue)
 		{
 			_defenciveCircleScale = Mathf.Min(_defenciveCircleScale + scaleSpeed * Time.deltaTime, _targetRangeCircleValue);
-			_rangeCircleTransform.localScale = new Vector3(_defenciveCircleScale, 0.7f * _defenciveCircleScale, 1f);
+			_rangeCircleTransform.localScale = new Vector3(_defenciveCircleScale, Battle.BattleConstants.DEFENCIVE_CIRCLE_ELLIPTICITY * _defenciveCircleScale, 1f);
 			yield return null;
 		}
 		yield return new WaitForSeconds(1.1f);
