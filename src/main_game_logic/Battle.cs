@@ -81,7 +81,7 @@ namespace Battle
 			BigEndianByteBuffer bigIn = new BigEndianByteBuffer(personalDataArray);
 			playerName	= bigIn.ReadString();
 			portretID	= bigIn.ReadShort();
-			level		= (int)bigIn.ReadByte();
+			level		= bigIn.ReadByte();
 		}
 
 		/// <summary>

@@ -125,7 +125,7 @@ public class BattleView : CachedRectTransform
 			return;
 		}
 
-		battleResult = Instantiate(BattleFactory.Instance.resCollection.battleResultUIPrefab) as BattleResultUI;
+		battleResult = Instantiate(BattleFactory.Instance.resCollection.battleResultUIPrefab);
 		AddToCanvasGO(battleResult);
 
 		if(_selectedSkillTreePreviewUI != null)
@@ -384,7 +384,7 @@ public class BattleView : CachedRectTransform
 		}
 		_playerIDShowedSkillTreeUI = playerID;
 
-		_selectedSkillTreePreviewUI = Instantiate (BattleFactory.Instance.resCollection.skillTreePreviewUI) as SkillTree.SkillTreePreviewUI;
+		_selectedSkillTreePreviewUI = Instantiate (BattleFactory.Instance.resCollection.skillTreePreviewUI);
 		AddToCanvasGO(_selectedSkillTreePreviewUI);
 		_selectedSkillTreePreviewUI.cachedRectTransform.SetSiblingIndex(1);
 		_selectedSkillTreePreviewUI.OnClickHide += OnDestroySkillTreeUI;

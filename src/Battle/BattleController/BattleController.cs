@@ -334,7 +334,7 @@ namespace Battle.Controller
                 return (T)tower;
             }
 
-            return (T)null;
+            return null;
         }
 
         /// <summary>

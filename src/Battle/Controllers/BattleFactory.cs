@@ -41,7 +41,7 @@ namespace Battle
             }
 
 
-            return (GameObject.Instantiate(created) as GameObject).GetComponent<BaseTower>();
+            return GameObject.Instantiate(created).GetComponent<BaseTower>();
         }
 
         public TowerCustomizeComponent CreateTowerCustomize(TowerType type, ElementType towerElement)
@@ -68,7 +68,7 @@ namespace Battle
 
             if (customize != null)
             {
-                return (GameObject.Instantiate(customize) as GameObject).GetComponent<TowerCustomizeComponent>();
+                return GameObject.Instantiate(customize).GetComponent<TowerCustomizeComponent>();
             }
             else return null;
         }

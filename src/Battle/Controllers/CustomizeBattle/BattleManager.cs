@@ -59,7 +59,7 @@ public class BattleManager
         var component = _backMapCollection.GetByMapID(id);
         if (component != null)
         {
-            return UnityEngine.Object.Instantiate(component) as BackgroundMapComponent;
+            return UnityEngine.Object.Instantiate(component);
         }
         else return null;
     }

@@ -16,8 +16,8 @@ public class FireHouseCustomizeComponent : TowerCustomizeComponent
 			{
 				if (_particles[i] != null)
 				{
-					_particles[i].startLifetime = _startParticlesLifetime[i] * (1f + 0.05f * (float)level);
-					_particles[i].startSize = 0.02f + 0.0035f * (float)level;
+					_particles[i].startLifetime = _startParticlesLifetime[i] * (1f + 0.05f * level);
+					_particles[i].startSize = 0.02f + 0.0035f * level;
 				}
 			}
 		}

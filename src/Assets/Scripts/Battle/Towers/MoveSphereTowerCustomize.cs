@@ -54,7 +54,7 @@ public class MoveSphereTowerCustomize : TowerCustomizeComponent
 	{
 		if (isMoveSphere && _selectedSphere != null && _sphereMoveDirection != 0)
 		{
-			_currOffsetY += _moveSpeed * Time.deltaTime * (float)_sphereMoveDirection;
+			_currOffsetY += _moveSpeed * Time.deltaTime * _sphereMoveDirection;
 			if (_sphereMoveDirection < 0 && _currOffsetY < 0f)
 			{
 				_currOffsetY = 0f - _currOffsetY;

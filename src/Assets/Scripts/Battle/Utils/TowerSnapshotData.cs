@@ -33,7 +33,7 @@ namespace Battle.Tower
 				return new DefenciveSnapshotData(id, soldiers);
 			case TowerType.ALTAR:
 			{
-				float progress = (float)bigEndianByteBuffer.ReadByte() / 100f;
+				float progress = bigEndianByteBuffer.ReadByte() / 100f;
 				float shield = bigEndianByteBuffer.ReadFloat();
 				return new AltarSnapshotData(id, soldiers, progress, shield);
 			}

@@ -115,7 +115,7 @@ namespace Battle.Runes
 			GameObject[] collectSphereRuneEffects = BattleFactory.Instance.effectPrefabCollection.collectSphereRuneEffects;
 			if(collectSphereRuneEffects != null && elementIndex < collectSphereRuneEffects.Length && collectSphereRuneEffects[elementIndex] != null)
 			{
-				GameObject effectObject = GameObject.Instantiate(collectSphereRuneEffects[elementIndex]) as GameObject;
+				GameObject effectObject = GameObject.Instantiate(collectSphereRuneEffects[elementIndex]);
 				if(_moveSphereTransform != null)
 				{
 					effectObject.transform.position = _moveSphereTransform.transform.position;

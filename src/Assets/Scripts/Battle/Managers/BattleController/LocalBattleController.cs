@@ -284,7 +284,7 @@ namespace Battle.Controller
 						bonus += tower.GetEffectValue(TowerEffectType.ARMOR_BUFF);
 						if (tower is DefensiveTower)
 						{
-							bonus += ((DefensiveTower)tower).Level + 1;
+							bonus += tower.Level + 1;
 						}
 						
 						deal = Math.Max(0, deal - bonus);
@@ -296,7 +296,7 @@ namespace Battle.Controller
 						EnterHouseSoulsPooledEffect effect = SceneSingleton<BattlePoolsSingleton>.Instance.enterTowerEffectPool.GetFromPool() as EnterHouseSoulsPooledEffect;
 						if (effect != null && tower.enterTowerPoint != null)
 						{
-							effect.SetSoulsElements(tower.Element, squad.Element, isWin ? ((float)2 * (float)other) : ((float)4 * (float)deal));
+							effect.SetSoulsElements(tower.Element, squad.Element, isWin ? (2f * other) : (4f * deal));
 							effect.cachedTransform.position = tower.enterTowerPoint.position;
 						}
 

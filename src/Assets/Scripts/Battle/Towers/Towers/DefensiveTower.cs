@@ -102,7 +102,7 @@ public sealed class DefensiveTower : BaseTransformTower
 				PopBattleInformation fromPool = SceneSingleton<BattlePoolsSingleton>.Instance.popMessagePool.GetFromPool();
 				fromPool.cachedTransform.position = cachedTransform.position + new Vector3(0.08f, 0.2f);
 				string message = null;
-				float fraction = Mathf.Abs(damage - (float)(int)damage);
+				float fraction = Mathf.Abs(damage - (int)damage);
 				message = ((!(fraction < 0.1f)) ? (Mathf.Abs(damage).ToString("f1") + "!") : (Mathf.Abs(damage).ToString("f0") + "!"));
 				fromPool.InitializeShotData(1, message);
 			}

@@ -60,7 +60,7 @@ namespace Battle.InitializeData
             {
                 HouseInitializeData data = new HouseInitializeData(id, playerID, position, soldiersCount, level);
                 data.SetHouseValues(HouseTower.MAX_CAPACITY[level], HouseTower.LEVEL_UP_PRICE[level]);
-                return data as TowerInitializeData;
+                return data;
             }
             else if (type == TowerType.DEFENSIVE)
             {

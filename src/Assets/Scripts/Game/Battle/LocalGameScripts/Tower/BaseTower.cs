@@ -96,7 +96,7 @@ public abstract class BaseTower : CachedTransform
 		TowerPowerCloud powerCloud = GetComponentInChildren<TowerPowerCloud>();
 		if (powerCloud != null)
 		{
-			_towerPowerCloud = (TowerPowerCloud)Instantiate(BattleFactory.Instance.resCollection.powerCloudPrefab, powerCloud.transform.position, Quaternion.identity);
+			_towerPowerCloud = Instantiate(BattleFactory.Instance.resCollection.powerCloudPrefab, powerCloud.transform.position, Quaternion.identity);
 			_towerPowerCloud.transform.SetParent(cachedTransform);
 			Destroy(powerCloud.gameObject);
 		}
@@ -126,7 +126,7 @@ public abstract class BaseTower : CachedTransform
 		PooledEffect attentionEffect = BattleFactory.Instance.effectPrefabCollection.towerAttentionEffect;
 		if (attentionEffect != null)
 		{
-			attentionEffect = Instantiate(attentionEffect) as PooledEffect;
+			attentionEffect = Instantiate(attentionEffect);
 			attentionEffect.cachedTransform.SetParent(cachedTransform, false);
 			attentionEffect.SetStartColorForAllParticles(ElementValues.GetColorByElement(Element));
 		}
@@ -154,7 +154,7 @@ public abstract class BaseTower : CachedTransform
 			else {
 				effectPrefab = BattleFactory.Instance.effectPrefabCollection.magicShieldEffectSmall;
 			}
-			_protectRuneEffect = (ParticleTemporaryEffect)Instantiate(effectPrefab);
+			_protectRuneEffect = Instantiate(effectPrefab);
 			_protectRuneEffect.transform.SetParent(cachedTransform, false);
 		}
 	}

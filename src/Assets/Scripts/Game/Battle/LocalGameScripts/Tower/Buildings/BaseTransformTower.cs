@@ -242,7 +242,7 @@ public abstract class BaseTransformTower : BaseTower
 		GameObject towerTransformEffect = BattleFactory.Instance.effectPrefabCollection.GetTowerTransformEffectPrefab(Element);
 		if (towerTransformEffect != null)
 		{
-			GameObject effect = Instantiate(towerTransformEffect) as GameObject;
+			GameObject effect = Instantiate(towerTransformEffect);
 			effect.transform.SetParent(cachedTransform, false);
 		}
 	}
