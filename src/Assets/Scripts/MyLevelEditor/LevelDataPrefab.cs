@@ -32,9 +32,9 @@ public class LevelDataPrefab : CachedTransform, ILevelData
         for (byte i = 0; i < towers.Length; i++)
             towers[i].UpdatesTowersArray(i, towers);
 
-        int incidex = towers.Length;
+        int firstSpawnID = towers.Length;
         for (byte i = 0; i < spawns.Length; i++)
-            spawns[i].UpdatesTowersArray((byte)(incidex + i), towers);
+            spawns[i].UpdatesTowersArray((byte)(firstSpawnID + i), towers);
 
         Transform pathContainer = cachedTransform.FindChild("Paths");
         if (pathContainer == null)

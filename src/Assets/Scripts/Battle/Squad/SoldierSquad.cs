@@ -268,7 +268,7 @@ namespace Battle.Squad
                 return soldiers;
             }
 
-            List<SoldierSize> result4 = new List<SoldierSize>();
+            List<SoldierSize> soldierSizes = new List<SoldierSize>();
             int maxCountSoldiersOnSquad = 3;
             if (power > 15)
             {
@@ -294,32 +294,32 @@ namespace Battle.Squad
 
             for (; bigCount > 0; bigCount--)
             {
-                if (result4.Count >= maxCountSoldiersOnSquad)
+                if (soldierSizes.Count >= maxCountSoldiersOnSquad)
                 {
                     break;
                 }
-                result4.Add(SoldierSize.BIG);
+                soldierSizes.Add(SoldierSize.BIG);
             }
 
             for (; addMedium; mediumCount--)
             {
-                if (result4.Count >= maxCountSoldiersOnSquad || mediumCount <= 0)
+                if (soldierSizes.Count >= maxCountSoldiersOnSquad || mediumCount <= 0)
                 {
                     break;
                 }
-                result4.Add(SoldierSize.MEDIUM);
+                soldierSizes.Add(SoldierSize.MEDIUM);
             }
 
             for (; addSmall; restPower--)
             {
-                if (result4.Count >= maxCountSoldiersOnSquad || restPower < 1)
+                if (soldierSizes.Count >= maxCountSoldiersOnSquad || restPower < 1)
                 {
                     break;
                 }
-                result4.Add(SoldierSize.SMALL);
+                soldierSizes.Add(SoldierSize.SMALL);
             }
 
-            return result4;
+            return soldierSizes;
         }
 
         private static Vector3[] _soldiersPosition = new Vector3[]  {

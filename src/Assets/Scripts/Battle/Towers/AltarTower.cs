@@ -110,7 +110,7 @@ public sealed class AltarTower : BaseTransformTower
         if (initializeData is AltarInitializeData)
         {
             AltarInitializeData altarData = initializeData as AltarInitializeData;
-            SetRuneProgress(altarData.runeProgressPario);
+            SetRuneProgress(altarData.runeProgressRatio);
         }
     }
 

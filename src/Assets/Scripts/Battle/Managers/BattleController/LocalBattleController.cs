@@ -562,24 +562,24 @@ namespace Battle.Controller
 				if (_towers[i] is BaseTransformTower)
 				{
 					
-					BaseTransformTower transform = _towers[i] as BaseTransformTower;
-					if (transform.isTransformInProgress)
+					BaseTransformTower transformTower = _towers[i] as BaseTransformTower;
+					if (transformTower.isTransformInProgress)
 					{
 						
-						TargetTransformValues targetTower = transform.targetTransformValues;
-						if (transform.transformationTimeLeft <= 0f && targetTower != null)
+						TargetTransformValues targetTower = transformTower.targetTransformValues;
+						if (transformTower.transformationTimeLeft <= 0f && targetTower != null)
 						{
 							
-							TowerInitializeData initTower = TowerInitializeData.ConstructDefaultData(transform.UniqueID, 
-							                                transform.cachedTransform.position, 
+							TowerInitializeData initTower = TowerInitializeData.ConstructDefaultData(transformTower.UniqueID, 
+							                                transformTower.cachedTransform.position, 
 							                                targetTower.towerType, 
 							                                targetTower.controlledID, 
-							                                transform.SoldierCount, 
+							                                transformTower.SoldierCount, 
 							                                targetTower.level);
 
-							SuccessTransformTower successTransform = new SuccessTransformTower(this.BattleTime, transform.UniqueID, initTower);
+							SuccessTransformTower successTransform = new SuccessTransformTower(this.BattleTime, transformTower.UniqueID, initTower);
 							ExecuteSuccessTransformTower(successTransform);
-							transform.StopTransformation();
+							transformTower.StopTransformation();
 						}
 					}
 				}
@@ -598,9 +598,9 @@ namespace Battle.Controller
 
 			if (defTower.Element != ElementType.EMPTY && defTower.State == DefensiveTowerState.WAIT_SHOOT)
 			{
-				float minSoldiersFoShoot = BattleConstants.SHOOT_COST_RATIO * (defTower.Level + 1);
-				bool hasiEnoughForShoot = defTower.SoldierCount >= minSoldiersFoShoot;
-				if (!hasiEnoughForShoot)
+				float minSoldiersForShoot = BattleConstants.SHOOT_COST_RATIO * (defTower.Level + 1);
+				bool hasEnoughForShoot = defTower.SoldierCount >= minSoldiersForShoot;
+				if (!hasEnoughForShoot)
 				{
 					defTower.ChangeState(DefensiveTowerState.UPDATE_DELAY);
 					return;
@@ -631,7 +631,7 @@ namespace Battle.Controller
 
 					shootAction.SetBulletValues(_lastBulletID, defTower.Element, damage, BaseBullet.BULLET_SPEED, 0);
 					_lastBulletID++;
-					defTower.SetSoldierCount(defTower.SoldierCount - minSoldiersFoShoot);
+					defTower.SetSoldierCount(defTower.SoldierCount - minSoldiersForShoot);
 
 					ExecuteDefenciveShoot(shootAction);
 					defTower.ChangeState(DefensiveTowerState.RECOVERY);

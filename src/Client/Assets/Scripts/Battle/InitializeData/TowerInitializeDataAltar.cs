@@ -6,7 +6,7 @@ namespace Battle.InitializeData
 {
     public class AltarInitializeData : TowerInitializeData
     {
-        public float runeProgressPario;
+        public float runeProgressRatio;
 
         public AltarInitializeData(byte[] serializeArray) : base(serializeArray)
         {
@@ -20,7 +20,7 @@ namespace Battle.InitializeData
         public void SetAltarValues(float maxCapacity, float runeProgressRatio)
         {
             towerMaxCapacity = maxCapacity;
-            runeProgressPario = runeProgressRatio;
+            this.runeProgressRatio = runeProgressRatio;
         }
 
         public override void wrap(byte[] b)
@@ -38,7 +38,7 @@ namespace Battle.InitializeData
             towerMaxCapacity = reader.ReadFloat();
             towerNextLevelPrice = reader.ReadFloat();
 
-            runeProgressPario = reader.ReadFloat();
+            runeProgressRatio = reader.ReadFloat();
 
             byte[] effectArray = reader.TryReadSerializeObjectBytesArray();
             TryDeserializeEffects(effectArray);
