@@ -415,8 +415,7 @@ public class LevelDataPrefab : CachedTransform, ILevelData
         if (pathContainer == null)
             return null;
 
-        TowerPathCreater[] childen = pathContainer.GetComponentsInChildren<TowerPathCreater>();
-        return childen;
+        return pathContainer.GetComponentsInChildren<TowerPathCreater>();
     }
 
     private TowerInitializerComponent[] GetInitializeTowersData()
