@@ -167,7 +167,7 @@ namespace Battle.Controller
 					squadData.pathDirection = direction;
 					squadData.soldiersPower = soldiersCount;
 					squadData.squadKind = SquadKind.DEFAULT_SOLDIER_SQUAD;
-					squadData.moveSpeed = 0.19f;
+					squadData.moveSpeed = AbstractSquad.DEFAULT_MOVE_SPEED;
 					
 					AttackAction attack = new AttackAction(actionTime, squadData);
 
@@ -284,7 +284,7 @@ namespace Battle.Controller
 						bonus += tower.GetEffectValue(TowerEffectType.ARMOR_BUFF);
 						if (tower is DefensiveTower)
 						{
-							bonus += ((DefensiveTower)tower).Level + 1;
+							bonus += tower.Level + 1;
 						}
 						
 						deal = Math.Max(0, deal - bonus);
@@ -296,7 +296,7 @@ namespace Battle.Controller
 						EnterHouseSoulsPooledEffect effect = SceneSingleton<BattlePoolsSingleton>.Instance.enterTowerEffectPool.GetFromPool() as EnterHouseSoulsPooledEffect;
 						if (effect != null && tower.enterTowerPoint != null)
 						{
-							effect.SetSoulsElements(tower.Element, squad.Element, isWin ? ((float)2 * (float)other) : ((float)4 * (float)deal));
+							effect.SetSoulsElements(tower.Element, squad.Element, isWin ? (2f * other) : (4f * deal));
 							effect.cachedTransform.position = tower.enterTowerPoint.position;
 						}
 
@@ -562,24 +562,24 @@ namespace Battle.Controller
 				if (_towers[i] is BaseTransformTower)
 				{
 					
-					BaseTransformTower transform = _towers[i] as BaseTransformTower;
-					if (transform.isTransformInProgress)
+					BaseTransformTower transformTower = _towers[i] as BaseTransformTower;
+					if (transformTower.isTransformInProgress)
 					{
 						
-						TargetTransformValues targetTower = transform.targetTransformValues;
-						if (transform.transformationTimeLeft <= 0f && targetTower != null)
+						TargetTransformValues targetTower = transformTower.targetTransformValues;
+						if (transformTower.transformationTimeLeft <= 0f && targetTower != null)
 						{
 							
-							TowerInitializeData initTower = TowerInitializeData.ConstructDefaultData(transform.UniqueID, 
-							                                transform.cachedTransform.position, 
+							TowerInitializeData initTower = TowerInitializeData.ConstructDefaultData(transformTower.UniqueID, 
+							                                transformTower.cachedTransform.position, 
 							                                targetTower.towerType, 
 							                                targetTower.controlledID, 
-							                                transform.SoldierCount, 
+							                                transformTower.SoldierCount, 
 							                                targetTower.level);
 
-							SuccessTransformTower successTransform = new SuccessTransformTower(this.BattleTime, transform.UniqueID, initTower);
+							SuccessTransformTower successTransform = new SuccessTransformTower(this.BattleTime, transformTower.UniqueID, initTower);
 							ExecuteSuccessTransformTower(successTransform);
-							transform.StopTransformation();
+							transformTower.StopTransformation();
 						}
 					}
 				}
@@ -598,9 +598,9 @@ namespace Battle.Controller
 
 			if (defTower.Element != ElementType.EMPTY && defTower.State == DefensiveTowerState.WAIT_SHOOT)
 			{
-				float minSoldiersFoShoot = 0.7f * (defTower.Level + 1);
-				bool hasiEnoughForShoot = defTower.SoldierCount >= minSoldiersFoShoot;
-				if (!hasiEnoughForShoot)
+				float minSoldiersForShoot = BattleConstants.SHOOT_COST_RATIO * (defTower.Level + 1);
+				bool hasEnoughForShoot = defTower.SoldierCount >= minSoldiersForShoot;
+				if (!hasEnoughForShoot)
 				{
 					defTower.ChangeState(DefensiveTowerState.UPDATE_DELAY);
 					return;
@@ -610,7 +610,7 @@ namespace Battle.Controller
 
 				if (squadInRadius == null)
 				{
-					AbstractSquad[] squads = GetSquadsInRadius(defTower.cachedTransform.position, defTower.ShootDistance, 0.7f);
+					AbstractSquad[] squads = GetSquadsInRadius(defTower.cachedTransform.position, defTower.ShootDistance, BattleConstants.DEFENCIVE_CIRCLE_ELLIPTICITY);
 					for (int i = 0; i < squads.Length; i++)
 					{
 						if (squads[i].Element != defTower.Element)
@@ -631,7 +631,7 @@ namespace Battle.Controller
 
 					shootAction.SetBulletValues(_lastBulletID, defTower.Element, damage, BaseBullet.BULLET_SPEED, 0);
 					_lastBulletID++;
-					defTower.SetSoldierCount(defTower.SoldierCount - minSoldiersFoShoot);
+					defTower.SetSoldierCount(defTower.SoldierCount - minSoldiersForShoot);
 
 					ExecuteDefenciveShoot(shootAction);
 					defTower.ChangeState(DefensiveTowerState.RECOVERY);
