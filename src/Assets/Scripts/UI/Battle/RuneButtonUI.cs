@@ -102,7 +102,7 @@ public class RuneButtonUI : CachedRectTransform, UnityEngine.EventSystems.IPoint
         {
             _runeContainerRectTransform.gameObject.SetActive( true );
             _icon.sprite = GetRuneSprite( rune.runeType );
-            int starsContainerId = Mathf.Clamp( rune.level, 0, 5 );
+            int starsContainerId = Mathf.Clamp( rune.level, 0, Rune.MAX_LEVEL );
             for( int i = 0; i < _levelStarsContainers.Length; i++ )
             {
                 _levelStarsContainers[i].SetActive( i == starsContainerId );

@@ -61,7 +61,7 @@ public class BattleResultUI : CachedRectTransform
 
 				var playerManager = PlayerManager.Instance;
 				float ratio = 1f;
-				if (player.level < 5)
+				if (player.level < PlayerManager.MAX_LEVEL)
 				{
 					ratio = (float) player.expAtStart / (float) playerManager.GetLevelUpExpirienceCount(player.level);
 				}
