@@ -46,7 +46,7 @@ public class BattleResultUI : CachedRectTransform
 
 		if (player != null)
 		{		
-			PlayerPortretUI playerPortret = (PlayerPortretUI) Instantiate(GameResource.Instance.prefabsCollection.playerPortretPrefab);
+			PlayerPortretUI playerPortret = Instantiate(GameResource.Instance.prefabsCollection.playerPortretPrefab);
 			playerPortret.cachedRectTransform.SetParent(_mainContainer, false);
 			playerPortret.cachedRectTransform.anchoredPosition = new Vector2(0, -30);
 			playerPortret.cachedRectTransform.SetAsLastSibling();

@@ -137,7 +137,7 @@ public class CampaignLevelPreviewUI : OnClickedUIBehavion
 			if (_bestTimeText != null)
 			{
 				_bestTimeText.gameObject.SetActive(record > 0);
-				_bestTimeText.text = LanguageManager.GetText("Best_time") + ":  " + MyMathfUtils.TimeSecToString((int) record);
+				_bestTimeText.text = LanguageManager.GetText("Best_time") + ":  " + MyMathfUtils.TimeSecToString(record);
 			}
 		}
 	}
