@@ -23,7 +23,7 @@ namespace Tutorial
 
             string text = LanguageManager.GetText("tutorial2_step0");
 
-            int percentage = Mathf.RoundToInt(70f);
+            int percentage = 70;
             text = string.Format(text, _specialColor + percentage + "%</color>");
 
             _dialogUI.SetText(text);

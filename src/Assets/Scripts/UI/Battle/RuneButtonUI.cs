@@ -227,8 +227,7 @@ public class RuneButtonUI : CachedRectTransform, UnityEngine.EventSystems.IPoint
                 }
                 else
                 {
-                    Vector2 a = ( _moveDirection * Time.deltaTime + _runeContainerRectTransform.anchoredPosition ) * _moveDirectionRatio + ( 1f - _moveDirectionRatio ) * newPos;
-                    _runeContainerRectTransform.anchoredPosition = a;
+                    _runeContainerRectTransform.anchoredPosition = ( _moveDirection * Time.deltaTime + _runeContainerRectTransform.anchoredPosition ) * _moveDirectionRatio + ( 1f - _moveDirectionRatio ) * newPos;
                     _moveDirectionRatio = Mathf.Clamp01( _moveDirectionRatio - Time.deltaTime / MOVE_DIRECTION_TIME );
                 }
             }
