@@ -54,16 +54,16 @@ namespace Battle.InputCommander
                 }
             }
             BaseTower towerToRemove = null;
-            BaseTower playeredTower = null;
+            BaseTower replacementTower = null;
             bool anyNull = false;
             foreach (BaseTower tower in selectedTowers)
             {
                 if (tower == null)
                 {
                     anyNull = true;
-                    BaseTower destroyedTower = _allTowers[tower.UniqueID];
-                    if (destroyedTower.PlayerID == ControlledPlayerID)
-                        playeredTower = destroyedTower;
+                    BaseTower newTower = _allTowers[tower.UniqueID];
+                    if (newTower.PlayerID == ControlledPlayerID)
+                        replacementTower = newTower;
                 }
 
                 if (tower.PlayerID != ControlledPlayerID)
@@ -75,10 +75,10 @@ namespace Battle.InputCommander
             if (towerToRemove != null)
                 selectedTowers.Remove(towerToRemove);
 
-            if (playeredTower != null)
+            if (replacementTower != null)
             {
-                selectedTowers.Add(playeredTower);
-                playeredTower.SetSelected(true, selectedTowers.Count <= 1);
+                selectedTowers.Add(replacementTower);
+                replacementTower.SetSelected(true, selectedTowers.Count <= 1);
             }
         }
 

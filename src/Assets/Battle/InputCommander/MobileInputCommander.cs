@@ -79,9 +79,9 @@ namespace Battle.InputCommander
                 else if (Vector2.Distance((Vector2)Input.mousePosition, _mouseDownPosition) > BEGIN_DRAG_DIFFERENCE)
                 {
                     _isDragAndMultipleSelection = true;
-                    BaseTower t1 = FindTowerInClickPosition(_mouseDownPosition);
-                    if (t1 != null)
-                        AddTowerToSelected(t1);
+                    BaseTower pressedTower = FindTowerInClickPosition(_mouseDownPosition);
+                    if (pressedTower != null)
+                        AddTowerToSelected(pressedTower);
                 }
             }
             else if (Input.GetMouseButtonUp(0))

@@ -202,9 +202,9 @@ namespace Battle.InputCommander
 
             if (towers == null)
             {
-                BaseTower towerr = FindTowerInClickPosition(Input.mousePosition);
-                if (towerr != null && towerr.PlayerID == _battleController.ControlledPlayerID)
-                    SelectActiveTower(towerr);
+                BaseTower towerUnderMouse = FindTowerInClickPosition(Input.mousePosition);
+                if (towerUnderMouse != null && towerUnderMouse.PlayerID == _battleController.ControlledPlayerID)
+                    SelectActiveTower(towerUnderMouse);
             }
             else if (towers.Length == 1)
                 SelectActiveTower(towers[0]);

@@ -20,8 +20,8 @@ namespace Tutorial
 		protected override void Initialize(ILevelData levelData)
 		{
 			base.Initialize(levelData);
-			byte monsterType = 3;
-			_battlePlayers[1] = new BattlePlayer(monsterType, monsterType, ElementType.DARK, null);
+			byte enemyPlayerID = 3;
+			_battlePlayers[1] = new BattlePlayer(enemyPlayerID, enemyPlayerID, ElementType.DARK, null);
 			_battlePlayers[1].memberKind = BattleMemberKind.ABSTRACT_FORCE;
 			IsAllowedTowerTransform = false;
 			_enemyAI = base.gameObject.AddComponent<SelectActionAI>();
