@@ -269,12 +269,12 @@ public class RuneButtonUI : CachedRectTransform, UnityEngine.EventSystems.IPoint
             if( _treeBonusEffect > 0f )
             {
                 descrString += "\n" + LanguageManager.GetText( "runeDescription" + (int)rune.runeType + "_1" );
-                descrString = string.Format( descrString, SPECIAL_GREEN_COLOR_OPEN_TAG + (int)( MAX_SIZE_TRANSFORM_SPEED_INSEC * _treeBonusEffect ) + "</color>" );
+                descrString = string.Format( descrString, SPECIAL_GREEN_COLOR_OPEN_TAG + (int)( 100f * _treeBonusEffect ) + "</color>" );
             }
         }
         else if( rune.runeType == RuneType.DEAL_DAMAGE || rune.runeType == RuneType.DESTROY_LEVEL )
         {
-            float calculatedParameter = Mathf.Round( Math.Min( MAX_SIZE_TRANSFORM_SPEED_INSEC * defaultRunePower * ( 1f + _treeBonusEffect ), MAX_SIZE_TRANSFORM_SPEED_INSEC ) );
+            float calculatedParameter = Mathf.Round( Math.Min( 100f * defaultRunePower * ( 1f + _treeBonusEffect ), 100f ) );
             if( _treeBonusEffect > 0f )
             {
                 descrString = string.Format( descrString, SPECIAL_GREEN_COLOR_OPEN_TAG + calculatedParameter + "</color>" );
@@ -299,7 +299,7 @@ public class RuneButtonUI : CachedRectTransform, UnityEngine.EventSystems.IPoint
 
 
         TooltipUI.Instance.ShowTooltip( descrString );
-        TooltipUI.Instance.SetPosition( cachedRectTransform.position + _tooltipOffsetPos * cachedRectTransform.sizeDelta.y / MAX_SIZE_TRANSFORM_SPEED_INSEC );
+        TooltipUI.Instance.SetPosition( cachedRectTransform.position + _tooltipOffsetPos * cachedRectTransform.sizeDelta.y / 100f );
     }
     internal void SetRuneImageAtScreenPos( Vector3 position )
     {
