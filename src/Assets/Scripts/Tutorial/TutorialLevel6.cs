@@ -280,8 +280,8 @@ namespace Tutorial
 			if (_protectedLevelTimer > 120.0f) //1 spawn point
 			{
 				spawnerIndex = (int)(3.0f * UnityEngine.Random.value);
-				_spawnIntervalTimer = 0.6f + _protectedLevelTimer / 180.0f;
-				power = 1.0f + UnityEngine.Random.value + (180.0f - _protectedLevelTimer) / 20.0f;
+				_spawnIntervalTimer = 0.6f + _protectedLevelTimer / PROTECT_TIME;
+				power = 1.0f + UnityEngine.Random.value + (PROTECT_TIME - _protectedLevelTimer) / 20.0f;
 			}
 			else if (_protectedLevelTimer > 60.0f) //2 spawn points
 			{
