@@ -46,7 +46,7 @@ public class BattleResultUI : CachedRectTransform
 
 		if (player != null)
 		{		
-			PlayerPortretUI playerPortret = (PlayerPortretUI) Instantiate(GameResource.Instance.prefabsCollection.playerPortretPrefab);
+			PlayerPortretUI playerPortret = Instantiate(GameResource.Instance.prefabsCollection.playerPortretPrefab);
 			playerPortret.cachedRectTransform.SetParent(_mainContainer, false);
 			playerPortret.cachedRectTransform.anchoredPosition = new Vector2(0, -30);
 			playerPortret.cachedRectTransform.SetAsLastSibling();
@@ -61,7 +61,7 @@ public class BattleResultUI : CachedRectTransform
 
 				var playerManager = PlayerManager.Instance;
 				float ratio = 1f;
-				if (player.level < 5)
+				if (player.level < PlayerManager.MAX_LEVEL)
 				{
 					ratio = (float) player.expAtStart / (float) playerManager.GetLevelUpExpirienceCount(player.level);
 				}
