@@ -25,7 +25,7 @@ namespace MyNetwork.ClientMessage
 			BigEndianByteBuffer buffer = new BigEndianByteBuffer();
 			buffer.WriteShort(7);
 			buffer.WriteInt(NetworkManager.SESSION_KEY);
-			buffer.WriteShort(200);
+			buffer.WriteShort(NetMessageCode.ACTIVE_BATTLES_LIST_INFO);
 
 			buffer.WriteByte((byte)battleType);
 

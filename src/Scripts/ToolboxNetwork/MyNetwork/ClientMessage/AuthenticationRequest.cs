@@ -23,7 +23,7 @@ namespace MyNetwork.ClientMessage
 		public byte[] toByteArray(){
 			BigEndianByteBuffer buffer = new BigEndianByteBuffer();
 			buffer.WriteInt(MyNetwork.NetworkManager.SESSION_KEY);
-			buffer.WriteShort(10);
+			buffer.WriteShort(NetMessageCode.AUTHENTICATIONRE_REQUEST);
 
 			buffer.WriteByte(0);	//clientBuildVersion
 			buffer.WriteByte(2);	//type platform mobile

@@ -26,7 +26,7 @@ namespace MyNetwork.ClientMessage
 			BigEndianByteBuffer buffer = new BigEndianByteBuffer ();
 			buffer.WriteShort( 7 + battleMsgBytes.Length );
 			buffer.WriteInt( NetworkManager.SESSION_KEY );
-			buffer.WriteShort( 100 );
+			buffer.WriteShort( NetMessageCode.BATTLE_MESSAGE );
 			buffer.WriteByte( headerCode );
 			buffer.WriteBytes( battleMsgBytes );
 			return buffer.ToArray();

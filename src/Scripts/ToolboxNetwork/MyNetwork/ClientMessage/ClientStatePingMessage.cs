@@ -17,7 +17,7 @@ namespace MyNetwork.ClientMessage
 			BigEndianByteBuffer buffer = new BigEndianByteBuffer();
 			buffer.WriteShort(8);
 			buffer.WriteInt(NetworkManager.SESSION_KEY);
-			buffer.WriteShort(1);
+			buffer.WriteShort(NetMessageCode.PING);
 			buffer.WriteShort( (int)GameManager.Instance.currentScene );
 			return buffer.ToArray();
 		}

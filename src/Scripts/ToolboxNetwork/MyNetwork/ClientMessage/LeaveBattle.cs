@@ -15,7 +15,7 @@ namespace MyNetwork.ClientMessage
 			BigEndianByteBuffer buffer = new BigEndianByteBuffer();
 			buffer.WriteShort(6);
 			buffer.WriteInt( NetworkManager.SESSION_KEY );
-			buffer.WriteShort( 103 );
+			buffer.WriteShort( NetMessageCode.LEAVE_BATTLE );
 			return buffer.ToArray();
 		}
 	}

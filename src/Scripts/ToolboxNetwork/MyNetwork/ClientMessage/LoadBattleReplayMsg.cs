@@ -20,7 +20,7 @@ namespace MyNetwork.ClientMessage
 			BigEndianByteBuffer buffer = new BigEndianByteBuffer();
 			buffer.WriteShort(14);
 			buffer.WriteInt(NetworkManager.SESSION_KEY);
-			buffer.WriteShort(130);
+			buffer.WriteShort(NetMessageCode.LOAD_REPLAY_BATTLE);
 			buffer.WriteLong(battleID);
 			return buffer.ToArray();
 		}

@@ -24,7 +24,7 @@ namespace MyNetwork.ClientMessage
 			BigEndianByteBuffer buffer = new BigEndianByteBuffer();
 			buffer.WriteShort(8);
 			buffer.WriteInt(NetworkManager.SESSION_KEY);
-			buffer.WriteShort(201);//REQUEST_FROM_CLIENT_TO_TOKYO_SERVER + LOAD_CAMPAIGN_TOP_BATTLES
+			buffer.WriteShort(NetMessageCode.LOAD_COMPANING_TOP_BATTLES_LIST);
 
 			buffer.WriteByte(section);
 			buffer.WriteByte(level);

@@ -17,7 +17,7 @@ namespace MyNetwork.ClientMessage
 			BigEndianByteBuffer buffer = new BigEndianByteBuffer();
 			buffer.WriteShort(6);
 			buffer.WriteInt(NetworkManager.SESSION_KEY);
-			buffer.WriteShort(202);
+			buffer.WriteShort(NetMessageCode.MULTIPLAYER_SCENE_STATISTIC);
 			return buffer.ToArray();
 		}
 

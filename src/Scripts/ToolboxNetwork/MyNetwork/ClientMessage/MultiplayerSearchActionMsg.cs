@@ -34,7 +34,7 @@ namespace MyNetwork.ClientMessage
 		public byte[] toByteArray(){
 			BigEndianByteBuffer buffer = new BigEndianByteBuffer();
 			buffer.WriteInt(NetworkManager.SESSION_KEY);
-			buffer.WriteShort(101);
+			buffer.WriteShort(NetMessageCode.MULTIPLAYER_SEARCH_ACTION);
 
 			buffer.WriteByte((byte)actionType);
 			buffer.WriteByte((byte)battleType);

@@ -18,7 +18,7 @@ namespace MyNetwork.ClientMessage
 			BigEndianByteBuffer buffer = new BigEndianByteBuffer();
 			buffer.WriteShort(11);
 			buffer.WriteInt(NetworkManager.SESSION_KEY);
-			buffer.WriteShort(20);	//REQUEST_FROM_CLIENT_TO_SERVER + ON_TUTORIAL_LEVEL_COMPLITE
+			buffer.WriteShort(NetMessageCode.TUTORIAL_STEP_COMPLITE);
 
 			buffer.WriteByte(levelIndex);
 			buffer.WriteInt(battleTime);
