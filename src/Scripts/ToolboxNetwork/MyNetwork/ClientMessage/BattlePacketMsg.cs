@@ -34,7 +34,7 @@ namespace MyNetwork.ClientMessage
 
 		public void wrap (byte[] b)
 		{
-			int startIndex = 8;
+			int startIndex = NetConstants.SERVER_MSG_HEADER;
 			if(b.Length <= startIndex) return;
 			headerCode = b[startIndex];
 			battleMsgBytes = new byte[ b.Length - startIndex - 1];

@@ -28,7 +28,7 @@ namespace MyNetwork.ClientMessage
 
 		public void wrap( byte[] b ){
 			BigEndianByteBuffer buffer = new BigEndianByteBuffer(b);
-			buffer.positionIndex = 8;
+			buffer.positionIndex = NetConstants.SERVER_MSG_HEADER;
 			battleID = buffer.ReadLong();
 			replaySuccesBeginLoad = buffer.ReadBoolean();
 		}

@@ -35,7 +35,7 @@ namespace MyNetwork.ClientMessage
 
 		public void wrap( byte[] b ) {
 			BigEndianByteBuffer buffer = new BigEndianByteBuffer(b);
-			buffer.positionIndex = 8;
+			buffer.positionIndex = NetConstants.SERVER_MSG_HEADER;
 
 			section = buffer.ReadByte();
 			level = buffer.ReadByte();

@@ -24,7 +24,7 @@ namespace MyNetwork.ClientMessage
 
 		public void wrap( byte[] b ){
 			BigEndianByteBuffer buffer = new BigEndianByteBuffer(b);
-			buffer.positionIndex = 8;
+			buffer.positionIndex = NetConstants.SERVER_MSG_HEADER;
 			playersOnline = buffer.ReadShort();
 			inWaitingMultiplayer = buffer.ReadShort();
 			multiplayerBattlesOnline = buffer.ReadShort();

@@ -56,7 +56,7 @@ namespace MyNetwork.ClientMessage
 
 		public void wrap( byte[] b ){
 			BigEndianByteBuffer buffer = new BigEndianByteBuffer(b);
-			buffer.positionIndex = 8;
+			buffer.positionIndex = NetConstants.SERVER_MSG_HEADER;
 			actionType = (MultiplayerActionType)buffer.ReadByte();
 			battleType = (BattleType)buffer.ReadByte();
 			resultCode = buffer.ReadByte();
