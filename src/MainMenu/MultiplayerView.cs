@@ -110,7 +110,7 @@ namespace MainMenu
             //fill player information
             if (isSelectedServer)
             {
-                _playerInformation.InitializeRunesUI(6, playerProgress.runesToBattleList,
+                _playerInformation.InitializeRunesUI(GameConstants.MAX_INBATTLE_RUNES_COUNT, playerProgress.runesToBattleList,
                                                          playerProgress.currentSkillTreeBonuses);
 
                 _playerInformation.UpdateSkillTreeUI(PlayerManager.Instance.GetSelectedSkillTree());

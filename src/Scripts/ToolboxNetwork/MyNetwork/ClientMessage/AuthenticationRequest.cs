@@ -25,7 +25,7 @@ namespace MyNetwork.ClientMessage
 			buffer.WriteInt(MyNetwork.NetworkManager.SESSION_KEY);
 			buffer.WriteShort(NetMessageCode.AUTHENTICATIONRE_REQUEST);
 
-			buffer.WriteByte(0);	//clientBuildVersion
+			buffer.WriteByte(GameConstants.CLIENT_VERSION);	//clientBuildVersion
 			buffer.WriteByte(2);	//type platform mobile
 
 			buffer.WriteByte(_authKind);
