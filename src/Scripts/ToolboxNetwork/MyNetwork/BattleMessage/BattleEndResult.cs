@@ -25,9 +25,9 @@ namespace MyNetwork.BattleMessage
 		public void wrap (byte[] b)
 		{
 			BigEndianByteBuffer buffer = new BigEndianByteBuffer( b );
-			short padding = buffer.ReadShort();
+			short playersCount = buffer.ReadShort();
 			battleRewards = new Dictionary<byte, BattleRewards>();
-			for(int i = 0; i < padding; i ++){
+			for(int i = 0; i < playersCount; i ++){
 				byte playerID = buffer.ReadByte();
 				short index = buffer.ReadShort();
 				BattleRewards rewards = null;

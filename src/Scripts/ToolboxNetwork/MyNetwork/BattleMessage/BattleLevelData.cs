@@ -28,8 +28,8 @@ namespace MyNetwork.BattleMessage
 		{
 			BigEndianByteBuffer buffer = new BigEndianByteBuffer(b);
 			backgroundMapID = buffer.ReadShort();
-			int padding = buffer.ReadShort();
-			paths = new SquadPathData[padding];
+			int pathsCount = buffer.ReadShort();
+			paths = new SquadPathData[pathsCount];
 			DebugManager.Log("PATHS count = " + paths.Length + ", packet size (" + b.Length + ")");
 			for(int i = 0;i < paths.Length; i ++){
 				int id = buffer.ReadShort();

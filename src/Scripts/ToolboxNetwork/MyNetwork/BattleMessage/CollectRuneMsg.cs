@@ -45,8 +45,8 @@ namespace MyNetwork.BattleMessage
 			runeSourceType = (RuneSourceType)buffer.ReadByte();
 			runeSourceID = buffer.ReadByte();
 			if(buffer.CanRead(2)){
-				int padding = (int)buffer.ReadShort();
-				if(padding >= 2){
+				int runeDataLength = buffer.ReadShort();
+				if(runeDataLength >= 2){
 					createdRune = new Rune( buffer.ReadByte(), buffer.ReadByte() );
 				}
 			}
