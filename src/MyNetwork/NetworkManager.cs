@@ -351,11 +351,11 @@ namespace MyNetwork
         void PacketToServerMessage(byte[] packet)
         {
             int sessionKey = ByteUtils.toInt(packet, 2);
-            short OP_CODE = ByteUtils.toShort(packet, 6);
-            Type _message = null;
-            if (_messageClasses.TryGetValue(OP_CODE, out _message))
+            short opCode = ByteUtils.toShort(packet, 6);
+            Type messageClass = null;
+            if (_messageClasses.TryGetValue(opCode, out messageClass))
             {
-                IServerMessage msg = Activator.CreateInstance(_message) as IServerMessage;
+                IServerMessage msg = Activator.CreateInstance(messageClass) as IServerMessage;
                 if (msg != null)
                 {
                     msg.wrap(packet);
