@@ -46,7 +46,7 @@ public class MultiplayerBattleTypeButtonUI : CachedRectTransform, IRecreateUI<Mu
     private Color _overColor = MyMathfUtils.HexToColor(0xFEF23A);
 
     public bool updateOverState = true;
-    public bool isSelecte { get; private set; }
+    public bool isSelected { get; private set; }
     
     #endregion
 
@@ -54,7 +54,7 @@ public class MultiplayerBattleTypeButtonUI : CachedRectTransform, IRecreateUI<Mu
     
     public void SetSelected(bool value)
     {
-        isSelecte = value;
+        isSelected = value;
         if(_activeImage != null) _activeImage.gameObject.SetActive(value);
 
         if (_whiteBattleIcon != null) _whiteBattleIcon.SetActive(true);
@@ -171,7 +171,7 @@ public class MultiplayerBattleTypeButtonUI : CachedRectTransform, IRecreateUI<Mu
     /// </summary>
     void OnMouseEnter()
     {
-        if(isSelecte)
+        if(isSelected)
             return;
         if(_whiteBattleIcon != null) _whiteBattleIcon.SetActive(false);
         if(_gradientColorBattleIcon != null) _gradientColorBattleIcon.SetActive(true);
