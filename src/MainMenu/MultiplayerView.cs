@@ -103,12 +103,12 @@ namespace MainMenu
         {
             UpdateTextLanguage();
 
-            bool isSelectedServer = NetworkManager.Instance != null
+            bool isConnectedToServer = NetworkManager.Instance != null
                                         && NetworkManager.Instance.IsConnectedToServer;
             var playerProgress = PlayerManager.Instance;
 
             //fill player information
-            if (isSelectedServer)
+            if (isConnectedToServer)
             {
                 _playerInformation.InitializeRunesUI(GameConstants.MAX_INBATTLE_RUNES_COUNT, playerProgress.runesToBattleList,
                                                          playerProgress.currentSkillTreeBonuses);
@@ -126,7 +126,7 @@ namespace MainMenu
             for (byte i = 0; i < _multiplayerButtons.Length; ++i)
             {
                 _multiplayerButtons[i].InitializeBattleType(_multiplayerButtons[i].battleType);
-                if (isSelectedServer)
+                if (isConnectedToServer)
                 {
                     _multiplayerButtons[i].SetLeague(playerProgress.GetPlayerLeagueProgress(_multiplayerButtons[i].battleType));
                     _multiplayerButtons[i].OnClickButton += OnClickMultiplayerButton;
