@@ -38,8 +38,7 @@ namespace MyNetwork.BattleMessage
 			buffer.WriteByte(this.towerID);
 			buffer.WriteByte( (byte)this.towerType );
 			buffer.WriteByte( this.targetPlayerID );
-			byte lvlByte = (byte)this.level;
-			buffer.WriteByte( lvlByte );
+			buffer.WriteByte( (byte)this.level );
 			return buffer.ToArray();
 		}
 
