@@ -9,7 +9,7 @@ using UnityEngine;
 
 public class TCPUDPSocketConnection : MyNetwork.INetworkConnection
 {
-    private List<MyNetwork.ClientMessage.IClientMessage> _clientMessagestTCPSent;
+    private List<MyNetwork.ClientMessage.IClientMessage> _messagesToSend;
     private const int TRY_CONNECT_DELAY = 1000;
     private Queue<byte[]> _recvMessages;
 
@@ -25,16 +25,16 @@ public class TCPUDPSocketConnection : MyNetwork.INetworkConnection
     public TCPUDPSocketConnection()
     {
 
-        _clientMessagestTCPSent = new List<MyNetwork.ClientMessage.IClientMessage>();
+        _messagesToSend = new List<MyNetwork.ClientMessage.IClientMessage>();
         _networkEvents = new List<NetworkEvent>();
         _recvMessages = new Queue<byte[]>();
     }
 
     public void SendMessage(MyNetwork.ClientMessage.IClientMessage mess)
     {
-        lock (_clientMessagestTCPSent)
+        lock (_messagesToSend)
         {
-            _clientMessagestTCPSent.Add(mess);
+            _messagesToSend.Add(mess);
         }
     }
 
@@ -86,7 +86,7 @@ public class TCPUDPSocketConnection : MyNetwork.INetworkConnection
             }
 
         }
-        _clientMessagestTCPSent.Clear();
+        _messagesToSend.Clear();
     }
 
     private void TryConnectThread()
@@ -323,11 +323,11 @@ public class TCPUDPSocketConnection : MyNetwork.INetworkConnection
     void TrySendMessages()
     {
         DateTime startTime = DateTime.Now;
-        lock (_clientMessagestTCPSent)
+        lock (_messagesToSend)
         {
             try
             {
-                foreach (IClientMessage msg in _clientMessagestTCPSent)
+                foreach (IClientMessage msg in _messagesToSend)
                 {
                     _writer.Write(msg.toByteArray());
                     _writer.Flush();
@@ -337,7 +337,7 @@ public class TCPUDPSocketConnection : MyNetwork.INetworkConnection
             {
                 Console.WriteLine("send packet exception " + e);
             }
-            _clientMessagestTCPSent.Clear();
+            _messagesToSend.Clear();
 
         }
 
