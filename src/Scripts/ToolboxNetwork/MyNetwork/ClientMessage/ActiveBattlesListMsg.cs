@@ -25,7 +25,7 @@ namespace MyNetwork.ClientMessage
 			BigEndianByteBuffer buffer = new BigEndianByteBuffer();
 			buffer.WriteShort(7);
 			buffer.WriteInt(NetworkManager.SESSION_KEY);
-			buffer.WriteShort(200);
+			buffer.WriteShort(NetMessageCode.ACTIVE_BATTLES_LIST_INFO);
 
 			buffer.WriteByte((byte)battleType);
 
@@ -35,7 +35,7 @@ namespace MyNetwork.ClientMessage
 
 		public void wrap( byte[] b ) {
 			BigEndianByteBuffer buffer = new BigEndianByteBuffer(b);
-			buffer.positionIndex = 8;
+			buffer.positionIndex = NetConstants.SERVER_MSG_HEADER;
 			battleType = (BattleType)buffer.ReadByte();
 			int size = buffer.ReadShort();
 			battlesDataArray = new BattleLoadingData[size];

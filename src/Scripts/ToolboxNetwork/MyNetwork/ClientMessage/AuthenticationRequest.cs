@@ -23,9 +23,9 @@ namespace MyNetwork.ClientMessage
 		public byte[] toByteArray(){
 			BigEndianByteBuffer buffer = new BigEndianByteBuffer();
 			buffer.WriteInt(MyNetwork.NetworkManager.SESSION_KEY);
-			buffer.WriteShort(10);
+			buffer.WriteShort(NetMessageCode.AUTHENTICATIONRE_REQUEST);
 
-			buffer.WriteByte(0);	//clientBuildVersion
+			buffer.WriteByte(GameConstants.CLIENT_VERSION);	//clientBuildVersion
 			buffer.WriteByte(2);	//type platform mobile
 
 			buffer.WriteByte(_authKind);

@@ -20,7 +20,7 @@ namespace MyNetwork.ClientMessage
 			BigEndianByteBuffer buffer = new BigEndianByteBuffer();
 			buffer.WriteShort(14);
 			buffer.WriteInt(NetworkManager.SESSION_KEY);
-			buffer.WriteShort(130);
+			buffer.WriteShort(NetMessageCode.LOAD_REPLAY_BATTLE);
 			buffer.WriteLong(battleID);
 			return buffer.ToArray();
 		}
@@ -28,7 +28,7 @@ namespace MyNetwork.ClientMessage
 
 		public void wrap( byte[] b ){
 			BigEndianByteBuffer buffer = new BigEndianByteBuffer(b);
-			buffer.positionIndex = 8;
+			buffer.positionIndex = NetConstants.SERVER_MSG_HEADER;
 			battleID = buffer.ReadLong();
 			replaySuccesBeginLoad = buffer.ReadBoolean();
 		}

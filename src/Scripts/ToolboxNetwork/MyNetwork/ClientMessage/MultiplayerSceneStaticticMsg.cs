@@ -17,14 +17,14 @@ namespace MyNetwork.ClientMessage
 			BigEndianByteBuffer buffer = new BigEndianByteBuffer();
 			buffer.WriteShort(6);
 			buffer.WriteInt(NetworkManager.SESSION_KEY);
-			buffer.WriteShort(202);
+			buffer.WriteShort(NetMessageCode.MULTIPLAYER_SCENE_STATISTIC);
 			return buffer.ToArray();
 		}
 
 
 		public void wrap( byte[] b ){
 			BigEndianByteBuffer buffer = new BigEndianByteBuffer(b);
-			buffer.positionIndex = 8;
+			buffer.positionIndex = NetConstants.SERVER_MSG_HEADER;
 			playersOnline = buffer.ReadShort();
 			inWaitingMultiplayer = buffer.ReadShort();
 			multiplayerBattlesOnline = buffer.ReadShort();

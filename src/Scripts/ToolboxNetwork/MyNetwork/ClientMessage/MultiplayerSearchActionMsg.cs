@@ -34,7 +34,7 @@ namespace MyNetwork.ClientMessage
 		public byte[] toByteArray(){
 			BigEndianByteBuffer buffer = new BigEndianByteBuffer();
 			buffer.WriteInt(NetworkManager.SESSION_KEY);
-			buffer.WriteShort(101);
+			buffer.WriteShort(NetMessageCode.MULTIPLAYER_SEARCH_ACTION);
 
 			buffer.WriteByte((byte)actionType);
 			buffer.WriteByte((byte)battleType);
@@ -56,7 +56,7 @@ namespace MyNetwork.ClientMessage
 
 		public void wrap( byte[] b ){
 			BigEndianByteBuffer buffer = new BigEndianByteBuffer(b);
-			buffer.positionIndex = 8;
+			buffer.positionIndex = NetConstants.SERVER_MSG_HEADER;
 			actionType = (MultiplayerActionType)buffer.ReadByte();
 			battleType = (BattleType)buffer.ReadByte();
 			resultCode = buffer.ReadByte();
